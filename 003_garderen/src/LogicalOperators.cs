@@ -1,0 +1,11 @@
+namespace garderen
+{
+    /// <summary>
+    /// How filter conditions are combined.
+    /// </summary>
+    public enum LogicalOperators
+    {
+        And,
+        Or
+    }
+}

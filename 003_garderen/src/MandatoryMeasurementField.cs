@@ -1,0 +1,26 @@
+namespace garderen
+{
+	/// <summary>
+	/// Mandatory measurement field dto for sorting
+	/// </summary>
+	public class MandatoryMeasurementField {
+		/// <summary>
+		/// Names a category and the type ids whose presence is combined by the given logical
+		/// operator.
+		/// </summary>
+		public string MeasurementCategoryCode { get; set; }
+
+		public LogicalOperators LogicalOperator { get; set; }
+
+		public string[] MeasurementTypeIDs { get; set; }
+
+		public MandatoryMeasurementField() {
+		}
+
+		public MandatoryMeasurementField(string measurementCategoryCode, LogicalOperators logicalOperator, string[] measurementTypeIDs) {
+			MeasurementCategoryCode = measurementCategoryCode;
+			LogicalOperator = logicalOperator;
+			MeasurementTypeIDs = measurementTypeIDs;
+		}
+	}
+}
