@@ -257,10 +257,10 @@ namespace garderen.Domain
             Sex sex = Patient.UserInfo.Sex;
             decimal height = Patient.UserInfo.Height.GetValueOrDefault();
             // Any sex other than male takes the second set of coefficients.
-            decimal a = (sex == Sex.MALE) ? 13.75m : 9.56m;
-            decimal b = (sex == Sex.MALE) ? 5.0m : 1.85m;
-            decimal c = (sex == Sex.MALE) ? 6.76m : 4.68m;
-            decimal d = (sex == Sex.MALE) ? 66.0m : 655.0m;
+            decimal a = (sex == Sex.Male) ? 13.75m : 9.56m;
+            decimal b = (sex == Sex.Male) ? 5.0m : 1.85m;
+            decimal c = (sex == Sex.Male) ? 6.76m : 4.68m;
+            decimal d = (sex == Sex.Male) ? 66.0m : 655.0m;
             decimal weight = 0;
             foreach (var measurementValue in MeasurementValues)
             {

@@ -482,4 +482,22 @@ namespace garderen.Helpers
         public TimeSpan SpecialStartTime { get; set; }
         public TimeSpan SpecialEndTime { get; set; }
     }
+
+    public class HolterPressureParam
+    {
+        public int MaxInflated { get; set; }
+        public int MaxSystolic { get; set; }
+        public int MinSystolic { get; set; }
+        public int MaxDiastolic { get; set; }
+        public int MinDiastolic { get; set; }
+    }
+
+    public class HolterPatientData
+    {
+        public string Id { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string Email { get; set; }
+        public DateTime RecordingTime { get; set; }
+    }
 }

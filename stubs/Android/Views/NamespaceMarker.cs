@@ -1,0 +1,2 @@
+// Namespace placeholder of the Android host stand-in.
+namespace Android.Views { internal static class NamespaceMarker { } }
