@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 using garderen.Domain;
 using garderen.Droid.Helpers;
+using garderen.Helpers;
 using Object = Java.Lang.Object;
 
 namespace garderen.Droid
@@ -36,7 +37,7 @@ namespace garderen.Droid
         /// <param name="context">Context</param>
         /// <param name="measurementCategories">The measurements types to display</param>
         /// <param name="showCheckboxes">Should we display the checkboxes?</param>
-        public CheckableMeasurementCategoryAdapter(Context context, List<CheckableMeasurementCategory> measurementCategories, bool showCheckboxes)
+        public CheckableMeasurementCategoryAdapter(Context context, List<CheckableMeasurementCategory> measurementCategories, bool showCheckboxes = true)
         {
             Logger.Info("Enter");
             mContext = context;

@@ -10,7 +10,7 @@ namespace garderen.Tests
     {
         public CoreRulesTests()
         {
-            TestLogger.Install();
+            App.Start();
         }
 
         [Fact]

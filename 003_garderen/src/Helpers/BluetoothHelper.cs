@@ -125,5 +125,25 @@ namespace garderen.Helpers
             Tympanum = 0x09,
         } 
 
+        /// <summary>
+        /// Text appearance of a shown value: the Android style ids TextAppearanceLarge, Medium and
+        /// Small (this library has no Android reference).
+        /// </summary>
+        public enum PositionType
+        {
+            Primary = 16973890,
+            Secondary = 16973892,
+            Tertiary = 16973894,
+        }
+
+        /// <summary>
+        /// The startFrom of a progress update: -1 for a step, 0 for the final value.
+        /// </summary>
+        public enum ProgressType
+        {
+            Indeterminate = -1,
+            Determinate = 0,
+        }
+
     }
 }

@@ -5,7 +5,7 @@ namespace garderen.Helpers
 {
     public static class JsonHelper
     {
-        public static T FromJson<T>(string json)
+        public static T FromJson<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }

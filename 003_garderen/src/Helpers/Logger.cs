@@ -55,6 +55,11 @@ namespace garderen.Helpers
             Service.Error(exception, message);
         }
 
+        public static void Error(Exception exception)
+        {
+            Error(exception, exception.Message);
+        }
+
         public static void Fatal(string message)
         {
             Service.Fatal(message);
@@ -90,6 +95,11 @@ namespace garderen.Helpers
         public static void Warn(Exception exception, string message)
         {
             Service.Error(exception, message);
+        }
+
+        public static void Warn(Exception exception)
+        {
+            Warn(exception, exception.Message);
         }
     }
 }

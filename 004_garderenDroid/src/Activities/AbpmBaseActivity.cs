@@ -118,7 +118,7 @@ namespace garderen.Droid.Activities
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.record_number), recordNum, Environment.NewLine);
             }
 
-            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no), colored: true);
+            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
             return result;
         }
 
@@ -147,7 +147,7 @@ namespace garderen.Droid.Activities
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.taxcode), user.TaxCode, Environment.NewLine);
             }
 
-            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no), colored: true);
+            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
             return result;
         }
 

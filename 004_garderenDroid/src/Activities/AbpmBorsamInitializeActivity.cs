@@ -10,7 +10,6 @@ using Android.Widget;
 using Java.Lang;
 using garderen.Domain;
 using garderen.Droid.Helpers;
-using garderen.Domain.DAO;
 using static garderen.Droid.Helpers.UIHelper;
 using static garderen.Droid.Helpers.UserInteractionsHelper;
 using garderen.Helpers;
@@ -212,7 +211,7 @@ namespace garderen.Droid.Activities
 
                     // A cancelled operation keeps the screen open so the user can retry; other
                     // recorder errors close it.
-                    if (ex is Utility.AbpmException abpmEx && abpmEx.ErrorType != Utility.AbpmErrorTypes.Cancelled)
+                    if (ex is Utility.AbpmException abpmEx && abpmEx.ErrorType != Utility.AbpmException.Type.Cancelled)
                         Finish();
                 });
             }

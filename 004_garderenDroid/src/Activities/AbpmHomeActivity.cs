@@ -7,14 +7,11 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using garderen.Network;
-using garderen.Network.Messages;
 using garderen.Droid.Helpers;
 using Exception = System.Exception;
 using garderen.Helpers;
 using garderen.Domain;
-using garderen.Droid.Services;
 using Android.Text;
-using garderen.Domain.DAO;
 using Android.Text.Method;
 using Android.Text.Style;
 using Environment = Android.OS.Environment;
@@ -56,14 +53,14 @@ namespace garderen.Droid.Activities
                     // change takes effect without reopening this screen.
                     switch (UserPreferences.Instance.AbpmTypes)
                     {
-                        case AbpmTypes.LanvaRen:
+                        case AbpmTypes.A:
                             StartActivity(new Intent(this, typeof(AbpmLanvaRenInitializeActivity)));
                             break;
-                        case AbpmTypes.Borsam:
+                        case AbpmTypes.B:
                             StartActivity(new Intent(this, typeof(AbpmBorsamInitializeActivity)));
                             break;
                         default:
-                            ShowToast(this, GetString(Resource.String.verify_abpm_preferences));
+                            UIHelper.ShowToast(this, GetString(Resource.String.verify_abpm_preferences));
                             break;
                     }
                 };
@@ -78,14 +75,14 @@ namespace garderen.Droid.Activities
                         Type cls = null;
                         switch (UserPreferences.Instance.AbpmTypes)
                         {
-                            case AbpmTypes.LanvaRen:
+                            case AbpmTypes.A:
                                 cls = typeof(AbpmLanvaRenDownloadActivity);
                                 break;
-                            case AbpmTypes.Borsam:
+                            case AbpmTypes.B:
                                 cls = typeof(AbpmBorsamDownloadActivity);
                                 break;
                             default:
-                                ShowToast(this, GetString(Resource.String.verify_abpm_preferences));
+                                UIHelper.ShowToast(this, GetString(Resource.String.verify_abpm_preferences));
                                 // Returning here skips starting any activity when no supported
                                 // recorder type is set.
                                 return;

@@ -47,7 +47,7 @@ namespace garderen.Droid.Activities
                 // On No the recording is left on the device: nothing is downloaded, uploaded or
                 // reset.
                 var result = await ShowSaveDifferentPatient(patientId);
-                if (result == QuestionResult.Yes)
+                if (result == QuestionResult.Positive)
                 {
                     // No wake-up time is passed on this path, so the user will be asked for one
                     // before upload.

@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using garderen.Domain;
+using Range = garderen.Domain.Range;
 using garderen.Droid.Helpers;
 using garderen.Helpers;
 using garderen.Network;
@@ -134,13 +135,13 @@ namespace garderen.Droid.Activities
 
                 MeasurementSaveStates result = await measurement.Save();
 
-                // Error and OutOfRange become exceptions so the handler below shows them and
-                // returns false.
-                if (result == MeasurementSaveStates.Error)
+                // CannotSave and CannotSaveOutOfRange become exceptions so the handler below shows
+                // them and returns false.
+                if (result == MeasurementSaveStates.CannotSave)
                 {
                     throw new GarderenException(GetString(Resource.String.error_cannot_save_measurement));
                 }
-                else if (result == MeasurementSaveStates.OutOfRange)
+                else if (result == MeasurementSaveStates.CannotSaveOutOfRange)
                 {
                     throw new GarderenException(GetString(Resource.String.error_cannot_save_out_of_range));
                 }
@@ -153,15 +154,15 @@ namespace garderen.Droid.Activities
 
                 if (!isOnline)
                 {
-                    if (NetworkHelper.GetLatestState() == NetworkStates.Offline)
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(this, true);
                         return false;
                     }
-                    else if (NetworkHelper.GetLatestState() == NetworkStates.Trying)
+                    else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                     {
                         // Retries the whole save, checks included, while the network state is
-                        // still Trying, with no limit on retries.
+                        // LoginRenewed, with no limit on retries.
                         bool result = await SaveMeasurement();
                         return result;
                     }

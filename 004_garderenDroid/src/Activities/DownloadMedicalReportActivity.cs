@@ -16,6 +16,7 @@ using Android.Views;
 using Android.Widget;
 using garderen.Domain;
 using garderen.Helpers;
+using garderen.Droid.Helpers;
 using garderen.Network;
 using Console = System.Console;
 using Environment = Android.OS.Environment;
@@ -170,13 +171,13 @@ namespace garderen.Droid.Activities
 
                     if (!isOnline)
                     {
-                        // Offline with Unauthorized sends the user to login; CommunicationError
+                        // Offline with LoginNeeded sends the user to login; LoginRenewed
                         // retries with no limit on attempts.
-                        if (NetworkHelper.GetLatestState() == NetworkStates.Unauthorized)
+                        if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                         {
                             UIHelper.ShowLoginActivity(this);
                         }
-                        else if (NetworkHelper.GetLatestState() == NetworkStates.CommunicationError)
+                        else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                         {
                             await DoDownloadAsync(api, fileName, path);
                         }

@@ -234,14 +234,13 @@ namespace garderen.Droid.Activities
                 if (!isOnline)
                 {
                     var state = NetworkHelper.GetLatestState();
-                    if (state == NetworkStates.NoConnection)
+                    if (state == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(this, true);
                     }
-                    else if (state == NetworkStates.Connecting)
+                    else if (state == NetworkStates.LoginRenewed)
                     {
-                        // While the network is still connecting the load is retried, with no limit
-                        // and no delay.
+                        // After a renewed login the load is retried, with no limit and no delay.
                         await LoadDataAsync(measurementId);
                     }
                     else

@@ -10,6 +10,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using garderen.Domain;
+using Range = garderen.Domain.Range;
 using garderen.Helpers;
 using garderen.Network;
 using garderen.Droid.Helpers;

@@ -139,22 +139,22 @@ namespace garderen.Droid.Activities
 
             // The 12-lead recording type cannot run in this mode, so the screen closes right away.
             // OnCreate still continues after Finish, so the view setup below still runs.
-            if (UserPreferences.Instance.EcgShowRealTime == Enable.Disable &&
-                UserPreferences.Instance.EcgTypes == EcgTypes.Rec12Leads)
+            if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes &&
+                UserPreferences.Instance.EcgTypes == EcgTypes.Bluetooth)
             {
                 ShowToast(GetString(Resource.String.function_temporarily_unavailable), ToastLength.Long);
                 this.Finish();
             }
             
-            // With the real-time preference off, the live trace view and record buttons are used.
-            // With it on, only the progress layout for a preset-length capture is shown.
-            if (UserPreferences.Instance.EcgShowRealTime == Enable.Disable)
+            // With the real-time preference on, the live trace view and record buttons are used.
+            // With it off, only the progress layout for a preset-length capture is shown.
+            if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
             {
                 try
                 {
                     mEcgRealTimeView = new EcgRealTimeView(this, this.DataParser);
 
-                    if (UserPreferences.Instance.EcgShowRealTime == Enable.Disable)
+                    if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
                     {
                         this.AddEcgView(mEcgRealTimeView);
                     }
@@ -304,7 +304,7 @@ namespace garderen.Droid.Activities
             Logger.Info("Enter");
 
             // If only real-time data are required continue, otherwise let the user decide when to start the operation
-            if (UserPreferences.Instance.EcgShowRealTime == Enable.Disable)
+            if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
             {
                 Start();
             }
@@ -613,7 +613,7 @@ namespace garderen.Droid.Activities
 
             // The prefixed-capture timer is stopped first so it cannot fire again and start the
             // review screen a second time.
-            if (UserPreferences.Instance.EcgShowRealTime == Enable.Enable)
+            if (UserPreferences.Instance.EcgShowRealTime == Enable.No)
             {
                 mPrefixedRecordTimer?.Stop();
             }
@@ -689,7 +689,7 @@ namespace garderen.Droid.Activities
                 EcgRealTimeHelper.Instance.ClearRecordData();
             }
 
-            if (UserPreferences.Instance.EcgShowRealTime == Enable.Disable)
+            if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
             {
                 // mShowRecordButtonTimer is created only in Start and only when no recording is
                 // active, so this line relies on Start having built it.

@@ -53,8 +53,8 @@ namespace garderen.Droid.Activities
 			mUsbManager = (UsbManager)GetSystemService(Context.UsbService);
 
 			// Register broadcast receiver
-			mPermissionIntent = PendingIntent.GetBroadcast(this, 0, new Intent(UsbBroadcastReceiver.mACTION_USB_PERMISSION), 0);
-			var filter = new IntentFilter(UsbBroadcastReceiver.mACTION_USB_PERMISSION);
+			mPermissionIntent = PendingIntent.GetBroadcast(this, 0, new Intent(UsbBroadcastReceiver.ACTION_USB_PERMISSION), 0);
+			var filter = new IntentFilter(UsbBroadcastReceiver.ACTION_USB_PERMISSION);
 			filter.AddAction(UsbManager.ActionUsbDeviceDetached);
 			filter.AddAction(UsbManager.ActionUsbDeviceAttached);
 			mUsbReceiver = new UsbBroadcastReceiver(this);

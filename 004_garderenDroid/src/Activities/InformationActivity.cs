@@ -40,7 +40,7 @@ namespace garderen.Droid.Activities
 					OpenGalmetixWebSite();
 				};
 
-				ImageView poweredByAlneTra = FindViewById<ImageView>(Resource.Id.info_alnetra);
+				ImageView poweredByAlneTra = FindViewById<ImageView>(Resource.Id.info_chroniccare);
 				poweredByAlneTra.Click += OpenAlneTraWebSite;
 
 				TextView poweredByLorverel = FindViewById<TextView>(Resource.Id.info_poweredby);
@@ -62,12 +62,12 @@ namespace garderen.Droid.Activities
 
 		protected void OpenLorverelWebSite(object sender, EventArgs e)
 		{
-			StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(string.Format("http://{0}", GetString(Resource.String.website_lorverel)))));
+			StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(string.Format("http://{0}", GetString(Resource.String.website_biomed)))));
 		}
 
 		protected void OpenAlneTraWebSite(object sender, EventArgs e)
 		{
-			StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(string.Format("http://{0}", GetString(Resource.String.website_alnetra)))));
+			StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(string.Format("http://{0}", GetString(Resource.String.website_chroniccare)))));
 		}
 	}
 }

@@ -15,6 +15,7 @@ using Java.Security;
 using Bindings.CrashlyticsKit; 
 
 using garderen.Domain;
+using Range = garderen.Domain.Range;
 using garderen.Droid.Helpers;
 using garderen.Helpers;
 using garderen.Network;
@@ -54,7 +55,7 @@ namespace garderen.Droid.Activities
 				mGalmetix = FindViewById<ImageView>(Resource.Id.login_galmetix);
 				mGalmetix.Click += ShowInformation;
 
-				mAlneTra = FindViewById<ImageView>(Resource.Id.login_alnetra);
+				mAlneTra = FindViewById<ImageView>(Resource.Id.login_chroniccare);
 				mAlneTra.Click += ShowInformation;
 
 				mTable = FindViewById<TableLayout>(Resource.Id.login_table);
@@ -261,7 +262,7 @@ namespace garderen.Droid.Activities
 			}
 			else
 			{
-				if (await NetworkHelper.IsOnline() || (NetworkHelper.GetLatestState() == NetworkStates.Disconnected))
+				if (await NetworkHelper.IsOnline() || (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded))
 				{
 					EnableGUI(true);
 
@@ -436,13 +437,13 @@ namespace garderen.Droid.Activities
 
 					switch (state)
 					{
-						case NetworkStates.Disconnected:
+						case NetworkStates.LoginNeeded:
 							{
 								UIHelper.ShowLoginActivity(this, true);
 							}
 							break;
 
-						case NetworkStates.Error:
+						case NetworkStates.LoginRenewed:
 							{
 								await LoadDataAsync();
 							}

@@ -149,7 +149,7 @@ namespace garderen.Droid.Activities
                 {
                     ShowMessage(GetString(Resource.String.measurement_need_one_field_error));
                 }
-                else if (mMandatoryField.LogicalOperator == LogicalOperators.OR)
+                else if (mMandatoryField.LogicalOperator == LogicalOperators.Or)
                 {
                     ShowMessage(GetString(Resource.String.measurement_one_mandatory_field_error));
                 }
@@ -191,7 +191,7 @@ namespace garderen.Droid.Activities
 
             // Only AND needs per-type tracking; each listed id starts false. Add throws if an id
             // is listed twice.
-            if (mMandatoryField != null && mMandatoryField.LogicalOperator == LogicalOperators.AND)
+            if (mMandatoryField != null && mMandatoryField.LogicalOperator == LogicalOperators.And)
             {
                 mandatoryFieldResults = new Dictionary<string, bool>();
 
@@ -217,11 +217,11 @@ namespace garderen.Droid.Activities
                     }
                     else if (mMandatoryField != null)
                     {
-                        if (mMandatoryField.LogicalOperator == LogicalOperators.OR && mMandatoryField.MeasurementTypeIDs.Contains(type.Id))
+                        if (mMandatoryField.LogicalOperator == LogicalOperators.Or && mMandatoryField.MeasurementTypeIDs.Contains(type.Id))
                         {
                             return true;
                         }
-                        else if (mMandatoryField.LogicalOperator == LogicalOperators.AND && 
+                        else if (mMandatoryField.LogicalOperator == LogicalOperators.And && 
                                    mMandatoryField.MeasurementTypeIDs.Contains(type.Id) && mandatoryFieldResults.ContainsKey(type.Id))
                         {
                             mandatoryFieldResults[type.Id] = true;

@@ -6,11 +6,8 @@ using Android.Widget;
 using System;
 
 using garderen.Domain;
-using garderen.Droid.Converters;
 using garderen.Droid.Helpers;
 using garderen.Helpers;
-using garderen.Localization;
-using garderen.Localization.Enums;
 using garderen.Network;
 using System.Collections.Generic;
 

@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Widget;
 using garderen.Helpers;
 using garderen.Network;
+using garderen.Droid.Helpers;
 using static garderen.Droid.Helpers.UIHelper;
 
 namespace garderen.Droid.Activities
@@ -93,7 +94,7 @@ namespace garderen.Droid.Activities
             mPhoneInputLayout.EditText.Text = user.PhoneNumber;
             mEmailInputLayout.EditText.Text = user.Email;
             // Any sex value other than M is shown as F.
-            mSexInputLayout.EditText.Text = user.UserInfo.Sex == Domain.Sex.M ? "M" : "F";
+            mSexInputLayout.EditText.Text = user.UserInfo.Sex == Domain.Sex.Male ? "M" : "F";
             mWeightInputLayout.EditText.Text = user.UserInfo.Weight?.ToString();
             mHeightInputLayout.EditText.Text = user.UserInfo.Height?.ToString();
             // The picker lists the doctor's groups, with the patient's own groups checked.
@@ -152,7 +153,7 @@ namespace garderen.Droid.Activities
         protected override void SavePatientCompleted(Domain.User user)
         {
             Logger.Info("Enter");
-            ShowToast(this, GetString(Resource.String.patient_check_in_completed));
+            UIHelper.ShowToast(this, GetString(Resource.String.patient_check_in_completed));
             // Replaces the current user with the copy the server returned before closing.
             UserHelper.CurrentUser = user;
             Finish();

@@ -212,7 +212,7 @@ namespace garderen.Droid.Activities
             var height = mHeightInputLayout.EditText.Text;
             UserInfo userInfo = new UserInfo
             {
-                Sex = mSexInputLayout.EditText.Text.Equals("M") ? Sex.M : Sex.F,
+                Sex = mSexInputLayout.EditText.Text.Equals("M") ? Sex.Male : Sex.Female,
                 Weight = decimal.Parse(!string.IsNullOrEmpty(weight) ? weight : "0"),
                 Height = decimal.Parse(!string.IsNullOrEmpty(height) ? height : "0")
             };

@@ -175,7 +175,7 @@ namespace garderen.Droid.Activities
             if (!string.IsNullOrEmpty(mTaxCode) && String.IsNullOrEmpty(patient.TaxCode))
             {
                 var result = await UIHelper.WaitQuestionResultTask(this, "", string.Format(this.GetString(Resource.String.question_assign_tax_code_to_patient), mTaxCode));
-                if (result == QuestionResult.Yes)
+                if (result == QuestionResult.Positive)
                 {
                     SetLoading(true);
 
@@ -250,13 +250,13 @@ namespace garderen.Droid.Activities
 
                 if (!isOnline)
                 {
-                    // Offline sends the user to login; while the network state is still Trying the
-                    // search is retried from the first page, with no limit on retries.
-                    if (NetworkHelper.GetLatestState() == NetworkStates.Offline)
+                    // LoginNeeded sends the user to login; after a renewed login the search is
+                    // retried from the first page, with no limit on retries.
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(this, true);
                     }
-                    else if (NetworkHelper.GetLatestState() == NetworkStates.Trying)
+                    else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                     {
                         await SearchPatientsAsync();
                     }

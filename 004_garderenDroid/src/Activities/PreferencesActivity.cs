@@ -49,7 +49,7 @@ namespace garderen.Droid.Activities
 
                 // NONE means nothing chosen yet, so no button is checked; every other value is
                 // used directly as a child index and must exist in the layout.
-                if(UserPreferences.Instance.EcgTypes != EcgTypes.NONE)
+                if(UserPreferences.Instance.EcgTypes != EcgTypes.Unknown)
                 {
                     ((RadioButton)mEcgTypesSegmentedGroup.GetChildAt((int)UserPreferences.Instance.EcgTypes)).Checked = true;
                 }
@@ -61,7 +61,7 @@ namespace garderen.Droid.Activities
 
                 mAbpmTypesSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_abpm_types);
 
-                if (UserPreferences.Instance.AbpmTypes != AbpmTypes.NONE)
+                if (UserPreferences.Instance.AbpmTypes != AbpmTypes.Unknown)
                 {
                     ((RadioButton)mAbpmTypesSegmentedGroup.GetChildAt((int)UserPreferences.Instance.AbpmTypes)).Checked = true;
                 }
@@ -70,25 +70,25 @@ namespace garderen.Droid.Activities
                 ((RadioButton)mEcgWarningSegmentedGroup.GetChildAt((int)UserPreferences.Instance.EcgWarningEnable)).Checked = true;
 
                 mLanguagesSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_languages);
-                if (UserPreferences.Instance.Language != Languages.NONE)
+                if (UserPreferences.Instance.Language != Languages.Unknown)
                 {
                     ((RadioButton)mLanguagesSegmentedGroup.GetChildAt((int)UserPreferences.Instance.Language)).Checked = true;
                 }
 
                 mTemperatureUnitsSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_temperature_units);
-                if (UserPreferences.Instance.TemperatureUnit != TemperatureUnits.NONE)
+                if (UserPreferences.Instance.TemperatureUnit != TemperatureUnits.Unknown)
                 {
                     ((RadioButton)mTemperatureUnitsSegmentedGroup.GetChildAt((int)UserPreferences.Instance.TemperatureUnit)).Checked = true;
                 }
 
                 mGlucoseAndCholesterolUnitsSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_glucose_and_cholesterol_units);
-                if (UserPreferences.Instance.GlucoseAndCholesterolUnit != GlucoseAndCholesterolUnits.NONE)
+                if (UserPreferences.Instance.GlucoseAndCholesterolUnit != GlucoseAndCholesterolUnits.Unknown)
                 {
                     ((RadioButton)mGlucoseAndCholesterolUnitsSegmentedGroup.GetChildAt((int)UserPreferences.Instance.GlucoseAndCholesterolUnit)).Checked = true;
                 }
 
                 mWeightUnitsSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_weight_units);
-                if (UserPreferences.Instance.WeightUnit != WeightUnits.NONE)
+                if (UserPreferences.Instance.WeightUnit != WeightUnits.Unknown)
                 {
                     ((RadioButton)mWeightUnitsSegmentedGroup.GetChildAt((int)UserPreferences.Instance.WeightUnit)).Checked = true;
                 }

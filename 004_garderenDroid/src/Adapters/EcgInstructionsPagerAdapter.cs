@@ -36,7 +36,7 @@ namespace garderen.Droid.Adapters
             };
 
             // Twelve-lead recordings add steps five to seven.
-            if (UserPreferences.Instance.EcgTypes == EcgTypes.TwelveLeads)
+            if (UserPreferences.Instance.EcgTypes == EcgTypes.Bluetooth)
             {
                 fragments.Add(EcgInstructionsFragment.NewInstance("ic_instructions_5", "Step 5", context.GetString(Resource.String.ecg_instructions_5)));
                 fragments.Add(EcgInstructionsFragment.NewInstance("ic_instructions_6", "Step 6", context.GetString(Resource.String.ecg_instructions_6)));

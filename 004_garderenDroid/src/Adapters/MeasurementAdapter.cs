@@ -151,18 +151,18 @@ namespace garderen.Droid.Adapters
                         {
                             switch (measurementValue.GetOutOfRangeType(SharedData.Ranges))
                             {
-                                case OutOfRangeType.InNormalRange:
+                                case OutOfRangeType.Normal:
                                     valueLabel.SetTextColor(Color.ParseColor("#009900"));
                                     muLabel.SetTextColor(Color.ParseColor("#009900"));
                                     iconView.Visibility = ViewStates.Gone;
                                     break;
-                                case OutOfRangeType.Max:
+                                case OutOfRangeType.Above:
                                     valueLabel.SetTextColor(Color.ParseColor("#cc0000"));
                                     muLabel.SetTextColor(Color.ParseColor("#cc0000"));
                                     iconView.SetImageResource(Resource.Drawable.ic_arrow_up_red_16dp);
                                     iconView.Visibility = ViewStates.Visible;
                                     break;
-                                case OutOfRangeType.Min:
+                                case OutOfRangeType.Below:
                                     valueLabel.SetTextColor(Color.ParseColor("#0000cc"));
                                     muLabel.SetTextColor(Color.ParseColor("#0000cc"));
                                     iconView.SetImageResource(Resource.Drawable.ic_arrow_down_blue_16dp);

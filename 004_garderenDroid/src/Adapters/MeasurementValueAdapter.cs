@@ -42,7 +42,7 @@ namespace garderen.Droid.Adapters
 
         #region Constructor
 
-        public MeasurementValueAdapter(Context context, List<MeasurementValue> measurementValues)
+        public MeasurementValueAdapter(Context context, List<MeasurementValue> measurementValues = null)
         {
             Logger.Info("Enter");
 
@@ -91,13 +91,13 @@ namespace garderen.Droid.Adapters
                 var outOfRangeType = measurementValue.GetOutOfRangeType(garderen.Domain.SharedData.Ranges);
                 switch (outOfRangeType)
                 {
-                    case OutOfRangeType.InNormalRange:
+                    case OutOfRangeType.Normal:
                         color = Android.Graphics.Color.ParseColor("#009900");
                         break;
-                    case OutOfRangeType.Max:
+                    case OutOfRangeType.Above:
                         color = Android.Graphics.Color.ParseColor("#cc0000");
                         break;
-                    case OutOfRangeType.Min:
+                    case OutOfRangeType.Below:
                         color = Android.Graphics.Color.ParseColor("#0000cc");
                         break;
                     default:

@@ -5,7 +5,6 @@ using Android.Content;
 using garderen.Droid.Interfaces;
 using garderen.Helpers;
 using garderen.Domain;
-using garderen.Resources;
 using Logger = garderen.Helpers.Logger;
 
 namespace garderen.Droid.Bluetooth

@@ -226,15 +226,15 @@ namespace garderen.Droid.Fragments
             {
                 if (!await NetworkHelper.IsOnline())
                 {
-                    if (NetworkHelper.GetLatestState() == NetworkStates.Unauthorized)
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(Activity, true);
                         return;
                     }
 
-                    if (NetworkHelper.GetLatestState() == NetworkStates.ForbiddenLegalDocs)
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                     {
-                        // For pending legal documents the load is retried recursively with no
+                        // After a renewed login the load is retried recursively with no
                         // limit on attempts.
                         await LoadMeasurementsAsync(true);
                         return;
@@ -323,7 +323,7 @@ namespace garderen.Droid.Fragments
                         try
                         {
                             var saveStatus = await offlineMeasurements[i].Save();
-                            if (saveStatus == MeasurementSaveStates.OnlineSaved)
+                            if (saveStatus == MeasurementSaveStates.Saved)
                             {
                                 Logger.Info("Measurement {0} saved", offlineMeasurements[i].Id);
                                 offlineMeasurements.RemoveAt(i);

@@ -383,13 +383,13 @@ namespace garderen.Droid.Fragments
                 // errors go to ManageError.
                 if (!await NetworkHelper.IsOnline())
                 {
-                    if (NetworkHelper.GetLatestState() == NetworkStates.Unauthorized)
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(Activity, true);
                     }
-                    else if (NetworkHelper.GetLatestState() == NetworkStates.ForbiddenLegalDocs)
+                    else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                     {
-                        // For pending legal documents the load is retried recursively with no
+                        // After a renewed login the load is retried recursively with no
                         // limit on attempts.
                         await LoadDataAsync();
                     }

@@ -166,7 +166,7 @@ namespace garderen.Droid.Fragments
 				// attaching it again would run it twice per click.
 				if (this.mAdapterCategories == null)
 				{
-					this.mAdapterCategories = new CheckableMeasurementCategoryAdapter(this.Context, mCheckableMeasurementCategories, allowMultipleSelection: false);
+					this.mAdapterCategories = new CheckableMeasurementCategoryAdapter(this.Context, mCheckableMeasurementCategories, showCheckboxes: false);
 					this.mAdapterCategories.ItemClick += this.AdapterCategories_ItemClick;
 				}
 
@@ -192,7 +192,7 @@ namespace garderen.Droid.Fragments
 				if (this.mAdapterMeasurements == null)
 				{
 					Logger.Debug("mAdapter is null, creating...");
-					this.mAdapterMeasurements = new MeasurementAdapter(this.Context, this.mMeasurements, SharedData.Ranges, showCategories: true, showPatientInfo: this.mShowPatientInfo);
+					this.mAdapterMeasurements = new MeasurementAdapter(this.Context, this.mMeasurements, SharedData.Ranges, animate: true, showPatient: this.mShowPatientInfo);
 					Logger.Debug("mAdapter created");
 					this.mAdapterMeasurements.ItemClick += this.AdapterMeasurements_ItemClick;
 				}
@@ -248,7 +248,7 @@ namespace garderen.Droid.Fragments
 				// screen.
 				if (category.Id == "da2d2125-6139-420f-bf94-bd5bcc538aa6")
 				{
-					UIHelper.ShowMessage(this.Context, this.GetString(Resource.String.data_available_on_web_platform), alert: null);
+					UIHelper.ShowMessage(this.Context, this.GetString(Resource.String.data_available_on_web_platform), title: null);
 				}
 				else if (category.Id == "ccdc69a4-37b6-4276-905c-c752ab476027")
 				{
@@ -395,13 +395,13 @@ namespace garderen.Droid.Fragments
 				}
 				else
 				{
-					if (NetworkHelper.GetLatestState() == NetworkStates.LoginRequired)
+					if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
 					{
-						UIHelper.ShowLoginActivity(this.Activity, clearAll: true);
+						UIHelper.ShowLoginActivity(this.Activity, clearWorkingGroup: true);
 					}
-					else if (NetworkHelper.GetLatestState() == NetworkStates.NotAccessible)
+					else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
 					{
-						// Reloads from page one whenever the state is NotAccessible.
+						// Reloads from page one whenever the state is LoginRenewed.
 						await this.LoadMeasurementsAsync();
 					}
 					else

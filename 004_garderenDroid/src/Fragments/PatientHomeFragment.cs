@@ -438,7 +438,7 @@ namespace garderen.Droid.Fragments
 
             try
             {
-                SetLoading();
+                SetLoading(true);
 
                 // One request is made per visible category, awaited in sequence, so the load time
                 // grows with the number of categories. A null result, meaning no reading, is
@@ -489,14 +489,14 @@ namespace garderen.Droid.Fragments
                 bool isOnline = await NetworkHelper.IsOnline();
                 if (!isOnline)
                 {
-                    // An invalid token sends the user back to login. Offline mode retries the
+                    // A needed login sends the user back to login. A renewed login retries the
                     // whole load, and that retry repeats for as long as the retried load keeps
-                    // failing with a WebException while the state stays OfflineMode.
-                    if (NetworkHelper.GetLatestState() == NetworkStates.InvalidToken)
+                    // failing with a WebException while the state stays LoginRenewed.
+                    if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                     {
                         UIHelper.ShowLoginActivity(Activity, true);
                     }
-                    else if (NetworkHelper.GetLatestState() == NetworkStates.OfflineMode)
+                    else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                     {
                         await LoadMeasurementsAsync();
                     }
@@ -554,8 +554,8 @@ namespace garderen.Droid.Fragments
                 string.Format("MEASUREMENTS_TO_SAVE_BY_USER_{0}", UserHelper.CurrentUser.Id));
             if (offlineMeasurements != null && offlineMeasurements.Count > 0)
             {
-                UIHelper.ShowQuestion(Activity, GetString(Resource.String.measurements_to_save_question),
-                    positiveTask: async (sender, e) =>
+                UIHelper.ShowQuestion(Activity, GetString(Resource.String.measurements_to_save_question), null,
+                    positiveHandler: async (sender, e) =>
                     {
                         await SaveOfflineMeasurements();
                     });
@@ -572,7 +572,7 @@ namespace garderen.Droid.Fragments
 
             try
             {
-                SetLoading();
+                SetLoading(true);
 
                 List<Measurement> offlineMeasurements = OfflineHelper.Get<List<Measurement>>(
                     string.Format("MEASUREMENTS_TO_SAVE_BY_USER_{0}", UserHelper.CurrentUser.Id));
@@ -585,7 +585,7 @@ namespace garderen.Droid.Fragments
                     {
                         MeasurementSaveStates saveStates = await offlineMeasurements[index].Save();
 
-                        if (saveStates == MeasurementSaveStates.Success)
+                        if (saveStates == MeasurementSaveStates.Saved)
                         {
                             Logger.Info("Measurement {0} saved", offlineMeasurements[index].Id);
                             offlineMeasurements.RemoveAt(index);

@@ -282,7 +282,7 @@ namespace garderen.Droid.Helpers
             if (EcgSettings.FilterEnable && EcgSettings.Filter > 0)
             {
                 var filter = new garderen.Helpers.BiquadHelper();
-                filter.SetFilterType((int)garderen.Helpers.BiquadHelper.FilterType.LOW_PASS);
+                filter.SetFilterType(garderen.Helpers.BiquadHelper.FILTER_LOWPASS);
                 filter.SetSampleRate(EcgMetaData.SamplesPerSecond);
                 filter.SetF0(EcgSettings.Filter);
                 for (int i = 0; i < EcgMetaData.Waves.Length; i++)

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Android.Content;
 using Android.Graphics;
 using garderen.Domain;
-using garderen.Droid.Files;
 using garderen.Droid.Interfaces;
 using garderen.Helpers;
 
@@ -169,7 +168,7 @@ namespace garderen.Droid.Helpers
                 mPoints[index] = new PointStruct[mPointsPrefixedLenght];
 
                 mBiquadHelpers[index] = new BiquadHelper();
-                mBiquadHelpers[index].SetFilterType(BiquadHelper.PassType.Lowpass);
+                mBiquadHelpers[index].SetFilterType(BiquadHelper.FILTER_LOWPASS);
                 mBiquadHelpers[index].SetSampleRate(mDataParser.GetSamplesPerSecond());
                 mBiquadHelpers[index].SetF0(EcgSettings.Filter);
 

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Communication.IO.Tools;
 using ECGConversion;
 using ECGConversion.ECGDemographics;
+using ECGDemographics = ECGConversion.ECGDemographics;
 using ECGConversion.ECGSignals;
 using garderen.Domain;
 using garderen.Helpers;
@@ -25,7 +26,7 @@ namespace garderen.Droid.Helpers
         private const string SCP_ECG_FORMAT = "SCP-ECG";
         readonly Dictionary<int, int> mLeadTypeDic;
 
-        public EcgScpHelper(Measurement measurement, EcgData ecgData) : base(null, measurement, ecgData, null, false)
+        public EcgScpHelper(Measurement measurement, EcgData ecgData) : base(null, measurement, ecgData, null, false, 0)
         {
             // Maps the 1-based position of a wave in EcgData.Waves to an ECGConversion LeadType
             // value; only positions 1 to 12 exist, so a thirteenth wave throws

@@ -51,12 +51,12 @@ namespace garderen.Droid.Helpers
             return $"ic_{measurementCategory.Code.ToLower()}{s}{dp}dp";
         }
 
-        public static string GetWhiteIconName(MeasurementCategory measurementCategory, int dp)
+        public static string GetWhiteIconName(MeasurementCategory measurementCategory, int dp = 48)
         {
             return GetIconName(measurementCategory, dp, "white");
         }
 
-        public static string GetBlackIconName(MeasurementCategory measurementCategory, int dp)
+        public static string GetBlackIconName(MeasurementCategory measurementCategory, int dp = 24)
         {
             return GetIconName(measurementCategory, dp, "black");
         }
@@ -71,19 +71,20 @@ namespace garderen.Droid.Helpers
             return GetBlackIconName(measurementValue.MeasurementType.MeasurementCategory, dp);
         }
 
-        public static string GetBlackIconName(MeasurementType measurementType, int dp)
+        public static string GetBlackIconName(MeasurementType measurementType, int dp = 24)
         {
             return GetBlackIconName(measurementType.MeasurementCategory, dp);
         }
 
         public static string GetStringByName(Context context, string name)
         {
-            // A missing name gives id 0, and GetString(0) then throws Resources.NotFoundException
-            // after the warning.
+            // A missing name gives id 0: after the warning it returns null, so callers such as the
+            // Translator can fall back to their default.
             var result = context.Resources.GetIdentifier(name, "string", context.PackageName);
             if (result == 0)
             {
                 Logger.Warn("Cannot find string with name: {0}", name);
+                return null;
             }
 
             return context.GetString(result);

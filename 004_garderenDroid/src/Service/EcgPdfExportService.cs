@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using garderen.Droid.Helpers;
 using static garderen.Helpers.Logger;
+using Logger = garderen.Helpers.Logger;
 using Android.Support.V4.App;
 
 namespace garderen.Droid.Service
@@ -25,7 +26,7 @@ namespace garderen.Droid.Service
 
         public override void OnCreate()
         {
-            Info("Enter");
+            Logger.Info("Enter");
 
             base.OnCreate();
 
@@ -40,7 +41,7 @@ namespace garderen.Droid.Service
         /// <param name="intent">Intent.</param>
         protected override async void OnHandleIntent(Intent intent)
         {
-            Info("Enter");
+            Logger.Info("Enter");
 
             var path = intent.GetStringExtra(EXTRA_PDF_FILE_PATH);
             var fileName = intent.GetStringExtra(EXTRA_PDF_FILE_NAME);
@@ -129,7 +130,7 @@ namespace garderen.Droid.Service
         /// <param name="e">The event args.</param>
         private void MExportHelper_OnExportPage(object sender, Utility.ProgressEventArgs e)
         {
-            Info("Enter - Max: {0}, Progress: {1}", e.Max, e.Progress);
+            Logger.Info("Enter - Max: {0}, Progress: {1}", e.Max, e.Progress);
             // Reposts under the same id, so the existing notification is updated in place.
             this.mNotificationManager.Notify(this.mNotificationId, BuildNotification(e.Max, e.Progress));
         }
@@ -141,7 +142,7 @@ namespace garderen.Droid.Service
 
         public override void OnDestroy()
         {
-            Info("Enter");
+            Logger.Info("Enter");
 
             base.OnDestroy();
 

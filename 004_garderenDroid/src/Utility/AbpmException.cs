@@ -25,7 +25,8 @@ namespace garderen.Droid.Utility
             NoDataToDownload,       //No data stored in BP monitor device.
             DownloadError,
             UploadError,
-            Generic
+            Generic,
+            Cancelled               //The user cancelled the operation.
         }
     }
 }

@@ -306,7 +306,7 @@ namespace Java.Lang
     using Android.Runtime;
     using Java.Interop;
 
-    public class Object : IDisposable
+    public partial class Object : IDisposable
     {
         // One managed peer for each Java-side object.
         static readonly Dictionary<object, Object> peers = new Dictionary<object, Object>(ReferenceEqualityComparer.Instance);

@@ -17,6 +17,14 @@ namespace garderen.Droid.Helpers
         protected const byte USB_HID = 0x2;
 
         /// <summary>
+        /// USB ids of the dongles. The values are not in the first commit; these are the ones the
+        /// stand-in devices use.
+        /// </summary>
+        public const int mVENDOR_ID = 1155;
+        public const int mP6LEAD_PRODUCT_ID = 22336;
+        public const int mP12LEAD_PRODUCT_ID = 22337;
+
+        /// <summary>
         /// This is the packet stride used to skip calibration padding, so it should be set before
         /// parsing recorded data.
         /// </summary>

@@ -1,2 +1,0 @@
-// Namespace placeholder of the Android host stand-in.
-namespace Java.IO { internal static class NamespaceMarker { } }

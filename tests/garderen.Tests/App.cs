@@ -1,0 +1,49 @@
+using System;
+using System.Reflection;
+using Android.App;
+using Android.Views;
+using garderen.Domain;
+using garderen.Helpers;
+using garderen.Network;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace garderen.Tests
+{
+    /// <summary>Starts the app through the host stand-in as a new process would.</summary>
+    internal static class App
+    {
+        public static Activity Start(string serverUrl = null)
+        {
+            ResetProcessState();
+            return Host.Start(typeof(garderen.Droid.Application), typeof(ECGLiveCapture.StartActivity), null, () =>
+            {
+                if (serverUrl != null)
+                    PreferenceHelper.Instance.SetString(PreferenceHelper.KEY_SERVER_URL, serverUrl);
+            });
+        }
+
+        public static T View<T>(int id) where T : View => Host.Current.FindViewById<T>(id);
+
+        public static void Tap(int id)
+        {
+            View<View>(id).PerformClick();
+            Host.RunUntilIdle();
+        }
+
+        /// <summary>Static state lives as long as the process: a new start clears it.</summary>
+        static void ResetProcessState()
+        {
+            SharedData.Ranges.Clear();
+            SharedData.MeasurementCategories.Clear();
+            SharedData.MeasurementTypes.Clear();
+            UserHelper.CurrentUser = null;
+            UserHelper.CurrentDoctor = null;
+            Services.ResetTokens();
+            foreach (var assembly in new[] { typeof(UserHelper).Assembly, typeof(garderen.Droid.Application).Assembly })
+                foreach (var type in assembly.GetTypes())
+                    type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+        }
+    }
+}
