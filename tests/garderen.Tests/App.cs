@@ -14,14 +14,23 @@ namespace garderen.Tests
     /// <summary>Starts the app through the host stand-in as a new process would.</summary>
     internal static class App
     {
-        public static Activity Start(string serverUrl = null)
+        public static Activity Start(string serverUrl = null, Action beforeLaunch = null, string dataDir = null)
         {
             ResetProcessState();
-            return Host.Start(typeof(garderen.Droid.Application), typeof(ECGLiveCapture.StartActivity), null, () =>
+            return Host.Start(typeof(garderen.Droid.Application), typeof(ECGLiveCapture.StartActivity), dataDir, () =>
             {
                 if (serverUrl != null)
                     PreferenceHelper.Instance.SetString(PreferenceHelper.KEY_SERVER_URL, serverUrl);
+                beforeLaunch?.Invoke();
             });
+        }
+
+        /// <summary>Types the credentials on the login screen shown and taps Login.</summary>
+        public static void SignIn(string username, string password)
+        {
+            View<Android.Widget.EditText>(garderen.Droid.Resource.Id.login_username).Text = username;
+            View<Android.Widget.EditText>(garderen.Droid.Resource.Id.login_password).Text = password;
+            Tap(garderen.Droid.Resource.Id.login_button);
         }
 
         public static T View<T>(int id) where T : View => Host.Current.FindViewById<T>(id);

@@ -304,7 +304,7 @@ namespace garderen.Domain
                 // ECG upload is a multipart post of waveform plus metadata with a 60 s timeout. It
                 // requires a logged-in user and throws without one.
                 string uploadResult = await Services.PostDataAsync("measurements/save-ecg-waveform-and-data", EcgData.Data, UserHelper.CurrentUser.Username, UserHelper.CurrentUser.Password,
-                    "https://livecapture.example/live_capture/", EcgData.Json, "waveform", "ecgmetadata", 60000);
+                    null, EcgData.Json, "waveform", "ecgmetadata", 60000);
                 // An empty response counts as a failed save.
                 result = !string.IsNullOrEmpty(uploadResult) ? JsonHelper.FromJson<Measurement>(uploadResult) : null;
             }

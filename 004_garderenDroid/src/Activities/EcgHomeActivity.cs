@@ -125,6 +125,8 @@ namespace garderen.Droid.Activities
                     StartActivity(new Intent(this, typeof(PreferencesActivity)));
                 };
 
+                Services.SetDefaultApiUrl(PreferenceHelper.Instance.GetString("SHARED_PREFERENCES_SERVER_URL", "https://livecapture.example/live_capture/"));
+
                 // Not awaited; OnCreate returns at once and loading errors are handled inside
                 // LoadDataAsync.
                 LoadDataAsync();
@@ -173,9 +175,9 @@ namespace garderen.Droid.Activities
                 if (!onlineState)
                 {
                     var status = NetworkHelper.GetLatestState();
-                    // If the last known state says online, the load is retried by calling this
-                    // method again; each retry repeats this check.
-                    if (status == NetworkStates.Online)
+                    // If the login was renewed, the load is retried by calling this method
+                    // again; each retry repeats this check.
+                    if (status == NetworkStates.LoginRenewed)
                     {
                         await LoadDataAsync();
                     }

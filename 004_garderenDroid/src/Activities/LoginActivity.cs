@@ -193,6 +193,7 @@ namespace garderen.Droid.Activities
 			{
 				// CHECK Load data from API when connection
 
+				SharedData.Ranges.Clear();
 				await LoadDataAsync();
 	
 				UserHelper.SaveCredentials(mUsername.Text, mPassword.Text, false);

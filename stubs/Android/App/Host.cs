@@ -51,6 +51,7 @@ namespace Android.App
         public static Activity Start(Type applicationType, Type launcherActivity, string dataDir = null, Action beforeLaunch = null)
         {
             Stop();
+            Context.ResetReceivers();
             Android.Devices.UsbHost.Reset();
             Android.Devices.BluetoothHost.Reset();
             Android.Devices.SpeechHost.Reset();

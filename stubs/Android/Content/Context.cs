@@ -77,6 +77,9 @@ namespace Android.Content
             return filter.Actions.Select(Host.StickyIntent).FirstOrDefault(i => i != null);
         }
 
+        /// <summary>A new process starts with no receivers.</summary>
+        internal static void ResetReceivers() { lock (receivers) receivers.Clear(); }
+
         public virtual void UnregisterReceiver(BroadcastReceiver receiver)
         {
             lock (receivers)
