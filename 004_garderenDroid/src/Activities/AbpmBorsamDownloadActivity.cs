@@ -47,6 +47,7 @@ namespace garderen.Droid.Activities
 						
 			try
 			{
+				await CheckUsb();
 				await DownloadAsync(true, wakeupTime, (e) =>
 				{			
 					RunOnUiThread(() =>

@@ -220,8 +220,10 @@ namespace garderen.Droid.Activities
 				else if (mode == Mode.Auto || mode == Mode.Sleep)
 				{
 					// The cast to byte is lossless because the largest interval is 120.
-					systemInfo.SampleConfig[1] = (byte) GetIntValueFromSpinner(mDayInterval, intervals);
-					systemInfo.SampleConfig[3] = (byte) GetIntValueFromSpinner(mNightInterval, intervals);
+					var sampleConfig = systemInfo.SampleConfig;
+					sampleConfig[1] = (byte) GetIntValueFromSpinner(mDayInterval, intervals);
+					sampleConfig[3] = (byte) GetIntValueFromSpinner(mNightInterval, intervals);
+					systemInfo.SampleConfig = sampleConfig;
 				}
 				// Each ItemFlag bit marks one item of systemInfo that is filled in and sent.
 				systemInfo.ItemFlag = systemInfo.ItemFlag | Com.Lanvaren.Abpm.SyreliaABPItem.BABPItemSampleMode.NItemFlag;
