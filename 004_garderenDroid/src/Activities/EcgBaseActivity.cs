@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -116,11 +117,49 @@ namespace garderen.Droid.Activities
                 };
 
                 SetZoomPercentageText();
+
+                if (IsRealTime)
+                {
+                    ShowWarnings();
+                }
             }
             catch (Exception ex)
             {
                 ManageError(ex);
             }
+        }
+
+        /// <summary>
+        /// Before a recording, when the user asked for warnings: a low or charging battery and the
+        /// phone's radio (airplane mode off) can spoil the ECG. The user records anyway or goes back.
+        /// </summary>
+        private void ShowWarnings()
+        {
+            if (UserPreferences.Instance.EcgWarningEnable != Enable.Yes)
+            {
+                return;
+            }
+
+            var warning = new ECGWarning
+            {
+                LowBattery = BatteryHelper.BatteryUnderThreshold(),
+                InChargeBattery = BatteryHelper.BatteryInCharge(),
+                AirModeNotEnable = !NetworkHelper.IsOnAirMode()
+            };
+
+            if (warning.WarningNumber == 0)
+            {
+                return;
+            }
+
+            var lines = new List<string>();
+            if (warning.LowBattery) lines.Add(GetString(Resource.String.warning_low_battery));
+            if (warning.InChargeBattery) lines.Add(GetString(Resource.String.warning_battery_in_charge));
+            if (warning.AirModeNotEnable) lines.Add(GetString(Resource.String.warning_airplane_mode));
+            lines.Add(GetString(Resource.String.ecg_warning_question));
+
+            UIHelper.ShowQuestion(this, string.Join("\n", lines), GetString(Resource.String.attention),
+                negativeHandler: (s, e) => OnBackPressed(), cancelable: false);
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)

@@ -233,7 +233,10 @@ namespace Android.Views
         {
             if (!hasParent)
                 return null;
-            return new ViewGroup.LayoutParams(Dimension((string)element.Attribute(android + "layout_width")), Dimension((string)element.Attribute(android + "layout_height")));
+            // A weighted side of 0dp takes the space its parent has left: the parent's size here.
+            bool weighted = element.Attribute(android + "layout_weight") != null;
+            int Side(string name) { var size = Dimension((string)element.Attribute(android + name)); return weighted && size == 0 ? ViewGroup.LayoutParams.MatchParent : size; }
+            return new ViewGroup.LayoutParams(Side("layout_width"), Side("layout_height"));
         }
 
         static int Dimension(string value)
