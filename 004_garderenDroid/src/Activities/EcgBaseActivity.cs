@@ -12,6 +12,7 @@ using Android.Widget;
 using garderen.Domain;
 using garderen.Droid.Helpers;
 using garderen.Droid.Popups;
+using garderen.Droid.Service;
 using garderen.Droid.Views;
 using garderen.Helpers;
 
@@ -101,6 +102,12 @@ namespace garderen.Droid.Activities
 
                 mUploadButton.Click += (s, e) => UploadAsync(null);
 
+                var exportButton = FindViewById<Button>(Resource.Id.ecg_export_button);
+                exportButton.Visibility = reviewVisibility;
+                exportButton.Click += (s, e) => UIHelper.ShowQuestion(this, GetString(Resource.String.question_ecg_export_format), GetString(Resource.String.export),
+                    (s1, e1) => Export(ExportFormat.PDF), (s1, e1) => Export(ExportFormat.SCP),
+                    GetString(Resource.String.ecg_export_format_pdf), GetString(Resource.String.ecg_export_format_scp));
+
                 FindViewById(Resource.Id.zoom_in).Click += (s, e) =>
                 {
                     mSettings.Zoom += ZOOM_STEP;
@@ -177,6 +184,68 @@ namespace garderen.Droid.Activities
             }
 
             return base.OnOptionsItemSelected(item);
+        }
+
+        /// <summary>
+        /// Exports the recording to the downloads folder. A PDF is written by the export service in
+        /// the background, one at a time, with its progress in a notification; an SCP-ECG file is
+        /// written here.
+        /// </summary>
+        private void Export(ExportFormat format)
+        {
+            Logger.Info("Enter - Format: {0}", format);
+
+            var path = Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath,
+                $"ECG_{mMeasurement.Date:dd-MM-yyyy HH.mm.ss}.{format.ToString().ToLower()}");
+
+            switch (format)
+            {
+                case ExportFormat.PDF:
+                    if (mMeasurement.HasMedicalReports)
+                    {
+                        UIHelper.ShowQuestion(this, GetString(Resource.String.question_export_medical_report), null,
+                            (s, e) => ExportPdf(path, true), (s, e) => ExportPdf(path, false));
+                    }
+                    else
+                    {
+                        ExportPdf(path, false);
+                    }
+                    break;
+
+                case ExportFormat.SCP:
+                    ExportScpAsync(path);
+                    break;
+            }
+        }
+
+        private void ExportPdf(string path, bool includeMedicalReport)
+        {
+            if (EcgPdfExportService.IsRunning)
+            {
+                ShowToast(GetString(Resource.String.ecg_export_already_started));
+                return;
+            }
+
+            EcgPdfSession.PdfHelper = new EcgPdfHelper(this, mMeasurement, mEcgData, mSettings, includeMedicalReport, mBpm);
+            ShowToast(GetString(Resource.String.ecg_export_check_notification_center));
+
+            var intent = new Intent(this, typeof(EcgPdfExportService));
+            intent.PutExtra(EcgPdfExportService.EXTRA_PDF_FILE_PATH, path);
+            intent.PutExtra(EcgPdfExportService.EXTRA_PDF_FILE_NAME, Path.GetFileName(path));
+            StartService(intent);
+        }
+
+        private async Task ExportScpAsync(string path)
+        {
+            SetLoading(true);
+
+            var scpHelper = new EcgScpHelper(mMeasurement, mEcgData);
+            var completed = false;
+            scpHelper.ExportCompleted += (s, e) => completed = true;
+            await scpHelper.Export(path);
+            scpHelper.ManageResult(this, completed, path);
+
+            SetLoading(false);
         }
 
         protected void AddEcgView(EcgBaseView view)
@@ -264,6 +333,13 @@ namespace garderen.Droid.Activities
                 }
 
                 ShowToast(GetString(Resource.String.usb_upload_success));
+                UploadDone();
+                onUploaded?.Invoke();
+            }
+            catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotAcceptable)
+            {
+                // 406: the server already holds this recording.
+                ShowMessage(GetString(Resource.String.ecg_already_saved_error));
                 UploadDone();
                 onUploaded?.Invoke();
             }

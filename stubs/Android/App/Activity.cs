@@ -194,7 +194,10 @@ namespace Android.App
         public abstract IBinder OnBind(Intent intent);
     }
 
-    /// <summary>Handles each intent started for it on a worker thread, one at a time.</summary>
+    /// <summary>
+    /// Handles the intent started for it on a worker thread; as on a phone, OnCreate runs on the UI
+    /// thread and OnDestroy is posted to it once OnHandleIntent has returned.
+    /// </summary>
     public abstract class IntentService : Service
     {
         protected IntentService() { }
@@ -202,11 +205,14 @@ namespace Android.App
         protected abstract void OnHandleIntent(Intent intent);
         public override IBinder OnBind(Intent intent) => null;
 
-        internal System.Threading.Tasks.Task Handle(Intent intent) => System.Threading.Tasks.Task.Run(() =>
+        internal System.Threading.Tasks.Task Handle(Intent intent)
         {
             OnCreate();
-            try { OnHandleIntent(intent); }
-            finally { OnDestroy(); }
-        });
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                try { OnHandleIntent(intent); }
+                finally { Host.Post(OnDestroy); }
+            });
+        }
     }
 }

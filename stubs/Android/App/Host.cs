@@ -56,6 +56,8 @@ namespace Android.App
             Android.Devices.BluetoothHost.Reset();
             Android.Devices.SpeechHost.Reset();
             Android.Devices.NetworkHost.Reset();
+            Android.Devices.BarcodeScanner.Reset();
+            Android.Devices.MediaApps.Reset();
             // A phone always has a battery state: full and unplugged until a run sets another.
             SetSticky(new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraLevel, 100)
                 .PutExtra(Android.OS.BatteryManager.ExtraScale, 100).PutExtra(Android.OS.BatteryManager.ExtraPlugged, 0));
@@ -96,7 +98,7 @@ namespace Android.App
 
         internal static void StartActivity(Intent intent, Activity caller, int requestCode)
         {
-            var type = intent.ComponentType ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
+            var type = intent.ComponentType ?? Android.Devices.BarcodeScanner.Answers(intent) ?? Android.Devices.MediaApps.Answers(intent) ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             if (requestCode >= 0 && caller != null)
@@ -170,7 +172,7 @@ namespace Android.App
         /// <summary>The last shown item of a kind (a dialog, toast, snackbar, notification).</summary>
         public static T Last<T>() where T : class => Shown.OfType<T>().LastOrDefault();
 
-        internal static void Show(object item) => Shown.Add(item);
+        internal static void Show(object item) { lock (Shown) Shown.Add(item); }
 
         static readonly Dictionary<string, Intent> sticky = new Dictionary<string, Intent>();
 

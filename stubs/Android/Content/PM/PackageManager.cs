@@ -72,9 +72,9 @@ namespace Android.Content.PM
             return launcher == null ? null : new Intent(Host.Application, launcher).AddCategory(Intent.CategoryLauncher);
         }
 
-        /// <summary>Only intents for the app's own activities resolve: the host has no other apps.</summary>
+        /// <summary>Intents for the app's own activities resolve, and those the camera, gallery and viewer answer.</summary>
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
-            intent.ComponentType != null ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
+            intent.ComponentType != null || Android.Devices.MediaApps.Answers(intent) != null ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
 
         public class NameNotFoundException : Android.Util.AndroidException
         {
