@@ -147,8 +147,7 @@ namespace garderen.Domain
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_ECG_SHOW_REAL_TIME", (int)EcgShowRealTime);
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_ABPM_TYPES", (int)AbpmTypes);
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_ECG_WARNING_ENABLE", (int)EcgWarningEnable);
-            // This writes the constant Italian instead of the Language property.
-            Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_LANGUAGE", (int)Languages.Italian);
+            Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_LANGUAGE", (int)Language);
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_TEMPERATURE_UNIT", (int)TemperatureUnit);
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_GLUCOSE_AND_CHOLESTEROL_UNIT", (int)GlucoseAndCholesterolUnit);
             Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_WEIGHT_UNIT", (int)WeightUnit);          

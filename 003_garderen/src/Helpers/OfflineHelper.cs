@@ -104,9 +104,9 @@ namespace garderen.Helpers
 
         private static void UpdateMeasurementsByCategory(Measurement measurement)
         {
-            var measurementsByCategory = Get<List<Measurement>>(string.Format(LAST_MEASUREMENTS_BY_CATEGORY_AND_USER, measurement.MeasurementCategory, UserHelper.CurrentUser.Id));
-            MergeMeasurementsByCategoryWithMeasurementsToSave(measurement.MeasurementCategory, measurementsByCategory);
-            Save(string.Format(LAST_MEASUREMENTS_BY_CATEGORY_AND_USER, measurement.MeasurementCategory, UserHelper.CurrentUser.Id), measurementsByCategory);
+            var measurementsByCategory = Get<List<Measurement>>(string.Format(LAST_MEASUREMENTS_BY_CATEGORY_AND_USER, measurement.MeasurementCategory.Id, UserHelper.CurrentUser.Id));
+            measurementsByCategory = MergeMeasurementsByCategoryWithMeasurementsToSave(measurement.MeasurementCategory, measurementsByCategory);
+            Save(string.Format(LAST_MEASUREMENTS_BY_CATEGORY_AND_USER, measurement.MeasurementCategory.Id, UserHelper.CurrentUser.Id), measurementsByCategory);
         }
 
         private static void UpdateMeasurementsToSave(Measurement measurement)

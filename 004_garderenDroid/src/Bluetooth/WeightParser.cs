@@ -54,8 +54,7 @@ namespace garderen.Droid.Bluetooth
                     mProgress += 10;
                     mCallback.OnBluetoothParserProgress(mProgress, 500, (int)BluetoothHelper.ProgressType.Indeterminate);
 
-                    bodyWeight = bodyWeightType.ConvertValue(bodyWeight);
-                    string weightText = bodyWeight.ToString("#,0.##");
+                    string weightText = bodyWeightType.ConvertValue(bodyWeight).ToString("#,0.##");
                     string weightUnit = bodyWeightType.GetMeasurementUnit();
 
                     mCallback.OnBluetoothParserShowValues(
@@ -65,8 +64,6 @@ namespace garderen.Droid.Bluetooth
                     if(mProgress >= 100)
                     {
                         Dictionary<MeasurementType, decimal> values = new Dictionary<MeasurementType, decimal>();
-                        // Unlike the long packet, the value stored here is the converted display
-                        // value.
                         values.Add(bodyWeightType, bodyWeight);
 
                         mCallback.OnBluetoothParserFinished(values, true);

@@ -52,13 +52,14 @@ namespace Android.OS
         public static string DirectoryDownloads => "Download";
         public static string DirectoryPictures => "Pictures";
 
-        /// <summary>The shared storage: a folder under the app's data folder.</summary>
+        /// <summary>The shared storage: a folder under the app's data folder, with the public Download and Pictures folders a phone has.</summary>
         public static Java.IO.File ExternalStorageDirectory
         {
             get
             {
                 var path = Path.Combine(Host.DataDir, "storage");
-                Directory.CreateDirectory(path);
+                Directory.CreateDirectory(Path.Combine(path, DirectoryDownloads));
+                Directory.CreateDirectory(Path.Combine(path, DirectoryPictures));
                 return new Java.IO.File(path);
             }
         }
