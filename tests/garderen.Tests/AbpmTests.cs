@@ -2,18 +2,16 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Devices;
+using Android.Support.Design.Widget;
 using Android.Widget;
 using garderen.Domain;
 using garderen.Droid;
 using garderen.Droid.Activities;
 using garderen.Helpers;
-using garderen.Network;
 using Xunit;
-using Range = garderen.Domain.Range;
 
 namespace garderen.Tests
 {
@@ -25,21 +23,14 @@ namespace garderen.Tests
 
         public AbpmTests(ServerFixture server) { this.server = server; }
 
-        /// <summary>Signs the patient in as the sign-in screen does (server, session, user, ranges), then opens the ABPM screen.</summary>
+        /// <summary>Signs the patient in, then opens the ABPM item of the patient's menu.</summary>
         void OpenAbpmHome(AbpmTypes type)
         {
-            App.Start(server.Url);
-            Services.SetDefaultApiUrl(server.Url);
-            var signIn = Task.Run(async () =>
-            {
-                await UserHelper.LoginAsync("patient", "patient");
-                SharedData.Ranges.AddRange(await Services.GetPagedListAsync<Range>("ranges"));
-            });
-            Host.WaitFor(() => signIn.IsCompleted);
-            signIn.Wait();
+            MeasurementTests.SignIn(server.Url, "patient", "patient");
             UserPreferences.Instance.AbpmTypes = type;
-            Host.Current.StartActivity(typeof(AbpmHomeActivity));
-            Host.RunUntilIdle();
+            var abpm = UserPreferences.Instance.GetVisibleMeasurementCategories().FindIndex(c => c.Code == "ABPM");
+            App.View<NavigationView>(Resource.Id.nav_view).SelectItem(abpm);
+            Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
         }
 
         /// <summary>Taps Download and confirms the wake-up time the app offers.</summary>

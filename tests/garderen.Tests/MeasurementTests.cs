@@ -42,7 +42,7 @@ namespace garderen.Tests
         static string Text(int id) => Android.App.Application.Context.GetString(id);
 
         /// <summary>Signs a patient in from the login screen and waits for the dashboard to load.</summary>
-        static void SignIn(string url, string user, string password)
+        internal static void SignIn(string url, string user, string password)
         {
             App.Start(url);
             UIHelper.ShowLoginActivity(Host.Current);
