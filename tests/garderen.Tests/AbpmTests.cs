@@ -45,8 +45,6 @@ namespace garderen.Tests
         static (int, int, int, int)[] Values(JsonObject upload) => upload["abpmHolterValue"]["abpmHolterMeasurements"].AsArray()
             .Select(m => ((int)m["sequenceNumber"], (int)m["systolic"], (int)m["diastolic"], (int)m["heartRate"])).ToArray();
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         [Fact]
         public void ProgrammingALanvaRenRecorderLeavesThePatientAndTheScheduleOnIt()
         {
@@ -59,7 +57,7 @@ namespace garderen.Tests
             App.Tap(Resource.Id.start_button);
 
             Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
-            Assert.Equal(Text(Resource.String.abpm_holter_programming_done), Host.Last<Toast>().Text);
+            Assert.Equal(App.Text(Resource.String.abpm_holter_programming_done), Host.Last<Toast>().Text);
             var info = recorder.SystemInfo;
             Assert.Equal(UserHelper.CurrentUser.Id, info["PatientName"] + info["PatientID"] + info["BedID"]);
             Assert.Equal(new[] { "0", "15", "420", "1320", "True", "72", "175" },
@@ -116,7 +114,7 @@ namespace garderen.Tests
             App.Tap(Resource.Id.abmp_holter_start_button);
 
             Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity, 30000));
-            Assert.Equal(Text(Resource.String.abpm_holter_programming_done), Host.Last<Toast>().Text);
+            Assert.Equal(App.Text(Resource.String.abpm_holter_programming_done), Host.Last<Toast>().Text);
             // Adult preset: 160 mmHg first, 260 at most, every 15 min from 07:00 to 22:00 and 30 min at night.
             Assert.Equal(new byte[] { 160, 0 }, recorder.Received[0x60]);
             Assert.Equal(Convert.FromHexString("070022000F00220007001E00"), recorder.AutoPara1.Take(12));
@@ -155,7 +153,7 @@ namespace garderen.Tests
 
             Download();
 
-            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == Text(message), 30000));
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(message), 30000));
             Host.Last<Dialog>().PressButton(DialogButtonType.Negative);
             Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
             Assert.Empty(Uploads(before));

@@ -25,6 +25,17 @@ namespace garderen.Tests
             });
         }
 
+        public static string Text(int id) => Android.App.Application.Context.GetString(id);
+
+        /// <summary>Starts the app, opens the login screen as the app does, and signs in there.</summary>
+        public static void SignInFromLogin(string serverUrl, string username, string password)
+        {
+            Start(serverUrl);
+            garderen.Droid.Helpers.UIHelper.ShowLoginActivity(Host.Current);
+            Host.RunUntilIdle();
+            SignIn(username, password);
+        }
+
         /// <summary>Types the credentials on the login screen shown and taps Login.</summary>
         public static void SignIn(string username, string password)
         {

@@ -22,15 +22,10 @@ namespace garderen.Tests
 
         public DoctorTests(ServerFixture server) => this.server = server;
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         /// <summary>Signs the doctor in (picking the first group when asked) and waits for the patient search.</summary>
         static void SignInDoctor(string url, string doctor = "doctor1")
         {
-            App.Start(url);
-            UIHelper.ShowLoginActivity(Host.Current);
-            Host.RunUntilIdle();
-            App.SignIn(doctor, doctor);
+            App.SignInFromLogin(url, doctor, doctor);
             if (doctor != "doctor1")
             {
                 Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Items != null));
@@ -115,7 +110,7 @@ namespace garderen.Tests
                 SearchByName("Ross", "Ma");
 
                 var list = Results();
-                Assert.Equal(Text(Resource.String.patient_selection_or_checkin), App.View<TextView>(Resource.Id.info_textview).Text);
+                Assert.Equal(App.Text(Resource.String.patient_selection_or_checkin), App.View<TextView>(Resource.Id.info_textview).Text);
                 Assert.Equal(1, list.GetAdapter().ItemCount);
                 Assert.Equal("Mario Rossi", NameAt(list, 0));
                 Assert.Equal("Roma (Roma)", list.GetChildAt(0).FindViewById<TextView>(Resource.Id.patient_birth_city).Text);
@@ -168,7 +163,7 @@ namespace garderen.Tests
                 App.Tap(Resource.Id.patient_search);
             }
 
-            Assert.Equal(Text(message), Host.Last<Dialog>().Message);
+            Assert.Equal(App.Text(message), Host.Last<Dialog>().Message);
             Assert.IsType<HomeActivity>(Host.Current);
         }
 
@@ -187,8 +182,8 @@ namespace garderen.Tests
                 Pick(Resource.Id.check_in_patient_birth_state_input_layout, country);
             App.Tap(Resource.Id.check_in_patient_save);
 
-            var upTo50 = string.Format(Text(Resource.String.field_mandatory_chars_limit), 50);
-            var required = Text(Resource.String.field_mandatory);
+            var upTo50 = string.Format(App.Text(Resource.String.field_mandatory_chars_limit), 50);
+            var required = App.Text(Resource.String.field_mandatory);
             Assert.Equal(upTo50, Field(Resource.Id.check_in_patient_name_input_layout).Error);
             Assert.Equal(upTo50, Field(Resource.Id.check_in_patient_surname_input_layout).Error);
             Assert.Equal(required, Field(Resource.Id.check_in_patient_birth_date_input_layout).Error);
@@ -209,7 +204,7 @@ namespace garderen.Tests
             Results().BindItem(0).ItemView.PerformClick();
 
             Assert.True(Host.WaitFor(() => Host.Last<Dialog>() != null));
-            Assert.Equal(string.Format(Text(Resource.String.patient_not_in_working_group), "Cardiologia Nord"), Host.Last<Dialog>().Message);
+            Assert.Equal(string.Format(App.Text(Resource.String.patient_not_in_working_group), "Cardiologia Nord"), Host.Last<Dialog>().Message);
             Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
 
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
@@ -226,7 +221,7 @@ namespace garderen.Tests
             SignInDoctor(server.Url);
             SearchByName("Ferri", "Carla");
             Assert.Equal(ViewStates.Gone, Results().Visibility);
-            Assert.Equal(Text(Resource.String.patient_not_found), App.View<TextView>(Resource.Id.info_textview).Text);
+            Assert.Equal(App.Text(Resource.String.patient_not_found), App.View<TextView>(Resource.Id.info_textview).Text);
 
             OpenCheckIn();
             Assert.Equal("Carla", Field(Resource.Id.check_in_patient_name_input_layout).EditText.Text);
@@ -240,7 +235,7 @@ namespace garderen.Tests
             App.Tap(Resource.Id.check_in_patient_save);
 
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
-            Assert.Equal(Text(Resource.String.patient_check_in_completed), Host.Last<Toast>().Text);
+            Assert.Equal(App.Text(Resource.String.patient_check_in_completed), Host.Last<Toast>().Text);
             lock (server.Store)
             {
                 var carla = server.Store.FindUserByName("carla.ferri");

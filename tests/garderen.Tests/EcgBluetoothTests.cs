@@ -17,8 +17,6 @@ namespace garderen.Tests
     /// <summary>Recording from the 12-lead dongle over classic Bluetooth (DEVICES.md §2).</summary>
     public class EcgBluetoothTests
     {
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         /// <summary>Sample instants from..from+count: 8 channels, 2 bytes each (channel nibble, 12-bit value); lead II beats.</summary>
         static byte[] Samples(int from, int count, int bpm) => Enumerable.Range(from, count).SelectMany(i => Enumerable.Range(0, 8)
             .Select(ch => ch == 1 ? 2048 + EcgTests.Beat(i, bpm, 500) : 2048)
@@ -45,12 +43,12 @@ namespace garderen.Tests
             };
 
             App.Tap(Resource.Id.ecg_home_start);
-            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == Text(Resource.String.question_ecg_duration)));
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.question_ecg_duration)));
             Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
 
             Assert.True(Host.WaitFor(() => Host.Current is EcgActivity && !string.IsNullOrEmpty(App.View<TextView>(Resource.Id.ecg_bpm).Text), 30000));
             Assert.Equal("75", App.View<TextView>(Resource.Id.ecg_bpm).Text);
-            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_duration).Text == $"10 {Text(Resource.String.seconds)}"));
+            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_duration).Text == $"10 {App.Text(Resource.String.seconds)}"));
             var written = dongle.Written;
             Assert.Equal(0x61, written[0]);
             Assert.Contains((byte)0, written);
@@ -67,7 +65,7 @@ namespace garderen.Tests
 
             App.Tap(Resource.Id.ecg_home_start);
 
-            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == Text(message)));
+            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == App.Text(message)));
             Assert.True(Host.WaitFor(() => Host.Current is ECGLiveCapture.StartActivity));
             Assert.False(device.IsConnected);
         }

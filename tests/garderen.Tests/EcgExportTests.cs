@@ -24,8 +24,6 @@ namespace garderen.Tests
 
         public EcgExportTests(ServerFixture server) => this.server = server;
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         static IReadOnlyList<(long Id, string Title, string Description, string MimeType, string Path, long Length)> Downloads =>
             DownloadManager.FromContext(Android.App.Application.Context).CompletedDownloads;
 
@@ -60,7 +58,7 @@ namespace garderen.Tests
         static void Export(DialogButtonType format)
         {
             App.View<Button>(Resource.Id.ecg_export_button).PerformClick();
-            Assert.Equal(Text(Resource.String.question_ecg_export_format), Host.Last<Dialog>().Message);
+            Assert.Equal(App.Text(Resource.String.question_ecg_export_format), Host.Last<Dialog>().Message);
             Host.Last<Dialog>().PressButton(format);
         }
 
@@ -91,7 +89,7 @@ namespace garderen.Tests
             Assert.Contains("Page 4 of 4", text);
             Assert.Contains(Host.Shown.OfType<Notification>(), n => n.ProgressMax == 4 && n.Progress == 4);
             Assert.Empty(NotificationManager.FromContext(Android.App.Application.Context).Active);
-            Assert.Contains(Text(Resource.String.ecg_export_check_notification_center), Host.Shown.OfType<Toast>().Select(t => t.Text));
+            Assert.Contains(App.Text(Resource.String.ecg_export_check_notification_center), Host.Shown.OfType<Toast>().Select(t => t.Text));
         }
 
         [Fact]
@@ -118,7 +116,7 @@ namespace garderen.Tests
             Export(DialogButtonType.Positive);
 
             Assert.True(Host.WaitFor(() => Downloads.Count == 1 && !EcgPdfExportService.IsRunning));
-            Assert.Contains(Text(Resource.String.ecg_export_already_started), Host.Shown.OfType<Toast>().Select(t => t.Text));
+            Assert.Contains(App.Text(Resource.String.ecg_export_already_started), Host.Shown.OfType<Toast>().Select(t => t.Text));
             Assert.Single(Downloads);
         }
     }

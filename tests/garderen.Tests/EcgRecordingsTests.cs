@@ -28,8 +28,6 @@ namespace garderen.Tests
 
         public EcgRecordingsTests(ServerFixture server) => this.server = server;
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         static double[][] Waves(int bpm)
         {
             var lead = Enumerable.Range(0, 5000).Select(i => EcgTests.Beat(i, bpm, 500) / 1000.0).ToArray();
@@ -46,7 +44,7 @@ namespace garderen.Tests
             Assert.True(Host.WaitFor(() => App.View<ProgressBar>(Resource.Id.progressBar).Visibility == ViewStates.Gone));
             App.Tap(Resource.Id.ecg_home_start);
             Assert.True(Host.WaitFor(() => Host.Current is EcgMainActivity && (count == 0
-                ? Host.Last<Toast>()?.Text == Text(Resource.String.no_data_available) : ListCount() == count)));
+                ? Host.Last<Toast>()?.Text == App.Text(Resource.String.no_data_available) : ListCount() == count)));
         }
 
         /// <summary>The recording screen hands its recording to the review screen.</summary>
@@ -93,7 +91,7 @@ namespace garderen.Tests
 
             App.Tap(Resource.Id.ecg_upload_button);
 
-            var message = alreadyOnServer ? Text(Resource.String.ecg_already_saved_error) : Text(Resource.String.usb_upload_success);
+            var message = alreadyOnServer ? App.Text(Resource.String.ecg_already_saved_error) : App.Text(Resource.String.usb_upload_success);
             Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == message || Host.Last<Toast>()?.Text == message));
             Assert.Equal(ViewStates.Gone, App.View<Button>(Resource.Id.ecg_upload_button).Visibility);
             EcgUpload upload;
@@ -125,14 +123,14 @@ namespace garderen.Tests
 
             App.Tap(Resource.Id.ecg_upload_button);
 
-            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == Text(Resource.String.ecg_saved_locally)));
+            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == App.Text(Resource.String.ecg_saved_locally)));
             Assert.Equal(ViewStates.Gone, App.View<Button>(Resource.Id.ecg_upload_button).Visibility);
             Back();
             own = null;
             Task.Run(async () => own = await ServerStandIn.StartAsync(address));
             Assert.True(SpinWait.SpinUntil(() => own != null, 10000));
             App.View<SwipeRefreshLayout>(Resource.Id.ecg_refresher).PullToRefresh();
-            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == Text(Resource.String.measurements_to_save_question)));
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.measurements_to_save_question)));
             Assert.Equal(1, ListCount());
             Assert.Equal(ViewStates.Visible, Listed(0).FindViewById<ImageView>(Resource.Id.measurement_icon_cloud).Visibility);
 
@@ -155,7 +153,7 @@ namespace garderen.Tests
 
             Listed(0).PerformClick();
 
-            Assert.True(Host.WaitFor(() => Host.Current is EcgActivity && App.View<TextView>(Resource.Id.ecg_duration).Text == $"10 {Text(Resource.String.seconds)}"));
+            Assert.True(Host.WaitFor(() => Host.Current is EcgActivity && App.View<TextView>(Resource.Id.ecg_duration).Text == $"10 {App.Text(Resource.String.seconds)}"));
             Assert.Equal("64", App.View<TextView>(Resource.Id.ecg_bpm).Text);
             Assert.Equal(ViewStates.Gone, App.View<Button>(Resource.Id.ecg_upload_button).Visibility);
         }

@@ -22,8 +22,6 @@ namespace garderen.Tests
     {
         static readonly byte[] AccessKey = { 0xA0, 0x3A, 0x17, 0x89, 0x48, 0xF4, 0x1A, 0x12 };
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         /// <summary>Lead II in raw counts at 1000 Hz: a 40 ms triangular QRS of 1000 counts per beat.</summary>
         internal static short Beat(int i, int bpm, int sps = 1000)
         {
@@ -75,7 +73,7 @@ namespace garderen.Tests
         {
             Assert.True(Host.WaitFor(() => Host.Current is EcgActivity && !string.IsNullOrEmpty(App.View<TextView>(Resource.Id.ecg_bpm).Text), 20000));
             Assert.Equal(bpm.ToString(), App.View<TextView>(Resource.Id.ecg_bpm).Text);
-            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_duration).Text == $"{seconds} {Text(Resource.String.seconds)}"));
+            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_duration).Text == $"{seconds} {App.Text(Resource.String.seconds)}"));
         }
 
         [Theory]
@@ -92,7 +90,7 @@ namespace garderen.Tests
                 App.Tap(Resource.Id.button_next);
             Assert.Equal(pages - 1, App.View<ViewPager>(Resource.Id.pager).CurrentItem);
             Assert.Equal($"Step {pages}", App.View<TextView>(Resource.Id.ecg_instructions_title).Text);
-            Assert.Equal(Text(lastText), App.View<TextView>(Resource.Id.ecg_instructions_text).Text);
+            Assert.Equal(App.Text(lastText), App.View<TextView>(Resource.Id.ecg_instructions_text).Text);
         }
 
         [Fact]
@@ -106,7 +104,7 @@ namespace garderen.Tests
             dongle.Responder = command => command[2] == 0x0F ? stream.ToArray() : null;
 
             App.Tap(Resource.Id.ecg_home_start);
-            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == Text(Resource.String.question_ecg_duration)));
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.question_ecg_duration)));
             Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
 
             SeeReview(75, 10);
@@ -141,7 +139,7 @@ namespace garderen.Tests
 
             App.Tap(Resource.Id.ecg_home_start);
 
-            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == Text(Resource.String.device_not_found)));
+            Assert.True(Host.WaitFor(() => Host.Last<Toast>()?.Text == App.Text(Resource.String.device_not_found)));
             Assert.IsType<EcgRealTimeUsbActivity>(Host.Current);
         }
 
@@ -161,7 +159,7 @@ namespace garderen.Tests
             App.Tap(Resource.Id.ecg_home_start);
 
             var dialog = Host.Last<Dialog>();
-            Assert.Equal(string.Join("\n", warnings.Append(Resource.String.ecg_warning_question).Select(Text)), dialog.Message);
+            Assert.Equal(string.Join("\n", warnings.Append(Resource.String.ecg_warning_question).Select(App.Text)), dialog.Message);
             dialog.PressButton(DialogButtonType.Negative);
             Assert.True(Host.WaitFor(() => Host.Current is ECGLiveCapture.StartActivity));
         }

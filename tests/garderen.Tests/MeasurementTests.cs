@@ -39,15 +39,10 @@ namespace garderen.Tests
 
         public MeasurementTests(ServerFixture server) => this.server = server;
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         /// <summary>Signs a patient in from the login screen and waits for the dashboard to load.</summary>
         internal static void SignIn(string url, string user, string password)
         {
-            App.Start(url);
-            UIHelper.ShowLoginActivity(Host.Current);
-            Host.RunUntilIdle();
-            App.SignIn(user, password);
+            App.SignInFromLogin(url, user, password);
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity && App.View<ProgressBar>(Resource.Id.progressBar).Visibility == ViewStates.Gone));
         }
 
@@ -273,7 +268,7 @@ namespace garderen.Tests
             EnterByHand("BLPR", "sys=128 dia=82 pulse=66");
 
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
-            Assert.Equal(Text(Resource.String.measurement_save_completed), Host.Last<Toast>().Text);
+            Assert.Equal(App.Text(Resource.String.measurement_save_completed), Host.Last<Toast>().Text);
             var saved = Newest(server.Store, PatientId(server.Store, "patient"), "BLPR");
             Assert.Equal(new[] { 128m, 82m, 66m, 97.33m }, new[] { "sys", "dia", "pulse", "map" }.Select(t => Math.Round(saved[Types[t]], 2)));
         }
@@ -297,7 +292,7 @@ namespace garderen.Tests
             if (message == 0)
                 Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
             else
-                Assert.Contains(Text(message), new[] { Host.Last<Dialog>().Message, Host.Last<Dialog>().Title });
+                Assert.Contains(App.Text(message), new[] { Host.Last<Dialog>().Message, Host.Last<Dialog>().Title });
             Assert.Equal(before + (message == 0 ? 1 : 0), Count(server.Store));
         }
 
@@ -342,7 +337,7 @@ namespace garderen.Tests
                 UIHelper.ShowLoginActivity(Host.Current);
                 Host.RunUntilIdle();
                 App.SignIn("patient", "patient");
-                Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == Text(Resource.String.measurements_to_save_question)));
+                Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.measurements_to_save_question)));
                 Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
 
                 Assert.True(Host.WaitFor(() => Queue().Count == 0));

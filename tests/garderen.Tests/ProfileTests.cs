@@ -26,15 +26,10 @@ namespace garderen.Tests
 
         public ProfileTests(ServerFixture server) => this.server = server;
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         /// <summary>Signs in from the login screen and waits for the dashboard (a doctor's: the patient search).</summary>
         void SignIn(string user, string password)
         {
-            App.Start(server.Url);
-            UIHelper.ShowLoginActivity(Host.Current);
-            Host.RunUntilIdle();
-            App.SignIn(user, password);
+            App.SignInFromLogin(server.Url, user, password);
             Assert.True(Host.WaitFor(() => Loaded(typeof(PatientMainActivity)) || (Host.Current is HomeActivity && App.View<Button>(Resource.Id.patient_search) != null)));
         }
 
@@ -72,7 +67,7 @@ namespace garderen.Tests
             Assert.Equal("Mario", App.View<TextView>(Resource.Id.profile_firstname).Text);
             Assert.Equal("Rossi", App.View<TextView>(Resource.Id.profile_lastname).Text);
             Assert.Equal("mario.rossi@example.org", App.View<TextView>(Resource.Id.profile_email).Text);
-            Assert.Equal(Text(Resource.String.male), App.View<TextView>(Resource.Id.profile_gender).Text);
+            Assert.Equal(App.Text(Resource.String.male), App.View<TextView>(Resource.Id.profile_gender).Text);
             Assert.StartsWith("175 ", App.View<TextView>(Resource.Id.profile_height).Text);
             Assert.Equal(ViewStates.Gone, App.View<View>(Resource.Id.profile_edit).Visibility);
             // Resized to at most 512 on the long side and kept for the next start.
@@ -107,7 +102,7 @@ namespace garderen.Tests
             App.Tap(Resource.Id.check_in_patient_save);
 
             Assert.True(Host.WaitFor(() => Host.Current is ProfileActivity));
-            Assert.Equal(Text(Resource.String.patient_check_in_completed), Host.Last<Toast>().Text);
+            Assert.Equal(App.Text(Resource.String.patient_check_in_completed), Host.Last<Toast>().Text);
             lock (server.Store)
             {
                 var anna = server.Store.FindUserByName("anna.rossini");
@@ -202,7 +197,7 @@ namespace garderen.Tests
             Assert.Equal("Version 1.0", App.View<TextView>(Resource.Id.info_version).Text);
             App.Tap(Resource.Id.info_chroniccare);
             Assert.Equal(Intent.ActionView, Host.Current.Intent.Action);
-            Assert.Equal("http://" + Text(Resource.String.website_chroniccare), Host.Current.Intent.Data.ToString());
+            Assert.Equal("http://" + App.Text(Resource.String.website_chroniccare), Host.Current.Intent.Data.ToString());
         }
 
         /// <summary>Taps the patient's Holter measurement on the dashboard.</summary>
@@ -220,8 +215,8 @@ namespace garderen.Tests
             OpenMedicalReport();
 
             var done = App.View<TextView>(Resource.Id.textView);
-            Assert.True(Host.WaitFor(() => done.Text.StartsWith(Text(Resource.String.download_completed))));
-            var path = done.Text.Substring(Text(Resource.String.download_completed).Length);
+            Assert.True(Host.WaitFor(() => done.Text.StartsWith(App.Text(Resource.String.download_completed))));
+            var path = done.Text.Substring(App.Text(Resource.String.download_completed).Length);
             Assert.StartsWith(System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download", "Report_Rossi_Mario_"), path);
             lock (server.Store)
                 Assert.Equal(server.Store.MedicalReportFiles["report-1"], File.ReadAllBytes(path));
@@ -250,7 +245,7 @@ namespace garderen.Tests
                 OpenMedicalReport();
 
                 Assert.True(Host.WaitFor(() => Host.Last<Dialog>() != null));
-                Assert.Equal(Text(Resource.String.generic_error), Host.Last<Dialog>().Message);
+                Assert.Equal(App.Text(Resource.String.generic_error), Host.Last<Dialog>().Message);
                 Assert.Empty(Directory.GetFiles(System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download")));
                 Assert.Empty(DownloadManager.FromContext(Host.Current).CompletedDownloads);
             }

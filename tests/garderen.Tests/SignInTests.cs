@@ -26,8 +26,6 @@ namespace garderen.Tests
 
         static void SavedPatient() => UserHelper.SaveCredentials("patient", "patient");
 
-        static string Text(int id) => Android.App.Application.Context.GetString(id);
-
         static Button Launcher(int id) => Host.BackStack.OfType<ECGLiveCapture.StartActivity>().Single().FindViewById<Button>(id);
 
         /// <summary>Once the launcher has loaded, taps its Start and waits for the ECG screen.</summary>
@@ -68,8 +66,8 @@ namespace garderen.Tests
             if (requestSent)
                 Assert.True(Host.WaitFor(() => Host.Last<Toast>() != null));
 
-            Assert.Equal(Text(message), Host.Shown.OfType<Dialog>().Single().Message);
-            Assert.Equal(requestSent, Host.Last<Toast>()?.Text == Text(Resource.String.login_failed));
+            Assert.Equal(App.Text(message), Host.Shown.OfType<Dialog>().Single().Message);
+            Assert.Equal(requestSent, Host.Last<Toast>()?.Text == App.Text(Resource.String.login_failed));
             Assert.IsType<LoginActivity>(Host.Current);
             Assert.Null(PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_USERNAME));
         }
@@ -97,10 +95,7 @@ namespace garderen.Tests
         [InlineData("doctor2", 1, "Cardiologia Sud")]
         public void ADoctorSignsInToHisWorkingGroup(string doctor, int? pick, string group)
         {
-            App.Start(server.Url);
-            UIHelper.ShowLoginActivity(Host.Current);
-            Host.RunUntilIdle();
-            App.SignIn(doctor, doctor);
+            App.SignInFromLogin(server.Url, doctor, doctor);
 
             if (pick != null)
             {
@@ -122,7 +117,7 @@ namespace garderen.Tests
             Assert.True(Host.WaitFor(() => SharedData.Ranges.Count == server.Store.Ranges.Count));
 
             App.Tap(Resource.Id.ecg_home_logout);
-            Assert.Equal(Text(Resource.String.logout_question), Host.Last<Dialog>().Message);
+            Assert.Equal(App.Text(Resource.String.logout_question), Host.Last<Dialog>().Message);
             Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
             Host.RunUntilIdle();
 

@@ -30,9 +30,6 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        /// <summary>Sends a touch to the activity (the host has no view under the finger).</summary>
-        public virtual bool DispatchTouchEvent(MotionEvent ev) => OnTouchEvent(ev);
-
         /// <summary>The options menu as last built; null when OnCreate/OnPrepareOptionsMenu said not to show it.</summary>
         public IMenu OptionsMenu { get; private set; }
 

@@ -8,7 +8,7 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     public partial class Activity : ContextThemeWrapper
     {
@@ -18,7 +18,6 @@ namespace Android.App
         internal Intent resultData;
 
         public Activity() { }
-        protected Activity(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual Intent Intent { get; set; }
 
@@ -88,8 +87,6 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => Host.StartActivity(intent, this, requestCode);
 
-        public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
-
         /// <summary>Runs at once on the UI thread, else posts to it.</summary>
         public void RunOnUiThread(Action action)
         {
@@ -154,7 +151,6 @@ namespace Android.App
     {
         internal static Context context;
 
-        public Application() { }
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         /// <summary>The running app's Application, set by the host before OnCreate.</summary>
@@ -169,11 +165,8 @@ namespace Android.App
         public string Label { get; set; }
         public string Icon { get; set; }
         public bool MainLauncher { get; set; }
-        public string Theme { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
         public Android.Views.SoftInput WindowSoftInputMode { get; set; }
-        public bool NoHistory { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -201,7 +194,6 @@ namespace Android.App
     public abstract class IntentService : Service
     {
         protected IntentService() { }
-        protected IntentService(string name) { }
         protected abstract void OnHandleIntent(Intent intent);
         public override IBinder OnBind(Intent intent) => null;
 

@@ -20,7 +20,6 @@ namespace Android.Content
     public interface IDialogInterface
     {
         void Cancel();
-        void Dismiss();
     }
 
     public interface IDialogInterfaceOnClickListener { void OnClick(IDialogInterface dialog, int which); }
@@ -174,8 +173,6 @@ namespace Android.App
             readonly List<Action<Dialog>> steps = new List<Action<Dialog>>();
 
             public Builder(Context context) { this.context = context; }
-
-            public Context Context => context;
 
             Builder Step(Action<Dialog> step) { steps.Add(step); return this; }
 

@@ -108,20 +108,17 @@ namespace Android.Content
     public class ContextThemeWrapper : ContextWrapper
     {
         public ContextThemeWrapper() { }
-        protected ContextThemeWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
     {
         protected BroadcastReceiver() { }
-        protected BroadcastReceiver(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract void OnReceive(Context context, Intent intent);
     }
 
     public class IntentFilter : Java.Lang.Object
     {
         internal readonly List<string> Actions = new List<string>();
-        public IntentFilter() { }
         public IntentFilter(string action) { Actions.Add(action); }
         public void AddAction(string action) => Actions.Add(action);
     }

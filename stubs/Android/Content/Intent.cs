@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Android.Content
 {
-    public enum ActivityFlags { ClearTop = 0x4000000, NewTask = 0x10000000, ClearTask = 0x8000, NoHistory = 0x40000000, GrantReadUriPermission = 1, SingleTop = 0x20000000 }
+    public enum ActivityFlags { ClearTop = 0x4000000, NewTask = 0x10000000, GrantReadUriPermission = 1 }
 
     public partial class Intent : Java.Lang.Object
     {
@@ -30,7 +30,6 @@ namespace Android.Content
         public string Type { get; private set; }
         public ActivityFlags Flags { get; private set; }
         public List<string> Categories { get; } = new List<string>();
-        public Android.OS.Bundle Extras => extras;
 
         public Intent SetClass(Context packageContext, Type type) { ComponentType = type; return this; }
         public Intent SetAction(string action) { Action = action; return this; }
@@ -45,8 +44,6 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, long value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, double value) { extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, Android.OS.IParcelable value) { extras.Put(name, value); return this; }
         public Intent PutExtra(string name, Java.Lang.Object value) { extras.Put(name, value); return this; }
 
         public string GetStringExtra(string name) => extras.Get(name) as string;

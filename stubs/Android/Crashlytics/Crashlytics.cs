@@ -27,12 +27,6 @@ namespace Bindings.CrashlyticsKit
 
         public Crashlytics() { }
 
-        /// <summary>The custom keys set so far (the last value of each).</summary>
-        public static IReadOnlyDictionary<string, string> Keys { get { lock (keys) return new Dictionary<string, string>(keys); } }
-
-        /// <summary>The non-fatal exceptions logged so far.</summary>
-        public static IReadOnlyList<Java.Lang.Throwable> LoggedExceptions { get { lock (keys) return exceptions.ToArray(); } }
-
         public static string UserIdentifier { get; private set; }
         public static string UserName { get; private set; }
         public static string UserEmail { get; private set; }

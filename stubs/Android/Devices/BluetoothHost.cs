@@ -51,9 +51,6 @@ namespace Android.Devices
             return device;
         }
 
-        /// <summary>The next LE scan the app starts fails with the error (OnScanFailed).</summary>
-        public static void FailNextScan(ScanFailure error) { lock (peripherals) nextScanFailure = error; }
-
         /// <summary>Removes every device, stops scans, turns Bluetooth on (between runs).</summary>
         public static void Reset()
         {
@@ -138,9 +135,6 @@ namespace Android.Devices
         public int Rssi { get; set; } = -60;
 
         internal bool InRange { get; private set; } = true;
-
-        /// <summary>Whether an app's GATT connection is open.</summary>
-        public bool IsConnected { get { lock (connections) return connections.Any(g => g.IsConnected); } }
 
         /// <summary>Whether a connected app has enabled notifications or indications in the characteristic's CCCD.</summary>
         public bool IsSubscribed(string characteristicUuid)

@@ -31,13 +31,6 @@ namespace Android.Devices
             return device;
         }
 
-        internal static void Remove(AttachedUsbDevice device)
-        {
-            lock (attached)
-                if (!attached.Remove(device)) return;
-            Broadcast(UsbManager.ActionUsbDeviceDetached, device.Device);
-        }
-
         static void Broadcast(string action, UsbDevice device)
         {
             if (Application.Context == null) return;
@@ -87,13 +80,6 @@ namespace Android.Devices
                 incoming.AddLast((byte[])bytes.Clone());
                 Monitor.PulseAll(incoming);
             }
-        }
-
-        /// <summary>Pulls the plug: transfers fail and ActionUsbDeviceDetached is broadcast.</summary>
-        public void Detach()
-        {
-            Unplug();
-            UsbHost.Remove(this);
         }
 
         internal void Unplug()

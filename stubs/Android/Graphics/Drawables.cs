@@ -7,9 +7,6 @@ namespace Android.Graphics.Drawables
         public Rect Bounds { get; private set; } = new Rect(0, 0, 0, 0);
         internal (Color Color, PorterDuff.Mode Mode)? ColorFilter { get; private set; }
 
-        public virtual int IntrinsicWidth => -1;
-        public virtual int IntrinsicHeight => -1;
-
         public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = (color, mode);
@@ -25,7 +22,5 @@ namespace Android.Graphics.Drawables
     {
         public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
         public Bitmap Bitmap { get; }
-        public override int IntrinsicWidth => Bitmap?.Width ?? -1;
-        public override int IntrinsicHeight => Bitmap?.Height ?? -1;
     }
 }

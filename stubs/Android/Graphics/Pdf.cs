@@ -18,8 +18,6 @@ namespace Android.Graphics.Pdf
 
         public PdfDocument() { }
 
-        public IList<PageInfo> Pages => finished.Select(p => p.Info).ToList();
-
         public Page StartPage(PageInfo pageInfo)
         {
             Check();

@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace Java.Interop
 {
-    public enum JniObjectReferenceType { Invalid, Local, Global, WeakGlobal }
+    public enum JniObjectReferenceType { Invalid, Local, Global }
 
     public struct JniObjectReference
     {
@@ -22,7 +22,6 @@ namespace Java.Interop
 
         public IntPtr Handle { get; }
         public JniObjectReferenceType Type { get; }
-        public bool IsValid => Handle != IntPtr.Zero;
     }
 
     public struct JniArgumentValue
@@ -30,8 +29,6 @@ namespace Java.Interop
         readonly long value;
         readonly bool isHandle;
         public JniArgumentValue(int value) { this.value = value; isHandle = false; }
-        public JniArgumentValue(bool value) { this.value = value ? 1 : 0; isHandle = false; }
-        public JniArgumentValue(long value) { this.value = value; isHandle = false; }
         public JniArgumentValue(IntPtr value) { this.value = (long)value; isHandle = true; }
 
         internal object Value => isHandle ? (object)new IntPtr(value) : value;
@@ -75,8 +72,6 @@ namespace Java.Interop
         static string NameOf(string encodedMember) => encodedMember.Substring(0, encodedMember.IndexOf('.'));
 
         static object Target(Java.Lang.Object self) => Android.Runtime.JNIEnv.Resolve(self.Handle);
-
-        static object ToJava(object managed) => managed == null ? null : Android.Runtime.JNIEnv.Resolve((IntPtr)managed);
 
         static JniObjectReference ToReference(object javaValue) =>
             new JniObjectReference(Android.Runtime.JNIEnv.NewHandle(javaValue), JniObjectReferenceType.Local);
@@ -184,8 +179,6 @@ namespace Java.Interop
     {
         static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
 
-        public static void Register(string jniName, Type javaSide) { lock (classes) classes[jniName] = javaSide; }
-
         internal static Type Find(string jniName)
         {
             lock (classes)
@@ -214,7 +207,7 @@ namespace Android.Runtime
 {
     using Java.Interop;
 
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
@@ -225,7 +218,6 @@ namespace Android.Runtime
         public string Signature { get; set; }
         public string Connector { get; set; }
         public bool DoNotGenerateAcw { get; set; }
-        public int ApiSince { get; set; }
     }
 
     public class XAPeerMembers : JniPeerMembers

@@ -99,8 +99,6 @@ namespace Android.OS
 
     public interface IBinder { }
 
-    public interface IParcelable { }
-
     public class ParcelFileDescriptor : Java.Lang.Object
     {
         internal ParcelFileDescriptor(string path) { FileDescriptor = new Java.IO.FileDescriptor(path); }

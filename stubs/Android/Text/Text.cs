@@ -55,7 +55,6 @@ namespace Android.Text
                 spans.AddRange(other.spans);
         }
 
-        public char CharAt(int index) => text[index];
         public int Length() => text.Length;
         public ICharSequence SubSequenceFormatted(int start, int end) => new SpannableString(text.Substring(start, end - start));
         public override string ToString() => text;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Android.Util
 {
-    public enum DisplayMetricsDensity { Low = 120, Medium = 160, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640 }
+    public enum DisplayMetricsDensity { Xxhigh = 480 }
 
     public class DisplayMetrics : Java.Lang.Object
     {
@@ -24,7 +24,7 @@ namespace Android.Util
         }
     }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+    public enum ComplexUnitType { Px = 0, Dip = 1 }
 
     public class TypedValue : Java.Lang.Object
     {
@@ -61,9 +61,6 @@ namespace Android.Util
     /// <summary>The attributes of a view's element in its layout XML.</summary>
     public interface IAttributeSet
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         string GetAttributeValue(string namespaceUri, string name);
     }
 
@@ -78,16 +75,12 @@ namespace Android.Util
                     attributes.Add((a.Name.NamespaceName, a.Name.LocalName, a.Value));
         }
 
-        public int AttributeCount => attributes.Count;
-        public string GetAttributeName(int index) => attributes[index].Name;
-        public string GetAttributeValue(int index) => attributes[index].Value;
         public string GetAttributeValue(string namespaceUri, string name) =>
             attributes.Find(a => a.Name == name && (namespaceUri == null || a.Namespace == namespaceUri)).Value;
     }
 
     public class AndroidException : Java.Lang.Exception
     {
-        public AndroidException() { }
         public AndroidException(string message) : base(message) { }
     }
 }

@@ -13,11 +13,9 @@ namespace Android.Views
     {
         IMenuItem FindItem(int id);
         IMenuItem Add(int groupId, int itemId, int order, string title);
-        int Size();
-        IMenuItem GetItem(int index);
     }
 
-    public interface ISubMenu : IMenu { IMenuItem Item { get; } }
+    public interface ISubMenu : IMenu { }
 
     public interface IMenuItem
     {
@@ -26,16 +24,10 @@ namespace Android.Views
         string Title { get; }
         bool IsVisible { get; }
         bool IsEnabled { get; }
-        bool IsChecked { get; }
         ISubMenu SubMenu { get; }
-        bool HasSubMenu { get; }
         IMenuItem SetIcon(int iconRes);
-        IMenuItem SetTitle(string title);
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
-        Java.Lang.ICharSequence TitleFormatted { get; }
-        IMenuItem SetTitle(int title);
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetEnabled(bool enabled);
         IMenuItem SetChecked(bool @checked);
     }
 
@@ -63,10 +55,6 @@ namespace Android.Views
             Items.Insert(at, item);
             return item;
         }
-
-        public int Size() => Items.Count;
-        public IMenuItem GetItem(int index) => Items[index];
-        public void Clear() => Items.Clear();
     }
 
     internal sealed class SubMenu : Menu, ISubMenu
@@ -89,12 +77,10 @@ namespace Android.Views
         public bool IsChecked { get; private set; }
         public bool IsCheckable { get; internal set; }
         public ISubMenu SubMenu { get; internal set; }
-        public bool HasSubMenu => SubMenu != null;
         public IMenuItem SetIcon(int iconRes) { IconRes = iconRes; return this; }
         public IMenuItem SetTitle(string title) { Title = title; TitleFormatted = title == null ? null : new Java.Lang.String(title); return this; }
         public IMenuItem SetTitle(Java.Lang.ICharSequence title) { Title = title?.ToString(); TitleFormatted = title; return this; }
         public Java.Lang.ICharSequence TitleFormatted { get; private set; }
-        public IMenuItem SetTitle(int title) => SetTitle(Resources.Instance.GetString(title));
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
         public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
         public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }

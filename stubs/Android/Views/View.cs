@@ -16,14 +16,14 @@ namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
-    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
+    public enum LayerType { Hardware = 2 }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Center = 17 }
+    public enum GravityFlags { Center = 17 }
 
     public enum FocusSearchDirection { Left = 17, Right = 66 }
 
-    public interface IViewParent { IViewParent Parent { get; } }
+    public interface IViewParent { }
 
     public partial class View : Java.Lang.Object
     {
@@ -39,7 +39,6 @@ namespace Android.Views
         public View(Context context) { this.context = context; }
         public View(Context context, IAttributeSet attrs) : this(context) { }
         public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
         protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Context Context => context ?? activity ?? Application.Context;
@@ -98,16 +97,6 @@ namespace Android.Views
         }
 
         public event EventHandler<LongClickEventArgs> LongClick;
-
-        /// <summary>Raises LongClick, as a long press does; true when a handler handled it.</summary>
-        public virtual bool PerformLongClick()
-        {
-            if (LongClick == null)
-                return false;
-            var args = new LongClickEventArgs(true);
-            LongClick(this, args);
-            return args.Handled;
-        }
 
         public event EventHandler<FocusChangeEventArgs> FocusChange
         {
@@ -246,11 +235,7 @@ namespace Android.Views
         public interface IOnKeyListener { bool OnKey(View v, [GeneratedEnum] Keycode keyCode, KeyEvent e); }
         public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
 
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
+        public class LongClickEventArgs : EventArgs { }
 
         public class FocusChangeEventArgs : EventArgs
         {
@@ -267,9 +252,7 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        IViewParent IViewParent.Parent => Parent;
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
         internal override IEnumerable<View> Children => children;
@@ -277,7 +260,6 @@ namespace Android.Views
         public virtual void AddView(View child) => AddView(child, -1, child.LayoutParameters);
         public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
         public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
-        public virtual void AddView(View child, int width, int height) => AddView(child, -1, new LayoutParams(width, height));
 
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
@@ -330,9 +312,6 @@ namespace Android.Views
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
             public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
         }
     }
 

@@ -11,7 +11,7 @@ namespace Android.Views
 {
     public enum SoftInput { StateHidden = 2, StateAlwaysHidden = 3 }
 
-    public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
+    public enum SurfaceOrientation { Rotation0 = 0, Rotation180 = 2 }
 
     [Flags]
     public enum WindowManagerFlags { NotTouchable = 16 }
@@ -20,7 +20,7 @@ namespace Android.Views
 
     public enum KeyEventActions { Down = 0, Up = 1 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2 }
 
     [Flags]
     public enum MetaKeyStates { None = 0 }
@@ -133,8 +133,6 @@ namespace Android.Views
 
         public TextureView(Context context) : base(context) { }
         public TextureView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public TextureView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected TextureView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public void SetWillNotDraw(bool willNotDraw) { }
 

@@ -44,7 +44,6 @@ namespace Android.Widget
         readonly List<object> all;
         List<object> shown;
 
-        public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<object>()) { }
         public ArrayAdapter(Context context, int textViewResourceId, Java.Lang.Object[] objects) : this(context, textViewResourceId, objects.Cast<object>().ToList()) { }
         public ArrayAdapter(Context context, int textViewResourceId, IList objects) : this(context, textViewResourceId, objects.Cast<object>().ToList()) { }
 
@@ -100,7 +99,6 @@ namespace Android.Widget
 
     public class ArrayAdapter<T> : ArrayAdapter
     {
-        public ArrayAdapter(Context context, int textViewResourceId) : base(context, textViewResourceId) { }
         public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : base(context, textViewResourceId, objects.Cast<object>().ToList()) { }
         public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : base(context, textViewResourceId, objects.Cast<object>().ToList()) { }
     }
@@ -113,14 +111,11 @@ namespace Android.Widget
 
         protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal abstract IAdapter RawAdapter { get; }
 
         public int Count => RawAdapter?.Count ?? 0;
         public int SelectedItemPosition => selected;
-        public Java.Lang.Object SelectedItem => selected >= 0 && selected < Count ? RawAdapter.GetItem(selected) : null;
 
         public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter == null || position < 0 || position >= RawAdapter.Count ? null : RawAdapter.GetItem(position);
 
@@ -131,21 +126,6 @@ namespace Android.Widget
         }
 
         public IOnItemSelectedListener OnItemSelectedListener { get => selectedListener; set { selectedListener = value; CheckSelectionChanged(); } }
-
-        public event EventHandler<ItemSelectedEventArgs> ItemSelected
-        {
-            add { SelectedEvents().Selected += value; selectedListener = SelectedEvents(); CheckSelectionChanged(); }
-            remove { SelectedEvents().Selected -= value; }
-        }
-
-        public event EventHandler<NothingSelectedEventArgs> NothingSelected
-        {
-            add { SelectedEvents().Nothing += value; selectedListener = SelectedEvents(); }
-            remove { SelectedEvents().Nothing -= value; }
-        }
-
-        SelectedEventsListener selectedEvents;
-        SelectedEventsListener SelectedEvents() => selectedEvents ??= new SelectedEventsListener();
 
         internal void AdapterChanged()
         {
@@ -181,14 +161,6 @@ namespace Android.Widget
             void OnNothingSelected(AdapterView parent);
         }
 
-        sealed class SelectedEventsListener : Java.Lang.Object, IOnItemSelectedListener
-        {
-            public EventHandler<ItemSelectedEventArgs> Selected;
-            public EventHandler<NothingSelectedEventArgs> Nothing;
-            public void OnItemSelected(AdapterView parent, View view, int position, long id) => Selected?.Invoke(parent, new ItemSelectedEventArgs(parent, view, position, id));
-            public void OnNothingSelected(AdapterView parent) => Nothing?.Invoke(parent, new NothingSelectedEventArgs(parent));
-        }
-
         public class ItemClickEventArgs : EventArgs
         {
             public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
@@ -196,17 +168,6 @@ namespace Android.Widget
             public View View { get; }
             public int Position { get; }
             public long Id { get; }
-        }
-
-        public class ItemSelectedEventArgs : ItemClickEventArgs
-        {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
-        }
-
-        public class NothingSelectedEventArgs : EventArgs
-        {
-            public NothingSelectedEventArgs(AdapterView parent) { Parent = parent; }
-            public AdapterView Parent { get; }
         }
     }
 
@@ -216,8 +177,6 @@ namespace Android.Widget
 
         public Spinner(Context context) : base(context) { }
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal override IAdapter RawAdapter => adapter;
 
@@ -240,8 +199,6 @@ namespace Android.Widget
 
         public AutoCompleteTextView(Context context) : base(context) { }
         public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AutoCompleteTextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected AutoCompleteTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public IListAdapter Adapter { get => adapter; set { adapter = value; DropDown.Adapter = value; } }
         public int Threshold { get; set; } = 2;
@@ -252,7 +209,6 @@ namespace Android.Widget
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
         public void ShowDropDown() => IsPopupShowing = true;
-        public void DismissDropDown() => IsPopupShowing = false;
 
         /// <summary>Typing filters an ArrayAdapter once the text reaches the threshold, and shows what is left.</summary>
         internal override void OnTextSet(Java.Lang.ICharSequence text)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -16,8 +15,6 @@ namespace Android.Widget
     {
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class FrameLayout : ViewGroup
@@ -25,7 +22,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public enum LayoutRules { CenterVertical = 15 }
@@ -34,15 +30,12 @@ namespace Android.Widget
     {
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public new class LayoutParams : MarginLayoutParams
         {
             readonly HashSet<LayoutRules> rules = new HashSet<LayoutRules>();
             public LayoutParams(int width, int height) : base(width, height) { }
             public void AddRule(LayoutRules verb) => rules.Add(verb);
-            internal IReadOnlyCollection<LayoutRules> Rules => rules;
         }
     }
 
@@ -50,14 +43,12 @@ namespace Android.Widget
     {
         public TableLayout(Context context) : base(context) { }
         public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected TableLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class TableRow : LinearLayout
     {
         public TableRow(Context context) : base(context) { }
         public TableRow(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected TableRow(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class ScrollView : FrameLayout
@@ -65,7 +56,6 @@ namespace Android.Widget
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class HorizontalScrollView : FrameLayout
@@ -73,7 +63,6 @@ namespace Android.Widget
         public HorizontalScrollView(Context context) : base(context) { }
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class ImageView : View
@@ -81,7 +70,6 @@ namespace Android.Widget
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         /// <summary>What the view shows: a blank drawable for a resource, a BitmapDrawable for a bitmap.</summary>
         public Drawable Drawable { get; private set; }
@@ -93,8 +81,6 @@ namespace Android.Widget
         }
 
         public virtual void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new BitmapDrawable(Context.Resources, bm);
-
-        public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
     }
 
     public class ImageButton : ImageView
@@ -102,7 +88,6 @@ namespace Android.Widget
         public ImageButton(Context context) : base(context) { }
         public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class ProgressBar : View
@@ -111,8 +96,6 @@ namespace Android.Widget
 
         public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual bool Indeterminate { get; set; }
         public Drawable IndeterminateDrawable { get; set; } = new ColorDrawable(Color.Transparent);

@@ -26,7 +26,7 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
+        public enum BufferType { Normal = 0, Spannable = 1 }
 
         public string Text { get => text.ToString(); set => SetText(new Java.Lang.String(value ?? ""), BufferType.Normal); }
         public ICharSequence TextFormatted { get => text; set => SetText(value ?? new Java.Lang.String(""), BufferType.Normal); }
@@ -39,7 +39,6 @@ namespace Android.Widget
         internal int TextAppearance { get; private set; }
 
         public void SetText(string text, BufferType type) => SetText(new Java.Lang.String(text ?? ""), type);
-        public void SetText(int resid) => SetText(new Java.Lang.String(Context.Resources.GetString(resid)), BufferType.Normal);
 
         /// <summary>Sets the text and tells the watchers (before, on, after), as a phone does.</summary>
         public virtual void SetText(ICharSequence text, BufferType type)
@@ -67,11 +66,9 @@ namespace Android.Widget
         public void SetTextAppearance(Context context, int resId) => TextAppearance = resId;
 
         public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
 
         Watcher Events() { if (events == null) { events = new Watcher(this); watchers.Add(events); } return events; }
 
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged { add => Events().Before += value; remove => Events().Before -= value; }
         public event EventHandler<TextChangedEventArgs> TextChanged { add => Events().On += value; remove => Events().On -= value; }
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged { add => Events().After += value; remove => Events().After -= value; }
 
@@ -92,7 +89,6 @@ namespace Android.Widget
         public EditText(Context context) : base(context) { }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
@@ -111,8 +107,6 @@ namespace Android.Widget
     {
         public Button(Context context) : base(context) { }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public abstract class CompoundButton : Button
@@ -122,8 +116,6 @@ namespace Android.Widget
 
         protected CompoundButton(Context context) : base(context) { }
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         /// <summary>Setting a new value raises CheckedChange (and tells a radio group).</summary>
         public virtual bool Checked
@@ -162,16 +154,12 @@ namespace Android.Widget
     {
         public CheckBox(Context context) : base(context) { }
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class RadioButton : CompoundButton
     {
         public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         /// <summary>A tap checks a radio button; it never unchecks it.</summary>
         public override void Toggle()
@@ -188,24 +176,10 @@ namespace Android.Widget
 
         public RadioGroup(Context context) : base(context) { }
         public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int CheckedRadioButtonId { get; private set; } = -1;
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
-        public void Check(int id)
-        {
-            if (id != -1 && id == CheckedRadioButtonId)
-                return;
-            if (CheckedRadioButtonId != -1)
-                SetChecked(CheckedRadioButtonId, false);
-            if (id != -1)
-                SetChecked(id, true);
-            SetCheckedId(id);
-        }
-
-        public void ClearCheck() => Check(-1);
 
         void SetChecked(int id, bool value)
         {
@@ -268,8 +242,6 @@ namespace Android.Widget
         public ToastLength Duration { get; set; }
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
-        public static Toast MakeText(Context context, ICharSequence text, ToastLength duration) => new Toast(text?.ToString(), duration);
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.Resources.GetString(resId), duration);
 
         public void Show() => Android.App.Host.Show(this);
 

@@ -78,7 +78,6 @@ namespace Android.Content.PM
 
         public class NameNotFoundException : Android.Util.AndroidException
         {
-            public NameNotFoundException() { }
             public NameNotFoundException(string name) : base(name) { }
         }
     }

@@ -15,12 +15,9 @@ namespace Android.Content
 
     public interface ISharedPreferences
     {
-        bool Contains(string key);
         ISharedPreferencesEditor Edit();
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
-        float GetFloat(string key, float defValue);
         string GetString(string key, string defValue);
     }
 
@@ -28,13 +25,9 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
-        void Apply();
     }
 
     public abstract partial class Context
@@ -90,12 +83,9 @@ namespace Android.Content
             }
         }
 
-        public bool Contains(string key) { lock (values) return values.ContainsKey(key); }
         public ISharedPreferencesEditor Edit() => new Editor(this);
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int GetInt(string key, int defValue) => Get(key, defValue);
-        public long GetLong(string key, long defValue) => Get(key, defValue);
-        public float GetFloat(string key, float defValue) => Get(key, defValue);
         public string GetString(string key, string defValue) => Get(key, defValue);
 
         void Apply(Dictionary<string, object> changes, bool clear)
@@ -132,11 +122,8 @@ namespace Android.Content
             ISharedPreferencesEditor Put(string key, object value) { changes[key] = value; return this; }
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor Remove(string key) => Put(key, null);
-            public ISharedPreferencesEditor Clear() { clear = true; return this; }
 
             public bool Commit()
             {
@@ -145,8 +132,6 @@ namespace Android.Content
                 clear = false;
                 return true;
             }
-
-            public void Apply() => Commit();
         }
     }
 }

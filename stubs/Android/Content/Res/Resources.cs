@@ -3,7 +3,6 @@
 // phone display, the configuration (locale, orientation) and the app's Assets folder.
 using System;
 using System.IO;
-using System.Linq;
 using Android.App;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -11,7 +10,7 @@ using Android.Util;
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
+    public enum Orientation { Portrait = 1 }
 
     public class Configuration : Java.Lang.Object
     {
@@ -47,10 +46,6 @@ namespace Android.Content.Res
 
         public Color GetColor(int id) => new Color(ResourceTable.Color(ResourceTable.ValueOrThrow("color", id).Value));
 
-        public string[] GetStringArray(int id) => ResourceTable.ValueOrThrow("array", id).Elements("item").Select(i => ResourceTable.Text(ResourceTable.Unescape(i.Value))).ToArray();
-
-        public int[] GetIntArray(int id) => ResourceTable.ValueOrThrow("array", id).Elements("item").Select(i => int.Parse(ResourceTable.Text(i.Value.Trim()))).ToArray();
-
         /// <summary>A blank drawable standing for the named image.</summary>
         public Drawable GetDrawable(int id)
         {
@@ -77,7 +72,6 @@ namespace Android.Content.Res
 
         public class NotFoundException : Java.Lang.RuntimeException
         {
-            public NotFoundException() { }
             public NotFoundException(string name) : base(name) { }
         }
     }

@@ -2,7 +2,6 @@
 // app's storage folders live under Host.DataDir), streams read and write them.
 using System;
 using System.IO;
-using System.Linq;
 
 namespace Java.IO
 {
@@ -10,11 +9,9 @@ namespace Java.IO
     {
         public File(string pathname) { Path = pathname ?? throw new ArgumentNullException(nameof(pathname)); }
         public File(File parent, string child) : this(parent == null ? child : System.IO.Path.Combine(parent.Path, child)) { }
-        public File(string parent, string child) : this(parent == null ? child : System.IO.Path.Combine(parent, child)) { }
 
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path.TrimEnd('/'));
 
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
         public bool Mkdirs()
@@ -23,14 +20,6 @@ namespace Java.IO
             Directory.CreateDirectory(Path);
             return true;
         }
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
-            if (Directory.Exists(Path) && !Directory.EnumerateFileSystemEntries(Path).Any()) { Directory.Delete(Path); return true; }
-            return false;
-        }
-        public long Length() => System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0L;
-        public File[] ListFiles() => Directory.Exists(Path) ? Directory.GetFileSystemEntries(Path).OrderBy(p => p, StringComparer.Ordinal).Select(p => new File(p)).ToArray() : null;
 
         /// <summary>Creates a new empty file named prefix + a random number + suffix (".tmp" when null).</summary>
         public static File CreateTempFile(string prefix, string suffix, File directory)

@@ -9,7 +9,6 @@ namespace Java.Lang
 {
     public interface ICharSequence : IEnumerable<char>
     {
-        char CharAt(int index);
         int Length();
         ICharSequence SubSequenceFormatted(int start, int end);
         string ToString();
@@ -31,7 +30,6 @@ namespace Java.Lang
     {
         readonly string value;
         public String(string value) { this.value = value ?? ""; }
-        public char CharAt(int index) => value[index];
         public int Length() => value.Length;
         public ICharSequence SubSequenceFormatted(int start, int end) => new String(value.Substring(start, end - start));
         public override string ToString() => value;
@@ -99,15 +97,7 @@ namespace Java.Lang
         public NumberFormatException(string message) : base(message) { }
     }
 
-    public class Error : Throwable
-    {
-        public Error() { }
-        public Error(string message) : base(message) { }
-    }
+    public class Error : Throwable { }
 
-    public class OutOfMemoryError : Error
-    {
-        public OutOfMemoryError() { }
-        public OutOfMemoryError(string message) : base(message) { }
-    }
+    public class OutOfMemoryError : Error { }
 }

@@ -125,7 +125,6 @@ namespace Java.Util.Regex
         public static Pattern Compile(string regex) => new Pattern(regex);
 
         public Matcher Matcher(Java.Lang.ICharSequence input) => new Matcher(regex, input?.ToString() ?? "");
-        public Matcher Matcher(string input) => new Matcher(regex, input ?? "");
 
         static string Translate(string expression)
         {

@@ -32,7 +32,6 @@ namespace Android.Support.Design.Widget
         }
 
         public IMenu Menu => menu;
-        public int HeaderCount => headers.Count;
 
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
@@ -139,7 +138,6 @@ namespace Android.Support.Design.Widget
 
         /// <summary>One tab per page of the pager's adapter; the selected tab is the pager's current item.</summary>
         public int TabCount => pager?.Adapter?.Count ?? 0;
-        public int SelectedTabPosition => pager?.Adapter == null ? -1 : pager.CurrentItem;
 
         public void SetupWithViewPager(ViewPager viewPager, bool autoRefresh) => pager = viewPager;
     }

@@ -32,7 +32,6 @@ namespace Android.Support.V4.App
 
         public FragmentActivity Activity => Manager?.Activity;
         public Context Context => Activity;
-        public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(this);
         public Android.Content.Res.Resources Resources => Attached().Resources;
         public View View { get; private set; }
@@ -50,7 +49,6 @@ namespace Android.Support.V4.App
         }
         public bool IsAdded => Manager != null && Manager.IsAdded(this);
         public bool IsVisible => IsAdded && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
-        public bool IsResumed => State == Resumed;
 
         FragmentActivity Attached() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to Activity");
 
@@ -255,8 +253,6 @@ namespace Android.Support.V4.App
                 }
             }
         }
-
-        public void PopBackStack() => Host.Post(() => PopBackStackImmediate());
 
         public bool PopBackStackImmediate()
         {

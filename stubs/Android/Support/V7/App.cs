@@ -56,8 +56,6 @@ namespace Android.Support.V7.App
 
             public Builder(Context context) { this.context = context; }
 
-            public Context Context => context;
-
             Builder Step(Action<Dialog> step) { steps.Add(step); return this; }
 
             public Builder SetTitle(string title) => Step(d => d.SetTitle(title));

@@ -54,8 +54,6 @@ namespace Android.Support.V7.Widget
             adapter?.Views.Add(this);
         }
 
-        public LayoutManager GetLayoutManager() => layout;
-
         public void SetLayoutManager(LayoutManager layout)
         {
             if (layout?.Owner != null && layout.Owner != this)
@@ -172,7 +170,6 @@ namespace Android.Support.V7.Widget
 
             public View ItemView { get; }
             public int AdapterPosition => Position;
-            public int LayoutPosition => Position;
         }
 
         public abstract class LayoutManager : Java.Lang.Object
