@@ -54,13 +54,14 @@ namespace garderen.Tests
             App.Tap(Resource.Id.abpm_home_configure_holter_button);
             Assert.IsType<AbpmLanvaRenInitializeActivity>(Host.Current);
             App.View<CheckBox>(Resource.Id.silence_mode_check_box).PerformClick();
+            App.View<EditText>(Resource.Id.day_time_start).Text = "07:30";
             App.Tap(Resource.Id.start_button);
 
             Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
             Assert.Equal(App.Text(Resource.String.abpm_holter_programming_done), Host.Last<Toast>().Text);
             var info = recorder.SystemInfo;
             Assert.Equal(UserHelper.CurrentUser.Id, info["PatientName"] + info["PatientID"] + info["BedID"]);
-            Assert.Equal(new[] { "0", "15", "420", "1320", "True", "72", "175" },
+            Assert.Equal(new[] { "0", "15", "450", "1320", "True", "72", "175" },
                 new[] { "SampleMode", "SampleInterval", "DayTimeStart", "DayTimeEnd", "Silence", "Weight", "Height" }.Select(k => info[k]));
         }
 
@@ -104,10 +105,16 @@ namespace garderen.Tests
         }
 
         [Fact]
-        public void ProgrammingABorsamRecorderWritesThePresetScheduleLimitsAndPatient()
+        public void ABorsamRecorderIsProgrammedWithThePresetScheduleLimitsAndPatientThenDownloaded()
         {
             OpenAbpmHome(AbpmTypes.B);
             var recorder = BorsamRecorder.Attach(BorsamId);
+            // Another ABPM screen connects and closes first: the recorder holds another patient.
+            recorder.PatientJson = "{\"Id\":\"another-patient\"}";
+            Download();
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.abpm_holter_different_patient), 30000));
+            Host.Last<Dialog>().PressButton(DialogButtonType.Negative);
+            Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
 
             App.Tap(Resource.Id.abpm_home_configure_holter_button);
             Assert.IsType<AbpmBorsamInitializeActivity>(Host.Current);
@@ -121,14 +128,7 @@ namespace garderen.Tests
             // Then the normal ranges: systolic 139/90, diastolic 89/60.
             Assert.Equal(Convert.FromHexString("04018B005A0059003C0000000000"), recorder.Received[0x62]);
             Assert.Equal(UserHelper.CurrentUser.Id, recorder.PatientJson.FromJson<HolterPatientData>().Id);
-        }
 
-        [Fact]
-        public void DownloadingABorsamRecorderUploadsItsReadingsAndClearsItsPatient()
-        {
-            OpenAbpmHome(AbpmTypes.B);
-            var recorder = BorsamRecorder.Attach(BorsamId);
-            recorder.PatientJson = JsonHelper.ToJson(new HolterPatientData { Id = UserHelper.CurrentUser.Id, RecordingTime = Morning });
             recorder.Readings.AddRange(new[] { new BorsamReading(Morning, 121, 81, 70), new BorsamReading(Morning.AddMinutes(15), 132, 85, 74), new BorsamReading(Morning.AddMinutes(30), 118, 77, 66) });
             var before = Uploads(0).Length;
 
@@ -141,12 +141,13 @@ namespace garderen.Tests
         }
 
         [Theory]
-        [InlineData(null, Resource.String.abpm_holter_device_not_connected)]
-        [InlineData("4142585F4142504D5F01082E", Resource.String.abpm_holter_different_patient)]
-        [InlineData("4142585F4142504D5F01092E", Resource.String.device_not_authorized)]
-        public void DownloadingWithoutThePatientsBorsamRecorderShowsTheCodesMessage(string recorderId, int message)
+        [InlineData(AbpmTypes.A, null, Resource.String.abpm_holter_device_not_connected)]
+        [InlineData(AbpmTypes.B, null, Resource.String.abpm_holter_device_not_connected)]
+        [InlineData(AbpmTypes.B, "4142585F4142504D5F01082E", Resource.String.abpm_holter_different_patient)]
+        [InlineData(AbpmTypes.B, "4142585F4142504D5F01092E", Resource.String.device_not_authorized)]
+        public void DownloadingWithoutThePatientsRecorderShowsTheCodesMessage(AbpmTypes type, string recorderId, int message)
         {
-            OpenAbpmHome(AbpmTypes.B);
+            OpenAbpmHome(type);
             if (recorderId != null)
                 BorsamRecorder.Attach(Convert.FromHexString(recorderId)).PatientJson = "{\"Id\":\"another-patient\"}";
             var before = Uploads(0).Length;

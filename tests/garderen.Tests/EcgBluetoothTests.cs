@@ -32,6 +32,9 @@ namespace garderen.Tests
         public void ATenSecondRecordingOverBluetoothOpensTheReviewWithItsRate()
         {
             StartBluetoothEcg();
+            // Bluetooth is off: the user allows the app's request to turn it on.
+            BluetoothHost.Enabled = false;
+            BluetoothHost.AllowsEnable = true;
             var dongle = BluetoothHost.AddClassicDevice("45012 ABX M-ECG", "00:80:25:45:01:20");
             int sent = 0;
             // Streams 15 s at the start command, then 4 instants (one 64-byte read) at each keep-alive.

@@ -99,6 +99,7 @@ namespace garderen.Tests
             Export(DialogButtonType.Negative);
 
             Assert.True(Host.WaitFor(() => Downloads.Count == 1));
+            Assert.Equal("application/octet-stream", Downloads.Single().MimeType);
             var lines = File.ReadAllLines(Downloads.Single().Path);
             Assert.Subset(lines.ToHashSet(), new HashSet<string> { "PatientID=74d1b927-9cee-4ad3-a93b-4552f077f384", "FirstName=Mario",
                 "LastName=Rossi", "Gender=Male", "BirthDate=1970-05-12", "Height=175 Centimeters", "Weight=72 Kilogram", "NrLeads=12" });

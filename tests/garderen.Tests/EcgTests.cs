@@ -50,9 +50,9 @@ namespace garderen.Tests
             for (int k = 0; k < 15; k++) { w.Write(ii(k)); w.Write(iii(k)); }
         });
 
-        internal static byte[] TwelveLeadCalibration(ushort rangeMax, double kII, double bII) => Packet(w =>
+        internal static byte[] TwelveLeadCalibration(ushort rangeMax, double kII, double bII, byte indexSet = 0) => Packet(w =>
         {
-            w.Write(new byte[] { 2, 1 }); w.Write(rangeMax); w.Write(new byte[] { 0, 0, 0, 0 });
+            w.Write(new byte[] { 2, 1 }); w.Write(rangeMax); w.Write(new byte[] { 0, 0, 0, indexSet });
             w.Write(kII); w.Write(bII); w.Write(1.0); w.Write(0.0);
         });
 
@@ -121,11 +121,14 @@ namespace garderen.Tests
             Assert.True(Host.WaitFor(() => Host.Current is EcgRealTimeUsbActivity
                 && App.View<Button>(Resource.Id.start_record_button).Visibility == Android.Views.ViewStates.Visible, 10000));
             App.Tap(Resource.Id.start_record_button);
-            dongle.Queue(TwelveLeadCalibration(200, 1, 0));
+            // The dongle sends its three calibration packets back to back.
+            foreach (byte set in new byte[] { 0, 1, 2 })
+                dongle.Queue(TwelveLeadCalibration(200, 1, 0, set));
             for (int i = 0; i < 12000; i += 3)
                 dongle.Queue(TwelveLeadEcg((byte)(i / 3 + 1), k => Beat(i + k, 60)));
             var stop = App.View<Button>(Resource.Id.stop_record_button);
             Assert.True(Host.WaitFor(() => stop.Visibility == Android.Views.ViewStates.Visible, 15000));
+            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_bpm).Text == "60", 15000));
             App.Tap(Resource.Id.stop_record_button);
 
             SeeReview(60, 12);

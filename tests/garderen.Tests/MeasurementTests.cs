@@ -33,6 +33,7 @@ namespace garderen.Tests
             ["fat"] = "fb8c424d-ce03-4201-a76e-fa75a8281550", ["bone"] = "fc8704f3-6b31-4239-855c-69bae7571e35", ["water"] = "8c0a50da-a074-49f8-bdc4-bcbc88b2f87a",
             ["spo2"] = "d7bf4f57-31d0-4253-ac62-ba21464e8a03", ["oxpulse"] = "7e42d196-48c4-489b-90ea-a317820bd2cf", ["glucose"] = "79185c9e-2b6c-4367-9f5c-6d68789349e2",
             ["chol"] = "e63f6e2c-9f22-4c57-8c50-7f7bd0f5dee7", ["height"] = "bb4b1c95-89ba-4795-a497-3a2e5b4b2605",
+            ["visceral"] = "e1c2579e-f305-484c-9d6e-6f71984de41d", ["bmr"] = "41f17186-afe2-4227-b13d-23ebe147d56d",
         };
 
         readonly ServerFixture server;
@@ -142,21 +143,32 @@ namespace garderen.Tests
 
         [Theory]
         [InlineData("TEMP", "00 70 01 00 FF", "temp=36.8")]
-        [InlineData("SPO2", "81 48 61 05 x10", "oxpulse=72 spo2=97")]
+        [InlineData("SPO2", "81 48 61 05 x10", "oxpulse=72 spo2=97", true)]
         [InlineData("BLPR", "00 40|00 96|04 00 80 00 52 00 61 00 42", "sys=128 dia=82 pulse=66")]
-        [InlineData("WGHT", "00 01 A3 AF 1C 52 05 DC 1E 0F A0 09 16 44 06 A4 x10", "weight=72.5 fat=15")]
-        public void ASensorMeasuresAndTheResultIsSaved(string code, string packets, string expected)
+        [InlineData("WGHT", "00 01 A3 AF 1C 52 05 DC 1E 0F A0 09 16 44 06 A4 x10", "weight=72.5 fat=15 visceral=9")]
+        public void ASensorMeasuresAndTheResultIsSaved(string code, string packets, string expected, bool bluetoothOff = false)
         {
             SignIn(server.Url, "patient", "patient");
             OpenCategory(code);
+            // With Bluetooth off, the user allows the system's request to turn it on.
+            BluetoothHost.Enabled = !bluetoothOff;
+            BluetoothHost.AllowsEnable = true;
             Measure(code, packets);
             Assert.True(Host.WaitFor(() => App.View<Button>(Resource.Id.startMeasurement_save).Visibility == ViewStates.Visible));
+            Assert.Null(Host.Last<Dialog>());
+            Assert.Equal(ViewStates.Visible, App.View<RelativeLayout>(Resource.Id.startMeasurement_layout_measurement).Visibility);
             Assert.Subset(Shown().ToHashSet(), Values(expected).ToHashSet());
 
             App.Tap(Resource.Id.startMeasurement_save);
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
             var saved = Newest(server.Store, PatientId(server.Store, "patient"), code);
             Assert.All(Values(expected), v => Assert.Equal(v.Value, Math.Round(saved[v.Key], 2)));
+            if (code == "WGHT")
+            {
+                // Mario Rossi: male, 175 cm, born on 12 May 1970.
+                var age = DateTime.Today.Year - 1970 - (DateTime.Today < new DateTime(DateTime.Today.Year, 5, 12) ? 1 : 0);
+                Assert.Equal(13.75m * 72.5m + 5m * 175 - 6.76m * age + 66m, saved[Types["bmr"]]);
+            }
         }
 
         /// <summary>The parsers' byte rules, for a user who weighs in pounds: the values they give, none while unfinished.</summary>
@@ -324,6 +336,7 @@ namespace garderen.Tests
             EnterByHand("WGHT", "weight=81.5");
 
             Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity));
+            Assert.Equal(App.Text(Resource.String.server_unavailable), Host.Last<Android.Support.Design.Widget.Snackbar>().Text);
             var patient = UserHelper.CurrentUser.Id;
             List<Measurement> Queue() => OfflineHelper.Get<List<Measurement>>($"MEASUREMENTS_TO_SAVE_BY_USER_{patient}");
             Assert.Equal(81.5m, Queue().Single().MeasurementValues[0].Value);

@@ -88,6 +88,13 @@ namespace garderen.Tests
             App.Start(url, dataDir: Host.DataDir);
             StartEcg();
             Assert.Equal("Mario", UserHelper.CurrentUser.FirstName);
+
+            // Offline, credentials other than the saved ones are refused: the server is not available.
+            UIHelper.ShowLoginActivity(Host.Current);
+            Host.RunUntilIdle();
+            App.SignIn("patient", "wrong");
+            Assert.True(Host.WaitFor(() => Host.Last<Android.Support.Design.Widget.Snackbar>() != null));
+            Assert.Equal(App.Text(Resource.String.server_unavailable), Host.Last<Android.Support.Design.Widget.Snackbar>().Text);
         }
 
         [Theory]

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using garderen.Interfaces;
 using garderen.Network;
@@ -74,7 +75,9 @@ namespace garderen.Helpers
                 }
                 else
                 {
-                    if (ex.Status == WebExceptionStatus.ConnectFailure)
+                    // A refused connection may also come as an HttpRequestException inside.
+                    if (ex.Status == WebExceptionStatus.ConnectFailure
+                        || (ex.InnerException as HttpRequestException)?.HttpRequestError == HttpRequestError.ConnectionError)
                     {
                         Logger.Warn("Authorized but ServerUnavailable");
                         return NetworkStates.ServerUnavailable;

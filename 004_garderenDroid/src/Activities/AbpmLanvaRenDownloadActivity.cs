@@ -40,7 +40,7 @@ namespace garderen.Droid.Activities
                 // A missing extra gives zero ticks, which is a wake-up time of 00:00 and not a
                 // null, so the user is not prompted for it.
                 var wakeupTime = TimeSpan.FromTicks(Intent.GetLongExtra("EXTRA_WAKEUP_TIME_TICKS", 0));
-                // Not awaited; any exception in the download skips the catch below.
+                // Not awaited. Errors are handled inside DownloadAsync.
                 DownloadAsync(wakeupTime);
             }
             catch (Exception ex)
@@ -51,10 +51,22 @@ namespace garderen.Droid.Activities
 
         private async Task DownloadAsync(TimeSpan wakeupTime)
         {
-            await DownloadAsync(true, wakeupTime);
+            try
+            {
+                await DownloadAsync(true, wakeupTime);
 
-            // Closes the screen once the download finishes, using the base back handling.
-            base.OnBackPressed();
+                // Closes the screen once the download finishes, using the base back handling.
+                base.OnBackPressed();
+            }
+            catch (Exception ex)
+            {
+                // On any error, the caller gets Canceled and the activity closes.
+                ManageAbpmException(ex, () =>
+                {
+                    SetResult(Result.Canceled);
+                    Finish();
+                });
+            }
         }
     }
 }

@@ -228,12 +228,11 @@ namespace garderen.Droid.Activities
 				// Each ItemFlag bit marks one item of systemInfo that is filled in and sent.
 				systemInfo.ItemFlag = systemInfo.ItemFlag | Com.Lanvaren.Abpm.SyreliaABPItem.BABPItemSampleMode.NItemFlag;
 				
-				// Only the hour survives. For example, "07:00" becomes 7.0, then 7 * 60 = 420.
-				// "07:30" becomes 7.3, which also gives 420.
-				var dayTimeStart = double.Parse(mDayTimeStart.Text.Replace(':', '.'), CultureInfo.InvariantCulture);
-				var dayTimeEnd = double.Parse(mDayTimeEnd.Text.Replace(':', '.'), CultureInfo.InvariantCulture);
-				systemInfo.DayTimeStart = ((int)dayTimeStart) * 60;
-				systemInfo.DayTimeEnd = ((int)dayTimeEnd) * 60;
+				// The day times are minutes of the day: "07:30" gives 7 * 60 + 30 = 450.
+				var dayTimeStart = TimeSpan.Parse(mDayTimeStart.Text, CultureInfo.InvariantCulture);
+				var dayTimeEnd = TimeSpan.Parse(mDayTimeEnd.Text, CultureInfo.InvariantCulture);
+				systemInfo.DayTimeStart = (int)dayTimeStart.TotalMinutes;
+				systemInfo.DayTimeEnd = (int)dayTimeEnd.TotalMinutes;
 				systemInfo.ItemFlag = systemInfo.ItemFlag | Com.Lanvaren.Abpm.SyreliaABPItem.BABPItemDayTime.NItemFlag;
 
 				systemInfo.NoResult = mDontShowResult.Checked;

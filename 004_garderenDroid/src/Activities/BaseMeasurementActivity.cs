@@ -76,7 +76,8 @@ namespace garderen.Droid.Activities
             measurement.Patient = new User
             {
                 Id = UserHelper.CurrentUser.Id,
-                UserInfo = UserHelper.CurrentUser.UserInfo
+                UserInfo = UserHelper.CurrentUser.UserInfo,
+                BirthDate = UserHelper.CurrentUser.BirthDate
             };
             measurement.MeasurementCategory = mMeasurementCategory;
             measurement.MeasurementValues = GetMeasurementValues();

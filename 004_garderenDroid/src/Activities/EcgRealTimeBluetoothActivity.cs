@@ -101,6 +101,21 @@ namespace garderen.Droid.Activities
 			CloseConnection();
 		}
 
+		protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+		{
+			base.OnActivityResult(requestCode, resultCode, data);
+			Logger.Info("Enter");
+			// Enabling Bluetooth continues to the location-permission check; any other result
+			// closes the screen.
+			if (requestCode == REQUEST_ENABLE_BLUETOOTH_SERVICES)
+			{
+				if (resultCode == Result.Ok)
+					CheckLocationPermission();
+				else
+					Finish();
+			}
+		}
+
 		#endregion
 
 		#region Private methods

@@ -143,9 +143,7 @@ namespace garderen.Droid.Bluetooth
                         Dictionary<MeasurementType, decimal> values = new Dictionary<MeasurementType, decimal>();
                         values.Add(bodyWeightType, bodyWeight);
                         values.Add(waterPercentageType, waterPercentage);
-                        // The visceral fat type receives the muscle percentage value here, not the
-                        // visceralFatPercentage parsed from byte 11.
-                        values.Add(visceralFatPercentageType, musclePercentage);
+                        values.Add(visceralFatPercentageType, visceralFatPercentage);
                         values.Add(fatPercentageType, fatPercentage);
                         values.Add(boneWeightType, boneWeight);
 

@@ -80,8 +80,8 @@ namespace garderen.Droid.Helpers
 
         public string GetMimeType(string path)
         {
-            // Always returns PDF, whatever the path.
-            return "application/pdf";
+            // A PDF is registered as such, any other file (the SCP export) as generic binary data.
+            return Path.GetExtension(path).Equals(".pdf", StringComparison.OrdinalIgnoreCase) ? "application/pdf" : "application/octet-stream";
         }
 
         private void DeleteFile(string path)

@@ -155,7 +155,7 @@ namespace garderen.Droid.Views
                                     {
                                         for (index = 0; index < mLeads[1].Count; index++)
                                         {
-                                            temp = index + EcgRealTimeHelper.Instance.LeadsIndex;
+                                            temp = EcgRealTimeHelper.Instance.LeadsIndex;
                                             if (temp < EcgRealTimeHelper.Instance.Leads.Length)
                                             {
                                                 EcgRealTimeHelper.Instance.Leads[temp] =

@@ -142,6 +142,7 @@ namespace Android.App
                 return;
             IsDestroyed = true;
             OnDestroy();
+            ResetReceivers(this);
         }
 
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);

@@ -54,7 +54,6 @@ namespace Android.App
             Context.ResetReceivers();
             Android.Devices.UsbHost.Reset();
             Android.Devices.BluetoothHost.Reset();
-            Android.Devices.SpeechHost.Reset();
             Android.Devices.NetworkHost.Reset();
             Android.Devices.BarcodeScanner.Reset();
             Android.Devices.MediaApps.Reset();
@@ -98,7 +97,7 @@ namespace Android.App
 
         internal static void StartActivity(Intent intent, Activity caller, int requestCode)
         {
-            var type = intent.ComponentType ?? Android.Devices.BarcodeScanner.Answers(intent) ?? Android.Devices.MediaApps.Answers(intent) ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
+            var type = intent.ComponentType ?? Android.Devices.BarcodeScanner.Answers(intent) ?? Android.Devices.MediaApps.Answers(intent) ?? Android.Devices.BluetoothHost.Answers(intent) ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             if (requestCode >= 0 && caller != null)

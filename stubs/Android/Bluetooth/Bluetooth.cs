@@ -374,10 +374,7 @@ namespace Android.Bluetooth.LE
         /// <summary>Each LE peripheral in range (and each added later) is reported once, on the binder thread.</summary>
         public void StartScan(ScanCallback callback)
         {
-            var failure = BluetoothHost.TakeScanFailure();
-            if (failure != null)
-                BinderThread.Post(() => callback.OnScanFailed(failure.Value));
-            else if (!BluetoothHost.StartScan(callback, (device, rssi) => callback.OnScanResult(ScanCallbackType.AllMatches, new ScanResult(device, rssi))))
+            if (!BluetoothHost.StartScan(callback, (device, rssi) => callback.OnScanResult(ScanCallbackType.AllMatches, new ScanResult(device, rssi))))
                 BinderThread.Post(() => callback.OnScanFailed(ScanFailure.AlreadyStarted));
         }
 

@@ -65,20 +65,20 @@ namespace Android.Content
             return null;
         }
 
-        // Registered receivers, in registration order.
-        static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        // Registered receivers with the context that registered each, in registration order.
+        static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Owner)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {
             if (receiver != null)
                 lock (receivers)
-                    receivers.Add((receiver, filter));
+                    receivers.Add((receiver, filter, this));
             // A sticky broadcast (the battery state) is answered at once.
             return filter.Actions.Select(Host.StickyIntent).FirstOrDefault(i => i != null);
         }
 
-        /// <summary>A new process starts with no receivers.</summary>
-        internal static void ResetReceivers() { lock (receivers) receivers.Clear(); }
+        /// <summary>A new process starts with no receivers; a destroyed activity's receivers go with it.</summary>
+        internal static void ResetReceivers(Context owner = null) { lock (receivers) receivers.RemoveAll(r => owner == null || r.Owner == owner); }
 
         public virtual void UnregisterReceiver(BroadcastReceiver receiver)
         {

@@ -1,7 +1,8 @@
 // Part of the Android host stand-in, for runs: Bluetooth devices near the phone. An LE peripheral
 // is found by scans, accepts GATT connections and pushes the values a run gives it to the
 // subscribed app; a classic device is found by discovery and streams over RFCOMM the bytes a run
-// feeds, keeping what the app writes. Nothing is sent that a run did not give.
+// feeds, keeping what the app writes. Nothing is sent that a run did not give. The system's
+// enable-Bluetooth screen turns Bluetooth on when a run says the user allows it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,10 +21,12 @@ namespace Android.Devices
         static readonly List<LePeripheral> peripherals = new List<LePeripheral>();
         static readonly List<ClassicDevice> classics = new List<ClassicDevice>();
         static readonly Dictionary<object, Action<BluetoothDevice, int>> scans = new Dictionary<object, Action<BluetoothDevice, int>>();
-        static ScanFailure? nextScanFailure;
 
         /// <summary>Whether the phone's Bluetooth is on (true unless a run or the app turns it off).</summary>
         public static bool Enabled { get; set; } = true;
+
+        /// <summary>Whether the user allows the app's next request to turn Bluetooth on; false: the user refuses.</summary>
+        public static bool AllowsEnable { get; set; }
 
         /// <summary>How long a classic discovery lasts before ActionDiscoveryFinished, in ms.</summary>
         internal static int DiscoveryMillis => 500;
@@ -56,22 +59,34 @@ namespace Android.Devices
         {
             List<LePeripheral> le;
             List<ClassicDevice> classic;
-            lock (peripherals) { le = peripherals.ToList(); scans.Clear(); nextScanFailure = null; }
+            lock (peripherals) { le = peripherals.ToList(); scans.Clear(); }
             lock (classics) classic = classics.ToList();
             foreach (var p in le) p.Remove();
             foreach (var c in classic) c.Remove();
             Enabled = true;
+            AllowsEnable = false;
+        }
+
+        /// <summary>The system's enable-Bluetooth screen for its request, null for any other intent.</summary>
+        internal static Type Answers(Intent intent) => intent.Action == BluetoothAdapter.ActionRequestEnable ? typeof(EnableActivity) : null;
+
+        sealed class EnableActivity : Activity
+        {
+            protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+            {
+                if (AllowsEnable)
+                {
+                    Enabled = true;
+                    SetResult(Result.Ok);
+                }
+                Finish();
+            }
         }
 
         internal static void Removed(LePeripheral peripheral) { lock (peripherals) peripherals.Remove(peripheral); }
         internal static void Removed(ClassicDevice device) { lock (classics) classics.Remove(device); }
 
         internal static IReadOnlyList<BluetoothDevice> ClassicInRange { get { lock (classics) return classics.Select(c => c.Device).ToList(); } }
-
-        internal static ScanFailure? TakeScanFailure()
-        {
-            lock (peripherals) { var failure = nextScanFailure; nextScanFailure = null; return failure; }
-        }
 
         /// <summary>Registers a scan (false when that callback already scans) and reports the peripherals in range.</summary>
         internal static bool StartScan(object callback, Action<BluetoothDevice, int> report)
@@ -228,9 +243,10 @@ namespace Android.Devices
             Disconnect();
         }
 
+        /// <summary>A new connection: nothing the app left unread on the last one stays queued.</summary>
         internal Link Open()
         {
-            lock (toApp) return link = new Link(this);
+            lock (toApp) { toApp.Clear(); return link = new Link(this); }
         }
 
         internal sealed class Link

@@ -1,8 +1,6 @@
 // Stand-in of Android.Speech and Android.Speech.Tts for the Android host stand-in: the recognizer
-// hears what a run says (Android.Devices.SpeechHost.Say), the engine records what it speaks and
-// reports each utterance done on the binder thread.
+// gets ready and hears nothing, the engine reports each utterance done on the binder thread.
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Devices;
@@ -47,32 +45,17 @@ namespace Android.Speech
 
         public void SetRecognitionListener(IRecognitionListener listener) => this.listener = listener;
 
-        /// <summary>Listens until a run says something or fails the recognition; ready is reported on the UI loop.</summary>
+        /// <summary>Listens; ready is reported on the UI loop.</summary>
         public void StartListening(Intent recognizerIntent)
         {
             if (destroyed) return;
-            SpeechHost.Listening = this;
             var l = listener;
             Host.Post(() => l?.OnReadyForSpeech(new Bundle()));
         }
 
-        public void StopListening() { if (SpeechHost.Listening == this) SpeechHost.Listening = null; }
+        public void StopListening() { }
 
         public void Destroy() { StopListening(); destroyed = true; listener = null; }
-
-        internal void Hear(string text)
-        {
-            var l = listener;
-            var results = new Bundle();
-            results.Put(ResultsRecognition, new List<string> { text });
-            Host.Post(() => { l?.OnBeginningOfSpeech(); l?.OnEndOfSpeech(); l?.OnResults(results); });
-        }
-
-        internal void Fail(SpeechRecognizerError error)
-        {
-            var l = listener;
-            Host.Post(() => l?.OnError(error));
-        }
     }
 }
 
@@ -111,11 +94,10 @@ namespace Android.Speech.Tts
 
         public OperationResult SetOnUtteranceProgressListener(UtteranceProgressListener listener) { progress = listener; return OperationResult.Success; }
 
-        /// <summary>Records the text (SpeechHost.Spoken); an utterance with an id is reported started and done on the binder thread.</summary>
+        /// <summary>An utterance with an id is reported started and done on the binder thread.</summary>
         public OperationResult Speak(string text, QueueMode queueMode, Bundle @params, string utteranceId)
         {
             if (shutdown) return OperationResult.Error;
-            SpeechHost.Speak(text);
             var p = progress;
             if (utteranceId != null && p != null)
                 BinderThread.Post(() => { p.OnStart(utteranceId); p.OnDone(utteranceId); });

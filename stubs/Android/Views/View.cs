@@ -1,5 +1,5 @@
 // Stand-in of Android.Views.View and ViewGroup for the Android host stand-in: views keep their state
-// (id, visibility, enabled, tag, focus, size), raise their events (click, focus, key, touch), and are
+// (id, visibility, enabled, tag, focus, size), raise their events (click, touch), and are
 // laid out once when they join an activity's window (size of the display, then of the parent).
 using System;
 using System.Collections.Generic;
@@ -106,44 +106,7 @@ namespace Android.Views
 
         public IOnFocusChangeListener OnFocusChangeListener { get => focusListener; set => focusListener = value; }
 
-        /// <summary>Gives this view the focus of its window: the one that had it loses it.</summary>
-        public bool RequestFocus()
-        {
-            if (HasFocus)
-                return true;
-            var owner = activity;
-            if (owner?.CurrentFocus is View previous && previous != this)
-                previous.SetFocus(false);
-            if (owner != null)
-                owner.CurrentFocus = this;
-            SetFocus(true);
-            return true;
-        }
-
-        public void ClearFocus()
-        {
-            if (!HasFocus)
-                return;
-            if (activity?.CurrentFocus == this)
-                activity.CurrentFocus = null;
-            SetFocus(false);
-        }
-
-        void SetFocus(bool hasFocus)
-        {
-            HasFocus = hasFocus;
-            OnFocusChanged(hasFocus);
-            focusListener?.OnFocusChange(this, hasFocus);
-        }
-
-        internal virtual void OnFocusChanged(bool gainFocus) { }
-
         public void SetOnKeyListener(IOnKeyListener l) => keyListener = l;
-
-        /// <summary>Sends a key to this view: its key listener, then the view itself.</summary>
-        public virtual bool DispatchKeyEvent(KeyEvent e) => (keyListener?.OnKey(this, e.KeyCode, e) ?? false) || OnKeyEvent(e);
-
-        internal virtual bool OnKeyEvent(KeyEvent e) => false;
 
         public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
 
@@ -208,8 +171,6 @@ namespace Android.Views
                 child.DetachTree();
             if (!IsAttachedToWindow)
                 return;
-            if (HasFocus)
-                ClearFocus();
             IsAttachedToWindow = false;
             OnDetachedFromWindow();
         }

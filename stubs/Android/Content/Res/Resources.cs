@@ -46,9 +46,11 @@ namespace Android.Content.Res
 
         public Color GetColor(int id) => new Color(ResourceTable.Color(ResourceTable.ValueOrThrow("color", id).Value));
 
-        /// <summary>A blank drawable standing for the named image.</summary>
+        /// <summary>A colour's drawable for a colour id, else a blank drawable standing for the named image.</summary>
         public Drawable GetDrawable(int id)
         {
+            if (ResourceTable.Name("color", id) != null)
+                return new ColorDrawable(GetColor(id));
             ResourceTable.NameOrThrow("drawable", id);
             return new ColorDrawable(Color.Transparent);
         }

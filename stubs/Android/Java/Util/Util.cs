@@ -91,7 +91,8 @@ namespace Java.Util.Concurrent
             {
                 while (items.Count >= capacity)
                     Monitor.Wait(items);
-                items.Enqueue(e);
+                // A byte[] handed to Java becomes a new Java array: the caller may reuse its own.
+                items.Enqueue(e is byte[] bytes ? bytes.Clone() : e);
                 Monitor.PulseAll(items);
             }
         }

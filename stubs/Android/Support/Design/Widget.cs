@@ -1,6 +1,6 @@
 // Stand-in of Android.Support.Design.Widget for the Android host stand-in: the navigation view (its
 // menu read from Resources/menu/<name>.xml, its header views; a run selects an item by id, which
-// raises NavigationItemSelected), the snackbar (recorded with Host.Show; a run presses its action),
+// raises NavigationItemSelected), the snackbar (recorded with Host.Show),
 // the floating action button, the tab layout over a view pager and the text input layout.
 using System;
 using System.Collections.Generic;
@@ -76,8 +76,6 @@ namespace Android.Support.Design.Widget
     {
         public const int LengthIndefinite = -2, LengthShort = -1, LengthLong = 0;
 
-        Action<View> action;
-
         Snackbar(View view, string text, int duration) { View = view; Text = text; Duration = duration; }
 
         /// <summary>The view the snackbar was made from.</summary>
@@ -95,7 +93,6 @@ namespace Android.Support.Design.Widget
         public Snackbar SetAction(string text, Action<View> clickHandler)
         {
             ActionText = text;
-            action = clickHandler;
             return this;
         }
 
@@ -111,15 +108,6 @@ namespace Android.Support.Design.Widget
         }
 
         public void Dismiss() => IsShown = false;
-
-        /// <summary>Taps the action button: its handler runs, then the snackbar closes.</summary>
-        public void PressAction()
-        {
-            if (!IsShown || action == null)
-                throw new InvalidOperationException("The snackbar is not showing an action.");
-            action(View);
-            Dismiss();
-        }
     }
 
     public class FloatingActionButton : ImageButton
