@@ -234,6 +234,16 @@ namespace garderen.Tests
             var history = OfflineHelper.Get<List<Measurement>>($"LAST_MEASUREMENTS_BY_CATEGORY_{Category("BLPR").Id}_AND_USER_{anna}");
             Assert.Equal(new[] { 200m, 170m, 140m, 110m }, history.Select(m => m.MeasurementValues.Single(v => v.MeasurementType.Id == Types["sys"]).Value));
 
+            // The chart holds the six months; a touch on the latest point shows its value.
+            var chart = App.View<OxyPlot.Xamarin.Android.PlotView>(Resource.Id.measurementCategory_chart);
+            var sys = chart.Model.Series.OfType<OxyPlot.Series.LineSeries>().Single(l => (string)l.Tag == Types["sys"]);
+            Assert.Equal(new[] { 200.0, 170, 140, 110 }, sys.Points.Select(p => p.Y));
+            var at = sys.Transform(sys.Points.Last());
+            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, (float)at.X, (float)at.Y, MetaKeyStates.None));
+            Assert.Equal(App.Text(Resource.String.measurement_details), Host.Last<Dialog>().Title);
+            Assert.Contains(": 110 mmHg", Host.Last<Dialog>().Message);
+
             Host.Current.SelectOptionsItem(Resource.Id.nav_history);
             Idle();
             var year = ((MeasurementAdapter)App.View<RecyclerView>(Resource.Id.measurements_recyclerView).GetAdapter()).Measurements;

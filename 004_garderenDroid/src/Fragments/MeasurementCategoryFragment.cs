@@ -12,6 +12,7 @@ using garderen.Droid.Adapters;
 using garderen.Droid.Helpers;
 using garderen.Helpers;
 using garderen.Network;
+using OxyPlot.Xamarin.Android;
 
 namespace garderen.Droid.Fragments
 {
@@ -39,6 +40,7 @@ namespace garderen.Droid.Fragments
         protected Button mAddMeasurementButton;
         protected SwipeRefreshLayout mRefresher;
         protected ViewGroup mPatientInfoLayout;
+        protected PlotView mPlotView;
 
         protected MeasurementValueAdapter mAdapter;
         protected Measurement mLatestMeasurement;
@@ -136,6 +138,7 @@ namespace garderen.Droid.Fragments
                 SetTitle(MeasurementCategory.TranslatedName, ResourceHelper.GetDrawableId(Activity, whiteIconName));
 
                 mMeasurementDate = view.FindViewById<TextView>(Resource.Id.measurementCategory_date);
+                mPlotView = view.FindViewById<PlotView>(Resource.Id.measurementCategory_chart);
 
                 // The adapter is kept across view recreation so a back-stack return reuses its
                 // values instead of starting empty.
@@ -435,6 +438,11 @@ namespace garderen.Droid.Fragments
 
                     mAdapter.MeasurementValues = lastMeasurement.MeasurementValues;
                     mAdapter.NotifyDataSetChanged();
+
+                    if (mPlotView != null)
+                    {
+                        mPlotView.Model = ChartHelper.CreateModel(measurements, Resources.DisplayMetrics.Density, HandleTouch);
+                    }
                 }
             }
             catch (Exception ex)

@@ -311,7 +311,13 @@ namespace Android.Support.V4.App
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) { Ops.Add(new Op { Kind = OpKind.Replace, ContainerId = containerViewId, Fragment = fragment }); return this; }
         public FragmentTransaction Remove(Fragment fragment) { Ops.Add(new Op { Kind = OpKind.Remove, Fragment = fragment }); return this; }
         public FragmentTransaction AddToBackStack(string name) { AddToStack = true; return this; }
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
+        /// <summary>The animations are read from Resources/anim when set: a missing one throws as on a phone.</summary>
+        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
+        {
+            foreach (var id in new[] { enter, exit, popEnter, popExit })
+                Android.Content.Res.ResourceTable.File("anim", id);
+            return this;
+        }
 
         public int Commit() => Run(false);
         public int CommitAllowingStateLoss() => Run(false);
