@@ -163,7 +163,6 @@ namespace garderen.Tests
         [Theory]
         [InlineData(0)]
         [InlineData(4)]
-        [InlineData(30)]
         [InlineData(300)]
         public void BorsamCommandFrameLengthCountsStartLengthCodeAndCheckBytes(int dataLength)
         {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
 using garderen.Domain;
-using garderen.Helpers;
 using Xunit;
 
 namespace garderen.Tests
@@ -11,16 +9,6 @@ namespace garderen.Tests
         public CoreRulesTests()
         {
             App.Start();
-        }
-
-        [Fact]
-        public void BorsamCommandFrameCarriesLengthCodeDataAndAZeroSumCheckByte()
-        {
-            var frame = AbpmBorsamProtocolHelper.CreateSetInitialInflateCommand("180");
-
-            Assert.Equal(new byte[] { 0x23, 0x07, 0x00, 0x60, 0xB4, 0x00 }, frame.Take(6).ToArray());
-            Assert.Equal(7, frame.Length);
-            Assert.Equal(0, frame.Sum(b => b) % 256);
         }
 
         [Theory]

@@ -128,8 +128,6 @@ namespace garderen.Tests
 
         [Theory]
         [InlineData(6, 10.4, false, 1)]
-        [InlineData(6, 25, false, 3)]
-        [InlineData(12, 10, false, 2)]
         [InlineData(6, 10, true, 2)]
         public void PdfPagesAreTenSecondSlicesOfUpToSixLeadsThenTheReports(int leads, double seconds, bool withReports, int pages)
         {

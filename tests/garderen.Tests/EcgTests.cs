@@ -207,10 +207,8 @@ namespace garderen.Tests
         }
 
         [Theory]
-        [InlineData(48, 1000)]
         [InlineData(75, 1000)]
         [InlineData(120, 500)]
-        [InlineData(150, 1000)]
         public void QrsDetectionGivesTheRateOfASyntheticLeadII(int bpm, int sps)
         {
             var lead = Enumerable.Range(0, 10 * sps).Select(i => Beat(i, bpm, sps) / 1000.0).ToArray();

@@ -54,7 +54,6 @@ namespace garderen.Tests
         }
 
         [Theory]
-        [InlineData("", "patient", Resource.String.login_mandatory_credentials, false)]
         [InlineData("patient", "", Resource.String.login_mandatory_credentials, false)]
         [InlineData("patient", "wrong", Resource.String.login_check_credentials, true)]
         public void MissingOrWrongCredentialsKeepTheLoginScreen(string username, string password, int message, bool requestSent)

@@ -142,6 +142,7 @@ namespace garderen.Droid.Activities
         /// </summary>
         private void ShowWarnings()
         {
+            Logger.Info("Enter");
             if (UserPreferences.Instance.EcgWarningEnable != Enable.Yes)
             {
                 return;
@@ -220,6 +221,7 @@ namespace garderen.Droid.Activities
 
         private void ExportPdf(string path, bool includeMedicalReport)
         {
+            Logger.Info("Enter - Path: {0}", path);
             if (EcgPdfExportService.IsRunning)
             {
                 ShowToast(GetString(Resource.String.ecg_export_already_started));
@@ -237,6 +239,7 @@ namespace garderen.Droid.Activities
 
         private async Task ExportScpAsync(string path)
         {
+            Logger.Info("Enter - Path: {0}", path);
             SetLoading(true);
 
             var scpHelper = new EcgScpHelper(mMeasurement, mEcgData);
@@ -280,6 +283,7 @@ namespace garderen.Droid.Activities
 
         protected void UploadDone()
         {
+            Logger.Info("Enter");
             mUploadDone = true;
             RunOnUiThread(() => mUploadButton.Visibility = ViewStates.Gone);
         }
@@ -380,6 +384,7 @@ namespace garderen.Droid.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
+            Logger.Info("Enter");
             base.OnActivityResult(requestCode, resultCode, data);
 
             if (requestCode == REQUEST_LOGIN_FOR_UPLOAD && resultCode == Result.Ok && mUploadAfterLogin != null)

@@ -103,8 +103,8 @@ namespace garderen.Droid.Activities
 
 		protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
-			base.OnActivityResult(requestCode, resultCode, data);
 			Logger.Info("Enter");
+			base.OnActivityResult(requestCode, resultCode, data);
 			// Enabling Bluetooth continues to the location-permission check; any other result
 			// closes the screen.
 			if (requestCode == REQUEST_ENABLE_BLUETOOTH_SERVICES)

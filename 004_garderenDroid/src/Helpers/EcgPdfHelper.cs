@@ -48,6 +48,7 @@ namespace garderen.Droid.Helpers
         public EcgPdfHelper(Context context, Domain.Measurement measurement, Domain.EcgData ecgData, Domain.EcgSettings ecgSettings, bool includeMedicalReport, int bpm)
             : base(context, measurement, ecgData, ecgSettings, includeMedicalReport, bpm)
         {
+            Logger.Info("Enter");
             mBorderPaint.SetStyle(Paint.Style.Stroke);
         }
 

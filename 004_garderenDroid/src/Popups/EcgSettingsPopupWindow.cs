@@ -4,6 +4,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using garderen.Domain;
+using garderen.Helpers;
 
 namespace garderen.Droid.Popups
 {
@@ -29,6 +30,7 @@ namespace garderen.Droid.Popups
 
         public EcgSettingsPopupWindow(Context context, EcgSettings settings, Action onSaved)
         {
+            Logger.Info("Enter");
             mSettings = settings;
             mOnSaved = onSaved;
             mView = LayoutInflater.From(context).Inflate(Resource.Layout.EcgSettingsPopupWindow, null);
@@ -72,6 +74,7 @@ namespace garderen.Droid.Popups
 
         private void Save()
         {
+            Logger.Info("Enter");
             mSettings.MmSec = Checked(MM_SEC_IDS, MM_SEC_VALUES, mSettings.MmSec);
             mSettings.MmPerMVolt = Checked(MM_MV_IDS, MM_MV_VALUES, mSettings.MmPerMVolt);
             mSettings.Filter = Checked(FILTER_IDS, FILTER_VALUES, mSettings.Filter);

@@ -17,8 +17,7 @@ namespace garderen.Droid.Helpers
         protected const byte USB_HID = 0x2;
 
         /// <summary>
-        /// USB ids of the dongles. The values are not in the first commit; these are the ones the
-        /// stand-in devices use.
+        /// The dongles' USB vendor and product ids.
         /// </summary>
         public const int mVENDOR_ID = 1155;
         public const int mP6LEAD_PRODUCT_ID = 22336;
