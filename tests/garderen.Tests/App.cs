@@ -52,6 +52,14 @@ namespace garderen.Tests
             Host.RunUntilIdle();
         }
 
+        /// <summary>Touches the view down and up, as a finger does.</summary>
+        public static void Touch(View view)
+        {
+            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+                view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, 0, 0, MetaKeyStates.None));
+            Host.RunUntilIdle();
+        }
+
         /// <summary>Static state lives as long as the process: a new start clears it.</summary>
         static void ResetProcessState()
         {

@@ -226,7 +226,17 @@ namespace garderen.Tests
             OpenCheckIn();
             Assert.Equal("Carla", Field(Resource.Id.check_in_patient_name_input_layout).EditText.Text);
             Assert.Equal("Ferri", Field(Resource.Id.check_in_patient_surname_input_layout).EditText.Text);
-            Field(Resource.Id.check_in_patient_birth_date_input_layout).EditText.Text = "05/03/1980";
+            // The first tap gives the field focus and opens the picker; a second tap opens one more.
+            var birthDate = Field(Resource.Id.check_in_patient_birth_date_input_layout).EditText;
+            foreach (var day in new[] { 4, 5 })
+            {
+                int shown = Host.Shown.Count;
+                App.Touch(birthDate);
+                Assert.Single(Host.Shown.Skip(shown).OfType<DatePickerDialog>());
+                Host.Last<DatePickerDialog>().UpdateDate(1980, 2, day);
+                Host.Last<DatePickerDialog>().PressButton(DialogButtonType.Positive);
+            }
+            Assert.Equal("05/03/1980", birthDate.Text);
             Pick(Resource.Id.check_in_patient_birth_state_input_layout, "Ita");
             Pick(Resource.Id.check_in_patient_birth_city_input_layout, "Mod");
             var sex = (AutoCompleteTextView)Field(Resource.Id.check_in_patient_sex_input_layout).EditText;

@@ -186,6 +186,8 @@ namespace Android.Views
                 view.Visibility = Visibility(visibility);
             if (A("enabled") is string enabled)
                 view.Enabled = enabled == "true";
+            if (A("focusable") == "false")
+                view.FocusableInTouchMode = false;
             if (A("tag") is string tag)
                 view.Tag = new Java.Lang.String(ResourceTable.Text(tag));
             if (view is TextView text)

@@ -113,11 +113,35 @@ namespace Android.Views
         /// <summary>Sends a touch to this view: its touch listener, then OnTouchEvent.</summary>
         public virtual bool DispatchTouchEvent(MotionEvent e) => (Enabled && touchListener != null && touchListener.OnTouch(this, e)) || OnTouchEvent(e);
 
+        /// <summary>On the touch up, a view that can take focus in touch mode and hasn't got it takes it
+        /// instead of clicking; otherwise the tap clicks.</summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (e.Action == MotionEventActions.Up && Enabled)
+            {
+                if (FocusableInTouchMode && !HasFocus)
+                {
+                    TakeFocus();
+                    return true;
+                }
                 return PerformClick();
+            }
             return clickListener != null;
+        }
+
+        // The view that had the activity's focus loses it, then this one gains it; both raise their listener.
+        void TakeFocus()
+        {
+            var previous = activity?.CurrentFocus;
+            if (previous != null)
+            {
+                previous.HasFocus = false;
+                previous.focusListener?.OnFocusChange(previous, false);
+            }
+            HasFocus = true;
+            if (activity != null)
+                activity.CurrentFocus = this;
+            focusListener?.OnFocusChange(this, true);
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
@@ -172,6 +196,9 @@ namespace Android.Views
             if (!IsAttachedToWindow)
                 return;
             IsAttachedToWindow = false;
+            if (HasFocus && activity?.CurrentFocus == this)
+                activity.CurrentFocus = null;
+            HasFocus = false;
             OnDetachedFromWindow();
         }
 
