@@ -175,7 +175,7 @@ namespace garderen
 				Logger.Info("TouchDelta ({0},{1}) Length = {2}", e.Position.X, e.Position.Y, e.DeltaTranslation.Length);
 				// Movement past 10 screen units per density unit, or any zoom in, marks the
 				// gesture as a pan or zoom; e.g. at density 2 a drag over 20 units is no tap.
-				isTranslatedOrScaled = e.DeltaTranslation.Length > DELTA_MAX * displayDensity || e.DeltaScale.X > 1 || e.DeltaScale.Y > 1;
+				isTranslatedOrScaled = isTranslatedOrScaled || e.DeltaTranslation.Length > DELTA_MAX * displayDensity || e.DeltaScale.X > 1 || e.DeltaScale.Y > 1;
 			};
 			plotModel.TouchCompleted += (sender, e) => {
 				if (!isTranslatedOrScaled) {

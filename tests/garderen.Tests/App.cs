@@ -14,10 +14,10 @@ namespace garderen.Tests
     /// <summary>Starts the app through the host stand-in as a new process would.</summary>
     internal static class App
     {
-        public static Activity Start(string serverUrl = null, Action beforeLaunch = null, string dataDir = null)
+        public static Activity Start(string serverUrl = null, Action beforeLaunch = null, string dataDir = null, Type activity = null)
         {
             ResetProcessState();
-            return Host.Start(typeof(garderen.Droid.Application), typeof(ECGLiveCapture.StartActivity), dataDir, () =>
+            return Host.Start(typeof(garderen.Droid.Application), activity ?? typeof(ECGLiveCapture.StartActivity), dataDir, () =>
             {
                 if (serverUrl != null)
                     PreferenceHelper.Instance.SetString(PreferenceHelper.KEY_SERVER_URL, serverUrl);

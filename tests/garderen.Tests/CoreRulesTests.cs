@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using garderen.Domain;
 using Xunit;
 
@@ -33,12 +34,18 @@ namespace garderen.Tests
             };
             var measurement = new Measurement
             {
-                MeasurementValues = new List<MeasurementValue> { new MeasurementValue { MeasurementType = ecg, Value = bpm } },
+                MeasurementValues = new List<MeasurementValue>
+                {
+                    new MeasurementValue { MeasurementType = ecg, Value = bpm },
+                    // The type again, as another instance with the same id, with a normal value.
+                    new MeasurementValue { MeasurementType = new MeasurementType { Id = "ecg-bpm" }, Value = 75 },
+                },
             };
 
             var found = measurement.GetOutOfRanges(new List<Range> { range });
 
             Assert.Equal(outOfRange ? 1 : 0, found.Count);
+            Assert.Single(new HashSet<MeasurementType>(measurement.MeasurementValues.Select(v => v.MeasurementType)));
         }
     }
 }

@@ -13,6 +13,7 @@ using garderen.Domain;
 using garderen.Droid;
 using garderen.Droid.Activities;
 using garderen.Droid.Helpers;
+using garderen.Helpers;
 using Xunit;
 using static garderen.Tests.EcgTests;
 
@@ -200,10 +201,32 @@ namespace garderen.Tests
                 .Concat(TwelveLeadEcg(first, k => (short)(100 + 100 * k)))
                 .Concat(TwelveLeadEcg(second, k => (short)(300 + 100 * k))).ToList();
 
-            var data = new EcgDongle12LeadsHelper { MaxPacketSize = 64 }.ParseData(bytes);
+            // The same helper parses the buffer twice: first as a whole held buffer, then as a list.
+            var helper = new EcgDongle12LeadsHelper { MaxPacketSize = 64, EcgData = bytes.ToArray() };
+            helper.ParseData();
+            helper.NormalizeData();
+            var data = helper.ParseData(bytes);
 
             Assert.Equal((12, 1000, leadII.Length), (data.NumberOfSignals, data.SamplesPerSecond, data.NumberOfSamples));
             Assert.Equal(leadII.Select(r => Math.Round(2 * (r / 500.0 + 0.1), 9)), data.Waves[1].Select(v => Math.Round(v, 9)));
+            Assert.Equal(data.Waves[1], helper.Leads[1]);
+        }
+
+        [Fact]
+        public void TheNotchFilterRejectsItsCentreFrequency()
+        {
+            var sine = Enumerable.Range(0, 2000).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0)).ToArray();
+            double Peak(int type)
+            {
+                var filter = new BiquadHelper();
+                filter.SetSampleRate(1000);
+                filter.SetFilterType(type);
+                filter.SetF0(50);
+                return filter.Process(sine).Skip(1000).Max(Math.Abs);
+            }
+
+            Assert.True(Peak(BiquadHelper.FILTER_NOTCH) < 0.01);
+            Assert.True(Peak(BiquadHelper.FILTER_LOWPASS) > 0.5);
         }
 
         [Theory]

@@ -243,6 +243,11 @@ namespace garderen.Tests
                 chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, (float)at.X, (float)at.Y, MetaKeyStates.None));
             Assert.Equal(App.Text(Resource.String.measurement_details), Host.Last<Dialog>().Title);
             Assert.Contains(": 110 mmHg", Host.Last<Dialog>().Message);
+            // A far drag that slows down before the finger lifts on the point is a pan, no tap.
+            var shown = Host.Shown.Count;
+            foreach (var (action, dx) in new[] { (MotionEventActions.Down, 0), (MotionEventActions.Move, 60), (MotionEventActions.Move, 1), (MotionEventActions.Move, 0), (MotionEventActions.Up, 0) })
+                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, (float)at.X + dx, (float)at.Y, MetaKeyStates.None));
+            Assert.Equal(shown, Host.Shown.Count);
 
             Host.Current.SelectOptionsItem(Resource.Id.nav_history);
             Idle();

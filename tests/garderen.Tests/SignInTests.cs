@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -99,20 +100,35 @@ namespace garderen.Tests
         [Theory]
         [InlineData("doctor1", null, "Cardiologia Nord")]
         [InlineData("doctor2", 1, "Cardiologia Sud")]
+        // A working group kept from an earlier session, not one of his: OK without a pick takes the first.
+        [InlineData("doctor2", -1, "Cardiologia Nord")]
+        // A doctor in no group confirms the empty choice and works without one.
+        [InlineData("doctor3", -1, null)]
         public void ADoctorSignsInToHisWorkingGroup(string doctor, int? pick, string group)
         {
-            App.SignInFromLogin(server.Url, doctor, doctor);
+            lock (server.Store)
+                if (server.Store.FindUserByName("doctor3") == null)
+                    server.Store.Users.Add(JsonNode.Parse(@"{""id"": ""doctor-3"", ""username"": ""doctor3"", ""password"": ""doctor3"", ""type"": ""DOCTOR"",
+                        ""roles"": [{""id"": ""role-doctor"", ""name"": ""ROLE_DOCTOR""}], ""firstName"": ""Carla"", ""lastName"": ""Blu"", ""userGroups"": []}").AsObject());
+            if (pick < 0)
+            {
+                App.Start(server.Url, () => UserHelper.CurrentWorkingGroup = new UserGroup { Id = "elsewhere", Name = "Cardiologia Ovest" }, activity: typeof(LoginActivity));
+                App.SignIn(doctor, doctor);
+            }
+            else
+                App.SignInFromLogin(server.Url, doctor, doctor);
 
             if (pick != null)
             {
                 Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Items != null));
-                Assert.Equal(new[] { "Cardiologia Nord", "Cardiologia Sud" }, Host.Last<Dialog>().Items);
-                Host.Last<Dialog>().PickItem(pick.Value);
+                Assert.Equal(group == null ? new string[0] : new[] { "Cardiologia Nord", "Cardiologia Sud" }, Host.Last<Dialog>().Items);
+                if (pick >= 0)
+                    Host.Last<Dialog>().PickItem(pick.Value);
                 Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
             }
 
             Assert.True(Host.WaitFor(() => Host.Current is HomeActivity));
-            Assert.Equal(group, UserHelper.CurrentWorkingGroup.Name);
+            Assert.Equal(group, UserHelper.CurrentWorkingGroup?.Name);
             Assert.Equal(doctor, UserHelper.CurrentDoctor.Username);
         }
 

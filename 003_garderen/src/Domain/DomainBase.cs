@@ -29,7 +29,7 @@ namespace garderen.Domain
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return string.IsNullOrEmpty(Id) ? base.GetHashCode() : Id.GetHashCode();
         }
     }
 }

@@ -96,14 +96,13 @@ namespace garderen.Domain
                         {
                             if (rangeItem.IsNormal())
                             {
-                                // Dictionary.Add throws on a duplicate key, so a type with two
-                                // normal items, or a value type repeated in MeasurementValues,
-                                // throws here.
-                                normalThresholds.Add(measurementType.Id, new Threshold
+                                // A type with two normal items, or a value type repeated in
+                                // MeasurementValues, keeps the last normal item read.
+                                normalThresholds[measurementType.Id] = new Threshold
                                 {
                                     Min = rangeItem.Min,
                                     Max = rangeItem.Max
-                                });
+                                };
                             }
                         }
                     }
@@ -152,7 +151,7 @@ namespace garderen.Domain
 
         /// <summary>
         /// Appends derived values for each calculated type in the list. Calling this twice appends
-        /// duplicates, which then make GetNormalThresholds throw.
+        /// duplicates.
         /// </summary>
         public void Calculate(List<MeasurementType> measurementTypes)
         {

@@ -9,7 +9,7 @@ namespace garderen.Helpers
         public const int FILTER_LOWPASS = 0;
         public const int FILTER_HIGHPASS = 1;
         public const int FILTER_BANDPASS = 2;
-        public const int FILTER_NOTCH = 3;
+        public const int FILTER_NOTCH = 4;
         private const double TWO_PI = 2.0 * Math.PI;
 
         private int Fs;
@@ -131,7 +131,7 @@ namespace garderen.Helpers
                     break;
 
                 // BPF: H(s) = (s/Q) / (s^2 + s/Q + 1)  (constant 0 dB peak gain)
-                case FILTER_NOTCH:
+                case 3:
                     this.b0 = alpha;
                     this.b1 = 0;
                     this.b2 = -alpha;
@@ -141,7 +141,7 @@ namespace garderen.Helpers
                     break;
 
                 // notch: H(s) = (s^2 + 1) / (s^2 + s/Q + 1)
-                case 4:
+                case FILTER_NOTCH:
                     this.b0 = 1;
                     this.b1 = -2 * cs;
                     this.b2 = 1;

@@ -124,9 +124,9 @@ namespace garderen.Helpers
             }
 
 			var groups = CurrentDoctor.UserGroups.Select(i => i.Name).ToArray();
-			var workingGroupName = groups[0];
+			var workingGroupName = groups.FirstOrDefault();
 			var groupId = 0;
-			if (CurrentWorkingGroup != null)
+			if (CurrentWorkingGroup != null && groups.Contains(CurrentWorkingGroup.Name))
 			{
 				workingGroupName = CurrentWorkingGroup.Name;
 				groupId = Array.FindIndex(groups, i => i.Equals(workingGroupName));

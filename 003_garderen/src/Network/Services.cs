@@ -390,6 +390,39 @@ namespace garderen.Network
                     break;
             }
 
+            if (!string.IsNullOrEmpty(mCookieXsrfToken))
+            {
+                request.Headers["X-XSRF-TOKEN"] = mCookieXsrfToken;
+            }
+
+            // The Cookie header is only sent when both values are known. It is rebuilt from
+            // scratch and does not use a cookie container.
+            if (!string.IsNullOrEmpty(mCookieJSessionID) && !string.IsNullOrEmpty(mCookieXsrfToken))
+            {
+                var cookies = string.Format("{0}={1}; {2}={3}", COOKIE_JSESSIONID_KEY, mCookieJSessionID, COOKIE_XSRF_TOKEN_KEY, mCookieXsrfToken);
+                request.Headers["Cookie"] = cookies;
+            }
+
+
+            string auth = null;
+            // Basic auth is added only when both the username and the password are non-empty, for
+            // example "u:p" is sent as "Basic dTpw".
+            if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
+            {
+                auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
+                request.Headers["Authorization"] = "Basic " + auth;
+            }
+
+            // Custom headers are applied last, so they replace any earlier header with the same
+            // key.
+            if (customHeaders != null && customHeaders.Count > 0)
+            {
+                foreach (var header in customHeaders)
+                {
+                    request.Headers[header.Key] = header.Value;
+                }
+            }
+
             if (postData != null)
             {
                 string boundary = null;
@@ -455,39 +488,6 @@ namespace garderen.Network
                             }
                         }
                     }
-                }
-            }
-
-            if (!string.IsNullOrEmpty(mCookieXsrfToken))
-            {
-                request.Headers["X-XSRF-TOKEN"] = mCookieXsrfToken;
-            }
-
-            // The Cookie header is only sent when both values are known. It is rebuilt from
-            // scratch and does not use a cookie container.
-            if (!string.IsNullOrEmpty(mCookieJSessionID) && !string.IsNullOrEmpty(mCookieXsrfToken))
-            {
-                var cookies = string.Format("{0}={1}; {2}={3}", COOKIE_JSESSIONID_KEY, mCookieJSessionID, COOKIE_XSRF_TOKEN_KEY, mCookieXsrfToken);
-                request.Headers["Cookie"] = cookies;
-            }
-
-
-            string auth = null;
-            // Basic auth is added only when both the username and the password are non-empty, for
-            // example "u:p" is sent as "Basic dTpw".
-            if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
-            {
-                auth = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
-                request.Headers["Authorization"] = "Basic " + auth;
-            }
-
-            // Custom headers are applied last, so they replace any earlier header with the same
-            // key.
-            if (customHeaders != null && customHeaders.Count > 0)
-            {
-                foreach (var header in customHeaders)
-                {
-                    request.Headers[header.Key] = header.Value;
                 }
             }
 

@@ -11,6 +11,7 @@ namespace OxyPlot.Xamarin.Android
     public class PlotView : View
     {
         PlotModel model;
+        ScreenPoint lastTouch;
 
         public PlotView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -29,7 +30,10 @@ namespace OxyPlot.Xamarin.Android
 
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom) => Draw();
 
-        /// <summary>A touch goes down and up at its point: the model's touch starts, then completes.</summary>
+        /// <summary>
+        /// A touch goes down at its point, moves by the distance from the last point, and goes up:
+        /// the model's touch starts, changes, then completes.
+        /// </summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (model == null)
@@ -37,8 +41,14 @@ namespace OxyPlot.Xamarin.Android
             var args = new OxyTouchEventArgs { Position = new ScreenPoint(e.GetX(), e.GetY()) };
             if (e.Action == MotionEventActions.Down)
                 model.HandleTouchStarted(this, args);
+            else if (e.Action == MotionEventActions.Move)
+            {
+                args.DeltaTranslation = args.Position - lastTouch;
+                model.HandleTouchDelta(this, args);
+            }
             else if (e.Action == MotionEventActions.Up)
                 model.HandleTouchCompleted(this, args);
+            lastTouch = args.Position;
             return true;
         }
     }

@@ -52,8 +52,7 @@ namespace garderen.Droid.Helpers
         private readonly CalibrationData mCalibrationData = new CalibrationData();
         /// <summary>
         /// All eight channel lists grow together, three samples per ECG packet. Only this class can
-        /// reach them, and no method shown here empties them, so successive parses append to
-        /// earlier data.
+        /// reach them, and each parse of a whole buffer empties them first.
         /// </summary>
         private List<short> mChannelII = new List<short>();
         private List<short> mChannelIII = new List<short>();
@@ -185,13 +184,16 @@ namespace garderen.Droid.Helpers
                 throw new Exception("EcgDongle12LeadsHelper.ParseData: Inconsistent data");
             }
 
+            foreach (var channel in new[] { mChannelII, mChannelIII, mChannelV1, mChannelV2, mChannelV3, mChannelV4, mChannelV5, mChannelV6 })
+                channel.Clear();
+
             byte usbHidNumber = 0;
             byte usbPackageId = 0;
             int packageCount = 0;
             int dataCounter = 0;
-            // Starts at 0, so on this path the first ECG packet's buffer number is compared
-            // against 0. For example, a first packet numbered 5 is counted as 4 missing packets.
             byte lastBufferNumber = 0;
+            // True only until the first ECG packet is handled.
+            bool hasFirstPacket = true;
             bool lastPackageReceived = false;
 
             do
@@ -339,8 +341,10 @@ namespace garderen.Droid.Helpers
                             }
 
                             // Must run after the current packet's samples are appended. The gap
-                            // filler averages the previous packet with these newest three samples.
-                            var missingCount = CountMissingPackage(lastBufferNumber, bufferNumber);
+                            // filler averages the previous packet with these newest three samples;
+                            // the first ECG packet has no previous one, so none is missing before it.
+                            var missingCount = hasFirstPacket ? 0 : CountMissingPackage(lastBufferNumber, bufferNumber);
+                            hasFirstPacket = false;
                             if (missingCount > 0)
                             {
                                 FillMissingPackage(missingCount);
@@ -804,7 +808,7 @@ namespace garderen.Droid.Helpers
 
         /// <summary>
         /// Parses a whole recorded buffer and returns all 12 calibrated leads. NumberOfSamples
-        /// comes from the channel lists, which include anything appended by earlier calls.
+        /// comes from the channel lists, which hold this buffer only.
         /// </summary>
         public override EcgData ParseData(List<byte> bytes)
         {
@@ -815,6 +819,8 @@ namespace garderen.Droid.Helpers
             // The input must consist of whole MaxPacketSize packets. Otherwise the boundary skip
             // overshoots the array, the loop never meets its exit test, and the next read goes out
             // of range.
+            foreach (var channel in new[] { mChannelII, mChannelIII, mChannelV1, mChannelV2, mChannelV3, mChannelV4, mChannelV5, mChannelV6 })
+                channel.Clear();
             ParseDataInternal(bytes.ToArray());
             double[][] parsed = CalculateLeads();
 

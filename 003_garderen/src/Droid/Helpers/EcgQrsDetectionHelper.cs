@@ -161,6 +161,7 @@ namespace garderen.Droid.Helpers
             {
                 // Sums from i+1 down to i-windowInterval, which is windowInterval+2 samples, and
                 // then divides by windowInterval.
+                clone[i] = 0;
                 for (int j = i + 1; j >= i - windowInterval; j--)
                 {
                     clone[i] += data[j];
@@ -408,11 +409,12 @@ namespace garderen.Droid.Helpers
         }
 
         /// <summary>
-        /// The rr value is in seconds. For example, 0.8 s gives 75 bpm.
+        /// The rr value is in seconds. For example, 0.8 s gives 75 bpm. With fewer than two beats
+        /// rr is NaN and there is no rate: 0.
         /// </summary>
         private int CalculateBPM(double rr)
         {
-            return (int)Math.Round(60 / rr);
+            return double.IsNaN(rr) ? 0 : (int)Math.Round(60 / rr);
         }
 
         private int CalculateP(List<EcgFeature> features, int samplesPerSecond)
