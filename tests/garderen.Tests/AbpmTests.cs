@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.Devices;
 using Android.Support.Design.Widget;
+using Android.Support.V7.Widget;
 using Android.Widget;
 using garderen.Domain;
 using garderen.Droid;
@@ -23,10 +24,22 @@ namespace garderen.Tests
 
         public AbpmTests(ServerFixture server) { this.server = server; }
 
-        /// <summary>Signs the patient in, then opens the ABPM item of the patient's menu.</summary>
-        void OpenAbpmHome(AbpmTypes type)
+        /// <summary>Signs the patient in (or a doctor, who picks Anna Rossini), then opens the ABPM item of the patient's menu.</summary>
+        void OpenAbpmHome(AbpmTypes type, bool doctor = false)
         {
-            MeasurementTests.SignIn(server.Url, "patient", "patient");
+            if (doctor)
+            {
+                App.SignInFromLogin(server.Url, "doctor1", "doctor1");
+                Assert.True(Host.WaitFor(() => Host.Current is HomeActivity && App.View<EditText>(Resource.Id.patient_last_name) != null));
+                App.View<EditText>(Resource.Id.patient_last_name).Text = "Rossini";
+                App.View<EditText>(Resource.Id.patient_first_name).Text = "Anna";
+                App.Tap(Resource.Id.patient_search);
+                Assert.True(Host.WaitFor(() => Host.Current is PatientSelectionActivity && App.View<RecyclerView>(Resource.Id.recyclerView).GetAdapter()?.ItemCount > 0));
+                App.View<RecyclerView>(Resource.Id.recyclerView).BindItem(0).ItemView.PerformClick();
+                Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity && App.View<ProgressBar>(Resource.Id.progressBar).Visibility == Android.Views.ViewStates.Gone));
+            }
+            else
+                MeasurementTests.SignIn(server.Url, "patient", "patient");
             UserPreferences.Instance.AbpmTypes = type;
             var abpm = UserPreferences.Instance.GetVisibleMeasurementCategories().FindIndex(c => c.Code == "ABPM");
             App.View<NavigationView>(Resource.Id.nav_view).SelectItem(abpm);
@@ -145,11 +158,20 @@ namespace garderen.Tests
         [InlineData(AbpmTypes.B, null, Resource.String.abpm_holter_device_not_connected)]
         [InlineData(AbpmTypes.B, "4142585F4142504D5F01082E", Resource.String.abpm_holter_different_patient)]
         [InlineData(AbpmTypes.B, "4142585F4142504D5F01092E", Resource.String.device_not_authorized)]
-        public void DownloadingWithoutThePatientsRecorderShowsTheCodesMessage(AbpmTypes type, string recorderId, int message)
+        // The user refuses the app access to the recorder.
+        [InlineData(AbpmTypes.A, "", Resource.String.device_not_authorized, false)]
+        [InlineData(AbpmTypes.B, "4142585F4142504D5F01082E", Resource.String.device_not_authorized, false)]
+        public void DownloadingWithoutThePatientsRecorderShowsTheCodesMessage(AbpmTypes type, string recorderId, int message, bool access = true)
         {
             OpenAbpmHome(type);
-            if (recorderId != null)
-                BorsamRecorder.Attach(Convert.FromHexString(recorderId)).PatientJson = "{\"Id\":\"another-patient\"}";
+            if (type == AbpmTypes.A && recorderId != null)
+                LanvaRenRecorder.Attach().Usb.GrantPermission = access;
+            else if (recorderId != null)
+            {
+                var recorder = BorsamRecorder.Attach(Convert.FromHexString(recorderId));
+                recorder.PatientJson = "{\"Id\":\"another-patient\"}";
+                recorder.Usb.GrantPermission = access;
+            }
             var before = Uploads(0).Length;
 
             Download();
@@ -158,6 +180,32 @@ namespace garderen.Tests
             Host.Last<Dialog>().PressButton(DialogButtonType.Negative);
             Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity));
             Assert.Empty(Uploads(before));
+        }
+
+        [Fact]
+        public void ADoctorSavesAnotherPatientsRecordingAtTheWakeUpTimeAskedBeforeTheRecorderIsCleared()
+        {
+            OpenAbpmHome(AbpmTypes.B, doctor: true);
+            var recorder = BorsamRecorder.Attach(BorsamId);
+            var mario = "74d1b927-9cee-4ad3-a93b-4552f077f384";
+            recorder.PatientJson = "{\"Id\":\"" + mario + "\"}";
+            recorder.Readings.AddRange(new[] { new BorsamReading(Morning, 121, 81, 70), new BorsamReading(Morning.AddMinutes(15), 132, 85, 74) });
+            var before = Uploads(0).Length;
+
+            Download();
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message?.StartsWith(App.Text(Resource.String.abpm_save_different_patient)) == true, 30000));
+            Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.insert_wakeup_time), 30000));
+
+            // Until the time is given and the recording saved, the recorder keeps it.
+            Host.RunFor(2000);
+            Assert.Equal(mario, recorder.PatientJson.FromJson<HolterPatientData>().Id);
+            Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+
+            Assert.True(Host.WaitFor(() => Host.Current is AbpmHomeActivity && recorder.PatientJson == null, 30000));
+            var upload = Assert.Single(Uploads(before));
+            Assert.Equal(mario, (string)upload["patientId"]);
+            Assert.Equal(new[] { (1, 121, 81, 70), (2, 132, 85, 74) }, Values(upload));
         }
 
         [Theory]

@@ -21,8 +21,8 @@ namespace garderen.Droid.Activities
         }
 
         /// <summary>
-        /// When no wake-up time is set, the user is asked for one and the upload runs from the
-        /// dialog callback, so the returned task completes before the upload does.
+        /// When no wake-up time is set, the user is asked for one and the upload waits for the
+        /// answer, so the returned task completes only after the upload does.
         /// </summary>
         protected async Task UploadAsync(AbpmHolterValue data, string patientId)
         {
@@ -30,11 +30,10 @@ namespace garderen.Droid.Activities
             if (data.MorningStartTime == null)
             {
                 var resText = GetString(Resource.String.insert_wakeup_time);
-                UIHelper.ShowMessageWithTimeInput(this, resText, async (ts) =>
-                {
-                    data.MorningStartTime = ts;
-                    await DoUploadAsync(data, patientId);
-                });
+                var wakeUpTime = new TaskCompletionSource<TimeSpan>();
+                UIHelper.ShowMessageWithTimeInput(this, resText, wakeUpTime.SetResult);
+                data.MorningStartTime = await wakeUpTime.Task;
+                await DoUploadAsync(data, patientId);
             }
             else
             {
@@ -104,11 +103,11 @@ namespace garderen.Droid.Activities
                 .AppendLine()
                 .AppendLine();
 
-            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.first_name), user.FirstName, Environment.NewLine);
-            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.last_name), user.LastName, Environment.NewLine);
-            questionBuilder.AppendFormat("{0}: {1:dd/MM/yyyy}{2}", GetString(Resource.String.birth_date), user.BirthDate, Environment.NewLine);
+            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.first_name), user?.FirstName, Environment.NewLine);
+            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.last_name), user?.LastName, Environment.NewLine);
+            questionBuilder.AppendFormat("{0}: {1:dd/MM/yyyy}{2}", GetString(Resource.String.birth_date), user?.BirthDate, Environment.NewLine);
 
-            if (!string.IsNullOrEmpty(user.TaxCode))
+            if (!string.IsNullOrEmpty(user?.TaxCode))
             {
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.taxcode), user.TaxCode, Environment.NewLine);
             }
@@ -139,10 +138,10 @@ namespace garderen.Droid.Activities
                 .AppendLine()
                 .AppendLine();
 
-            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.first_name), user.FirstName, Environment.NewLine);
-            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.last_name), user.LastName, Environment.NewLine);
-            questionBuilder.AppendFormat("{0}: {1:dd/MM/yyyy}{2}", GetString(Resource.String.birth_date), user.BirthDate, Environment.NewLine);
-            if (!string.IsNullOrEmpty(user.TaxCode))
+            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.first_name), user?.FirstName, Environment.NewLine);
+            questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.last_name), user?.LastName, Environment.NewLine);
+            questionBuilder.AppendFormat("{0}: {1:dd/MM/yyyy}{2}", GetString(Resource.String.birth_date), user?.BirthDate, Environment.NewLine);
+            if (!string.IsNullOrEmpty(user?.TaxCode))
             {
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.taxcode), user.TaxCode, Environment.NewLine);
             }

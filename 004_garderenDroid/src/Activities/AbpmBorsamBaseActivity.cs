@@ -63,6 +63,8 @@ namespace garderen.Droid.Activities
 		{
 			Logger.Info("Enter");
 
+			AbpmException permissionException = null;
+
 			mComSerialHelper.PermissionGranted += (sender, e) =>
 			{
 				mDeviceReady = true;
@@ -71,23 +73,27 @@ namespace garderen.Droid.Activities
 			mComSerialHelper.PermissionDenied += (sender, e) =>
 			{
 				UIHelper.ShowToast(this, GetString(Resource.String.usb_permission_necessary));
+				permissionException = new AbpmException(AbpmException.Type.DeviceNotAuthorized);
 			};
 
 			mComSerialHelper.PermissionError += (sender, e) =>
 			{
-				throw new AbpmException(AbpmException.Type.Generic);
+				permissionException = new AbpmException(AbpmException.Type.Generic);
 			};
 
 			var result = await mComSerialHelper.OpenConnection();						
 			if (!result)
 				throw new AbpmException(AbpmException.Type.DeviceNotConnected);
 
-			// Waits, polling every 200 ms, until the PermissionGranted handler sets mDeviceReady.
+			// Waits, polling every 200 ms, until the PermissionGranted handler sets mDeviceReady or
+			// a denial or an error is reported.
 			await Task.Run(() =>
 			{
-				while (!mDeviceReady)
+				while (!mDeviceReady && permissionException == null)
 					Thread.Sleep(200);
 			});				
+			if (!mDeviceReady)
+				throw permissionException;
 			
 			// The device id is checked only once. The result is kept for later calls on this
 			// activity.

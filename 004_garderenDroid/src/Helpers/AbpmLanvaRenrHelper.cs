@@ -47,6 +47,8 @@ namespace garderen.Droid.Helpers
 
         private readonly PendingIntent mPendingIntent;
 
+        private bool mPermissionDenied;
+
         #endregion
 
         #region Constructors
@@ -88,17 +90,23 @@ namespace garderen.Droid.Helpers
                     /* check if LanvaRen is connected */
                     if (device.VendorId == 8263 && device.ProductId == 769)
                     {
+                        mPermissionDenied = false;
                         usbManager.RequestPermission(device, mPendingIntent);
 
-                        // Waits for OnPermissionGranted to set the flag; on denial nothing sets
-                        // it, so this loop never ends.
+                        // Waits for OnPermissionGranted to set the flag, or OnPermissionDenied to
+                        // refuse it.
                         await Task.Run(() =>
                         {
-                            while (!IsDeviceConnected)
+                            while (!IsDeviceConnected && !mPermissionDenied)
                             {
                                 Thread.Sleep(10);
                             }
                         });
+
+                        if (!IsDeviceConnected)
+                        {
+                            throw new AbpmException(AbpmException.Type.DeviceNotAuthorized);
+                        }
 
                         mUsbInterface = device.GetInterface(0);
 
@@ -315,6 +323,8 @@ namespace garderen.Droid.Helpers
         public void OnPermissionDenied(UsbDevice device)
         {
             Logger.Info("Enter - Device name: {0}", device.DeviceName);
+
+            mPermissionDenied = true;
         }
 
         public void OnDeviceDetached(UsbDevice device)
