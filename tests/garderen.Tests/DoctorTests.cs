@@ -216,6 +216,45 @@ namespace garderen.Tests
         }
 
         [Fact]
+        public void WhenAddingThePatientToTheGroupFailsTheErrorShowsAndTheNextPickAsksAgain()
+        {
+            JsonObject luca;
+            lock (server.Store)
+            {
+                luca = server.Store.FindUserByName("luca.bianchi");
+                // Luca is in the other group only, as in the seed.
+                luca["userGroups"] = new JsonArray(luca["userGroups"].AsArray().Where(g => (string)g["name"] != "Cardiologia Nord").Select(g => g.DeepClone()).ToArray());
+            }
+            SignInDoctor(server.Url);
+            SearchByName("Bian", "Lu");
+            var list = Results();
+            list.BindItem(0).ItemView.PerformClick();
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>() != null));
+            int at;
+            lock (server.Store)
+            {
+                at = server.Store.Users.IndexOf(luca);
+                server.Store.Users.Remove(luca);
+            }
+            try
+            {
+                Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+                Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.generic_error)));
+                Assert.IsType<PatientSelectionActivity>(Host.Current);
+            }
+            finally
+            {
+                lock (server.Store)
+                    server.Store.Users.Insert(at, luca);
+            }
+
+            int shown = Host.Shown.Count;
+            list.BindItem(0).ItemView.PerformClick();
+            Assert.True(Host.WaitFor(() => Host.Shown.Count > shown));
+            Assert.Equal(string.Format(App.Text(Resource.String.patient_not_in_working_group), "Cardiologia Nord"), Host.Last<Dialog>().Message);
+        }
+
+        [Fact]
         public void APatientNotFoundIsRegisteredAndThenFoundBySearch()
         {
             SignInDoctor(server.Url);

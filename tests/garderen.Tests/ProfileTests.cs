@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Android.App;
@@ -99,7 +100,12 @@ namespace garderen.Tests
             Assert.Equal("F", Field(Resource.Id.check_in_patient_sex_input_layout).Text);
             Assert.Equal("164", Field(Resource.Id.check_in_patient_height_input_layout).Text);
             Field(Resource.Id.check_in_patient_height_input_layout).Text = "170";
-            App.Tap(Resource.Id.check_in_patient_save);
+            Field(Resource.Id.check_in_patient_weight_input_layout).Text = "58.5";
+            // Saved on a phone whose locale writes decimals with a comma: the typed dot is still the decimal point.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+            try { App.Tap(Resource.Id.check_in_patient_save); }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             Assert.True(Host.WaitFor(() => Host.Current is ProfileActivity));
             Assert.Equal(App.Text(Resource.String.patient_check_in_completed), Host.Last<Toast>().Text);
@@ -107,6 +113,7 @@ namespace garderen.Tests
             {
                 var anna = server.Store.FindUserByName("anna.rossini");
                 Assert.Equal(170, (decimal)anna["userInfo"]["height"]);
+                Assert.Equal(58.5m, (decimal)anna["userInfo"]["weight"]);
                 Assert.Equal("F", (string)anna["userInfo"]["sex"]);
                 Assert.Equal("Milano", (string)anna["userDetail"]["birthCity"]["name"]);
             }

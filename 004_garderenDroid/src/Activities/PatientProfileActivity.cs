@@ -14,7 +14,7 @@ using garderen.Helpers;
 using Xamarin.Android.Support.V7.AppCompat;
 
 namespace garderen.Droid.Activities {
-    [Activity(Label = "PatientProfileActivity", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation)]
+    [Activity(Label = "PatientProfileActivity", ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class PatientProfileActivity : BaseActivity {
         #region Constants
         public const string EXTRA_PATIENT = "EXTRA_PATIENT";
@@ -112,7 +112,7 @@ namespace garderen.Droid.Activities {
         private void CheckBirthDate(DateTime birthDate) {
             // Uses the same dd/MM/yyyy format that BirthDateEditText_DatePick parses, so the
             // picker reopens on the chosen date.
-            mBirthDate.Text = birthDate.ToString("dd/MM/yyyy");
+            mBirthDate.Text = birthDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
             mPatient.BirthDate = birthDate;
         }
 

@@ -202,9 +202,9 @@ namespace garderen.Droid.Activities
         }
 
         /// <summary>
-        /// An empty weight or height becomes 0, not null. decimal.Parse uses the device culture, so
-        /// a text such as "72.5" may be read differently by locale; non-numeric text throws. Sex is
-        /// M only when the text is exactly "M".
+        /// An empty weight or height becomes 0, not null. A comma or a dot is read as the decimal
+        /// separator, whatever the device culture; non-numeric text throws. Sex is M only when the
+        /// text is exactly "M".
         /// </summary>
         private UserInfo BuildUserInfoObj()
         {
@@ -213,8 +213,8 @@ namespace garderen.Droid.Activities
             UserInfo userInfo = new UserInfo
             {
                 Sex = mSexInputLayout.EditText.Text.Equals("M") ? Sex.Male : Sex.Female,
-                Weight = decimal.Parse(!string.IsNullOrEmpty(weight) ? weight : "0"),
-                Height = decimal.Parse(!string.IsNullOrEmpty(height) ? height : "0")
+                Weight = decimal.Parse(!string.IsNullOrEmpty(weight) ? weight.Replace(",", ".") : "0", CultureInfo.InvariantCulture),
+                Height = decimal.Parse(!string.IsNullOrEmpty(height) ? height.Replace(",", ".") : "0", CultureInfo.InvariantCulture)
             };
 
             return userInfo;

@@ -142,11 +142,19 @@ namespace garderen.Droid.Activities
                                                     GetString(Resource.String.attention),
                                                     async (s, e) =>
                                                     {
-                                                        // Exceptions thrown in this callback are outside the
-                                                        // enclosing try and do not reach ManageError.
-                                                        User user = await UpdatePatientGroupAsync(patient, UserHelper.CurrentWorkingGroup);
+                                                        // This callback runs outside the enclosing try, so it
+                                                        // handles its own errors.
+                                                        try
+                                                        {
+                                                            User user = await UpdatePatientGroupAsync(patient, UserHelper.CurrentWorkingGroup);
 
-                                                        StartMainActivity(user);
+                                                            StartMainActivity(user);
+                                                        }
+                                                        catch (Exception ex)
+                                                        {
+                                                            patient.UserGroups.Remove(UserHelper.CurrentWorkingGroup);
+                                                            ManageError(ex);
+                                                        }
                                                     },
                                                     null,
                                                     GetString(Resource.String.yes),
@@ -283,8 +291,8 @@ namespace garderen.Droid.Activities
         {
             Logger.Info("Enter - Group name: {0}", userGroup.Name);
 
-            // The group is added to the patient in memory before the PUT and stays there even if
-            // the request fails.
+            // The group is added to the patient in memory before the PUT; the caller takes it out
+            // again if the request fails.
             patient.UserGroups.Add(userGroup);
 
             User user = await Services.PutObjectAsync<User>("patients", patient);

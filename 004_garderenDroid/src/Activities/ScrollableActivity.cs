@@ -14,8 +14,8 @@ namespace garderen.Droid.Activities
         float my;
         float curX;
         float curY;
-        ScrollView mVScroll;
-        HorizontalScrollView mHScroll;
+        protected ScrollView mVScroll;
+        protected HorizontalScrollView mHScroll;
 
         public override bool OnTouchEvent(MotionEvent ev)
         {

@@ -71,9 +71,11 @@ namespace garderen.Droid.Adapters
                     else if (item.UserDetail.BirthCity != null)
                         cityName = $"{item.UserDetail.BirthCity.Name} ({item.UserDetail.BirthCity.Province.Name})";
 
-                    // Without UserDetail the text is not cleared, so a recycled view can keep the
-                    // previous patient's city.
                     patientHolder.BirthCity.Text = cityName;
+                }
+                else
+                {
+                    patientHolder.BirthCity.Text = string.Empty;
                 }
             }
         }

@@ -57,9 +57,10 @@ namespace garderen.Droid.Fragments
 		/// <param name="showAlert">If set to <c>true</c> show alert.</param>
 		public void ManageError(System.Exception exception, string title = null, bool showAlert = true, bool manageUnauthorized = true)
 		{
-			// The host activity must be a BaseActivity for this call.
+			// The host activity must be a BaseActivity for this call; skipped when detached, as in
+			// SetLoading.
 			Logger.Info("Enter");
-			(this.Activity as BaseActivity).ManageError(exception, title, showAlert, manageUnauthorized);
+			(this.Activity as BaseActivity)?.ManageError(exception, title, showAlert, manageUnauthorized);
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace garderen.Droid.Helpers
             }
         }
 
-        public static void ScanTaxCode(Fragment fragment)
+        public static void ScanTaxCode(Android.Support.V4.App.Fragment fragment)
         {
             Logger.Info("Enter");
 

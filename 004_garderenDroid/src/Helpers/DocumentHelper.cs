@@ -43,9 +43,17 @@ namespace garderen.Droid.Helpers
                 else if (IsDownloadsDocument(uri))
                 {
                     string id = DocumentsContract.GetDocumentId(uri);
-                    // The document id is parsed as a long, so a non-numeric id makes
-                    // Convert.ToInt64 throw here.
-                    Android.Net.Uri contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
+                    // A "raw:" id is the file's path itself; any other id that is not a number is
+                    // not recognised.
+                    if (id.StartsWith("raw:"))
+                    {
+                        return id.Substring(4);
+                    }
+                    if (!long.TryParse(id, out long downloadId))
+                    {
+                        return null;
+                    }
+                    Android.Net.Uri contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), downloadId);
                     return GetDataColumn(context, contentUri, null, null);
                 }
                 // MediaProvider
@@ -55,8 +63,7 @@ namespace garderen.Droid.Helpers
                     string[] split = docId.Split(':');
                     string type = split[0];
 
-                    // If the type is not image, video or audio, contentUri stays null and is
-                    // passed on as is.
+                    // A type other than image, video or audio is not recognised and gives null.
                     Android.Net.Uri contentUri = null;
                     if ("image".Equals(type.ToLower()))
                     {
@@ -69,6 +76,10 @@ namespace garderen.Droid.Helpers
                     else if ("audio".Equals(type.ToLower()))
                     {
                         contentUri = MediaStore.Audio.Media.ExternalContentUri;
+                    }
+                    else
+                    {
+                        return null;
                     }
 
                     // The selection argument is the id part after the colon, matched against the

@@ -275,13 +275,18 @@ namespace garderen.Droid.Helpers
 
         private static Bitmap ManageGalleryResultSdkGreater19(Uri uri, Activity activity)
         {
-            // The descriptor is not closed if decoding throws.
             ParcelFileDescriptor parcelFileDescriptor = activity.ContentResolver.OpenFileDescriptor(uri, "r");
             Java.IO.FileDescriptor fileDescriptor = parcelFileDescriptor.FileDescriptor;
 
-            Bitmap bitmap = DecodeFromDescriptorAndResize(fileDescriptor, 512, 512);
-
-            parcelFileDescriptor.Close();
+            Bitmap bitmap;
+            try
+            {
+                bitmap = DecodeFromDescriptorAndResize(fileDescriptor, 512, 512);
+            }
+            finally
+            {
+                parcelFileDescriptor.Close();
+            }
 
             return bitmap;
         }

@@ -361,9 +361,8 @@ namespace garderen.Droid.Helpers
         }
 
         /// <summary>
-        /// With addToStack set to false, the child back stack is cleared first, but the new
-        /// fragment is still added to the stack. Because of this, a back press can remove it and
-        /// leave the container empty.
+        /// With addToStack set to false, the child back stack is cleared first and the new fragment
+        /// is not added to the stack, so a back press does not remove it.
         /// </summary>
         public static void ShowChildFragment(Android.Support.V4.App.Fragment parent, int containerId, Android.Support.V4.App.Fragment fragment, bool addToStack, bool duplicates = false)
         {
@@ -390,8 +389,7 @@ namespace garderen.Droid.Helpers
             {
                 ClearBackStack(parent);
 
-                transaction.Replace(containerId, fragment)
-                .AddToBackStack(null);
+                transaction.Replace(containerId, fragment);
             }
 
             // A plain commit is used here, unlike in ShowFragment, so it throws if it runs after
@@ -603,8 +601,7 @@ namespace garderen.Droid.Helpers
 
         /// <summary>
         /// The picker starts from the field's current value when it parses as a time, and from the
-        /// current time otherwise. When parsing fails, TryParse leaves the time as zero, so the
-        /// picker opens at 00:00.
+        /// current time otherwise.
         /// </summary>
         public static void ShowTimePickerOnClick(EditText editText)
         {
@@ -612,9 +609,9 @@ namespace garderen.Droid.Helpers
             {
                 TimeSpan ts = DateTime.Now.TimeOfDay;
 
-                if (!string.IsNullOrEmpty(editText.Text))
+                if (!string.IsNullOrEmpty(editText.Text) && TimeSpan.TryParse(editText.Text, CultureInfo.InvariantCulture, out var parsed))
                 {
-                    TimeSpan.TryParse(editText.Text, CultureInfo.InvariantCulture, out ts);
+                    ts = parsed;
                 }
 
                 TimePickerDialog dialog = new TimePickerDialog(editText.Context,

@@ -68,6 +68,9 @@ namespace garderen.Droid.Utility
                     // Month is clamped to 1 through 12 and the year to 1900 through 2100 before
                     // the day is checked.
                     mon = mon < 1 ? 1 : mon > 12 ? 12 : mon;
+                    // The day is set to 1 first, so today's day of month cannot roll the calendar
+                    // into the next month.
+                    cal.Set(CalendarField.DayOfMonth, 1);
                     cal.Set(CalendarField.Month, mon - 1);
                     year = (year < 1900) ? 1900 : (year > 2100) ? 2100 : year;
                     cal.Set(CalendarField.Year, year);
