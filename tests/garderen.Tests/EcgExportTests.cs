@@ -127,7 +127,7 @@ namespace garderen.Tests
         public EcgPdfRulesTests() => App.Start();
 
         [Theory]
-        [InlineData(6, 10.4, false, 1)]
+        [InlineData(6, 10.4, false, 2)]
         [InlineData(6, 10, true, 2)]
         public void PdfPagesAreTenSecondSlicesOfUpToSixLeadsThenTheReports(int leads, double seconds, bool withReports, int pages)
         {

@@ -137,6 +137,18 @@ namespace garderen.Tests
         }
 
         [Fact]
+        public void TheReviewCountsAPageForTheTailOfTheTrace()
+        {
+            App.Start();
+            // 17.4 s at 4.32 s per page (1080 px at 25 mm/s) needs a fifth page for its last 0.12 s.
+            var lead = Enumerable.Range(0, 8700).Select(i => Beat(i, 60, 500) / 1000.0).ToArray();
+            EcgRealTimeHelper.Instance.EcgData = new EcgData { NumberOfSignals = 2, SamplesPerSecond = 500, NumberOfSamples = 8700, Waves = new[] { lead, lead } };
+            Host.Current.StartActivity(new Intent(Host.Current, typeof(EcgActivity)).PutExtra(EcgActivity.INTENT_ECG_DATA_FROM_REAL_TIME_KEY, true));
+
+            Assert.True(Host.WaitFor(() => Host.Current is EcgActivity && App.View<TextView>(Resource.Id.page_indiricator_textview).Text == "Page 1 of 5"));
+        }
+
+        [Fact]
         public void RecordingWithoutTheDongleSaysTheDeviceIsNotFound()
         {
             StartWithUsbEcg(Enable.No);

@@ -113,9 +113,9 @@ namespace garderen.Droid.Helpers
             // 1000 px at 250 px/s gives 4.00 s per page.
             var secondsForPage = Math.Round(availableViewWidth / mPixelPerSec, 2);
 
-            // Rounds the length to whole seconds, so a 10.4 s trace counts as 10 s and a short
-            // tail can fall off the page count.
-            var totalSeconds = Math.Round((double)EcgMetaData.NumberOfSamples / EcgMetaData.SamplesPerSecond);
+            // Keeps the fractional length, so a 10.4 s trace counts as 10.4 s and its tail gets a
+            // page.
+            var totalSeconds = (double)EcgMetaData.NumberOfSamples / EcgMetaData.SamplesPerSecond;
 
             int totalPages = (int)Math.Ceiling(totalSeconds / secondsForPage);
 
@@ -159,7 +159,7 @@ namespace garderen.Droid.Helpers
             Logger.Debug("Start samples index: {0}, End samples index: {1}", startIndex, endIndex);
 
             Logger.Debug("Number of samples: {0}", EcgMetaData.NumberOfSamples);
-            var totalSeconds = Math.Round((double)EcgMetaData.NumberOfSamples / EcgMetaData.SamplesPerSecond);
+            var totalSeconds = (double)EcgMetaData.NumberOfSamples / EcgMetaData.SamplesPerSecond;
 
             int totalPages = (int)Math.Ceiling(totalSeconds / secondsForPage);
             Logger.Debug("Total seconds: {0}, Total pages: {1}", totalSeconds, totalPages);
@@ -443,8 +443,8 @@ namespace garderen.Droid.Helpers
 
             PointStruct lastPoint = new PointStruct();
             // Sizes the buffer from the first lead and reuses it for all leads. This assumes every
-            // lead has the same sample count and at least one point.
-            float[] linesCoordinate = new float[(Points[0].Count - 1) * 4];
+            // lead has the same sample count; an empty page gets an empty buffer.
+            float[] linesCoordinate = new float[Math.Max(0, Points[0].Count - 1) * 4];
 
             for (int s = 0; s < Points.Length; s++)
             {
