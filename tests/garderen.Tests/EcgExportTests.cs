@@ -102,7 +102,7 @@ namespace garderen.Tests
             Assert.Equal("application/octet-stream", Downloads.Single().MimeType);
             var lines = File.ReadAllLines(Downloads.Single().Path);
             Assert.Subset(lines.ToHashSet(), new HashSet<string> { "PatientID=74d1b927-9cee-4ad3-a93b-4552f077f384", "FirstName=Mario",
-                "LastName=Rossi", "Gender=Male", "BirthDate=1970-05-12", "Height=175 Centimeters", "Weight=72 Kilogram", "NrLeads=12" });
+                "LastName=Rossi", "Gender=Male", "BirthDate=1970-05-12", "Height=175 Centimeters", "Weight=72 Kilogram", "AVM=0.001", "NrLeads=12" });
             var leads = lines.Where(l => l.StartsWith("Lead=")).Select(l => l.Substring(5).Split(';')).ToList();
             Assert.Equal(Constants.LEAD_NAMES, leads.Select(l => l[0]));
             Assert.All(leads, l => Assert.Equal(12000, l[3].Split(',').Length));

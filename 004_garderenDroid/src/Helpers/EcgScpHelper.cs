@@ -22,7 +22,7 @@ namespace garderen.Droid.Helpers
         /// Stored as the signals' RhythmAVM so readers of the file can scale the short samples
         /// back.
         /// </summary>
-        private const double RHYTHM_AVM = 2.5; //Millivolts/LSB of the rhythm data
+        private const double RHYTHM_AVM = 0.001; //Millivolts/LSB of the rhythm data
         private const string SCP_ECG_FORMAT = "SCP-ECG";
         readonly Dictionary<int, int> mLeadTypeDic;
 
