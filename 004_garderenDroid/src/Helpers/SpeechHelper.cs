@@ -80,9 +80,9 @@ namespace garderen.Droid.Helpers
 
                 if (tts != null)
                 {
-                    // The tts field is not cleared, so StartSpeechRecognizer will not rebuild a
-                    // shut-down engine.
+                    // The tts field is cleared, so StartSpeechRecognizer rebuilds the engine.
                     tts.Shutdown();
+                    tts = null;
                 }
             }
             catch (Exception ex)
@@ -140,8 +140,8 @@ namespace garderen.Droid.Helpers
             mContext.RunOnUiThread(() =>
             {
                 // Flush drops any utterance still queued or playing; the utteranceId is what
-                // OnDone later hands back.
-                tts.Speak(text, QueueMode.Flush, null, utteranceId);
+                // OnDone later hands back. After Shutdown nothing is spoken until a restart.
+                tts?.Speak(text, QueueMode.Flush, null, utteranceId);
             });
         }
 
@@ -180,12 +180,14 @@ namespace garderen.Droid.Helpers
 
         /// <summary>
         /// Only no-match and timeout errors restart listening, keeping the recognizer in a
-        /// continuous loop; other errors end it.
+        /// continuous loop; other errors end it. Either way the music volume muted at the start is
+        /// restored, as an error may come before OnReadyForSpeech.
         /// </summary>
         public void OnError([GeneratedEnum] SpeechRecognizerError error)
         {
             Logger.Debug("Enter");
 
+            MuteAudio(false);
             if (mRestartSpeechRecognizerOnError)
             {
                 if (error == SpeechRecognizerError.NoMatch || error == SpeechRecognizerError.SpeechTimeout)
