@@ -215,10 +215,15 @@ namespace garderen.Tests
             Assert.IsType<DownloadMedicalReportActivity>(Host.Current);
         }
 
-        [Fact]
-        public void ThePatientDownloadsTheMedicalReportAndOpensItsFolder()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ThePatientDownloadsTheMedicalReportAndOpensItsFolder(bool sessionExpired)
         {
             SignIn("patient", "patient");
+            if (sessionExpired)
+                lock (server.Store)
+                    server.Store.Sessions.Clear();
             OpenMedicalReport();
 
             var done = App.View<TextView>(Resource.Id.textView);
@@ -227,7 +232,7 @@ namespace garderen.Tests
             Assert.StartsWith(System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download", "Report_Rossi_Mario_"), path);
             lock (server.Store)
                 Assert.Equal(server.Store.MedicalReportFiles["report-1"], File.ReadAllBytes(path));
-            Assert.Contains(DownloadManager.FromContext(Host.Current).CompletedDownloads, d => d.Path == path);
+            Assert.Single(DownloadManager.FromContext(Host.Current).CompletedDownloads, d => d.Path == path);
 
             // The path is a link to the download folder, handed to a viewer.
             var link = ((ISpanned)done.TextFormatted).GetSpans(0, done.Text.Length, null).OfType<Android.Text.Style.ClickableSpan>().Single();
@@ -237,27 +242,35 @@ namespace garderen.Tests
             Assert.Equal(System.IO.Path.GetDirectoryName(path), Host.Current.Intent.Data.ToString());
         }
 
-        [Fact]
-        public void AReportTheServerLacksShowsTheErrorAndLeavesNoFile()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AReportTheServerLacksOrSendsLateShowsTheErrorAndLeavesNoFile(bool late)
         {
             byte[] pdf;
             lock (server.Store)
             {
                 pdf = server.Store.MedicalReportFiles["report-1"];
-                server.Store.MedicalReportFiles.Remove("report-1");
+                if (!late)
+                    server.Store.MedicalReportFiles.Remove("report-1");
             }
             try
             {
                 SignIn("patient", "patient");
+                // Holding the store keeps the server from answering within the app's 10 s wait.
+                if (late)
+                    System.Threading.Monitor.Enter(server.Store);
                 OpenMedicalReport();
 
-                Assert.True(Host.WaitFor(() => Host.Last<Dialog>() != null));
+                Assert.True(Host.WaitFor(() => Host.Last<Dialog>() != null, 20000));
                 Assert.Equal(App.Text(Resource.String.generic_error), Host.Last<Dialog>().Message);
                 Assert.Empty(Directory.GetFiles(System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download")));
                 Assert.Empty(DownloadManager.FromContext(Host.Current).CompletedDownloads);
             }
             finally
             {
+                if (System.Threading.Monitor.IsEntered(server.Store))
+                    System.Threading.Monitor.Exit(server.Store);
                 lock (server.Store)
                     server.Store.MedicalReportFiles["report-1"] = pdf;
             }

@@ -153,33 +153,34 @@ namespace garderen.Droid.Activities
             Logger.Info("Enter");
 
             // The download runs on a worker thread, so the login and error handling in the catches
-            // start from that thread too.
+            // start from that thread too. A failed download deletes the partial file.
+            var loginRenewed = false;
             await Task.Run(async () =>
             {
                 try
                 {
                     var fStream = await garderen.Network.Services.GetFileStreamAsync(api);
-                    var fileStream = System.IO.File.Create(path);
-                    await fStream.CopyToAsync(fileStream);
-                    // The file is closed only on success; an exception during the copy leaves the
-                    // stream open and the partial file on disk.
-                    fileStream.Close();
+                    using (var fileStream = System.IO.File.Create(path))
+                    {
+                        await fStream.CopyToAsync(fileStream);
+                    }
                 }
                 catch (System.Net.WebException webEx)
                 {
+                    File.Delete(path);
                     bool isOnline = await NetworkHelper.IsOnline();
 
                     if (!isOnline)
                     {
                         // Offline with LoginNeeded sends the user to login; LoginRenewed
-                        // retries with no limit on attempts.
+                        // retries once this attempt is over, with no limit on attempts.
                         if (NetworkHelper.GetLatestState() == NetworkStates.LoginNeeded)
                         {
                             UIHelper.ShowLoginActivity(this);
                         }
                         else if (NetworkHelper.GetLatestState() == NetworkStates.LoginRenewed)
                         {
-                            await DoDownloadAsync(api, fileName, path);
+                            loginRenewed = true;
                         }
                         else
                         {
@@ -193,10 +194,17 @@ namespace garderen.Droid.Activities
                 }
                 catch (Exception e)
                 {
+                    File.Delete(path);
                     ManageError(e);
                 }
 
             });
+
+            if (loginRenewed)
+            {
+                await DoDownloadAsync(api, fileName, path);
+                return;
+            }
 
             // A missing file means the download failed and was already reported, so no entry is
             // registered.

@@ -58,8 +58,8 @@ namespace garderen.Droid.Service
             // export runs.
             exportHelper.OnExportPage += MExportHelper_OnExportPage;
 
-            // The method is async void, so the framework sees OnHandleIntent return at the first
-            // await and may stop the service before the export completes.
+            // Export draws and writes on this worker thread and returns a finished task, so the
+            // await completes before OnHandleIntent returns and the service stops.
             await exportHelper.DoExport(path);
 
 
