@@ -658,6 +658,8 @@ namespace garderen.Droid.Helpers
             AlertDialog.Builder alertDialog = new AlertDialog.Builder(context);
             alertDialog.SetMessage(message);
             alertDialog.SetView(timeEditText);
+            // Only OK closes it, so a caller waiting for the time always gets one.
+            alertDialog.SetCancelable(false);
             alertDialog.SetPositiveButton(Resource.String.ok, (object sender, DialogClickEventArgs e) =>
             {
                 callback(defaultTime.Value);
