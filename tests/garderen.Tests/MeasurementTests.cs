@@ -114,7 +114,8 @@ namespace garderen.Tests
 
         /// <summary>
         /// From the category screen, starts the Bluetooth measurement with a stand-in sensor of the
-        /// category's service in range, and pushes the packets ("x10" after a packet repeats it).
+        /// category's service in range, and pushes the packets ("x10" after a packet repeats it;
+        /// packets joined by "," come before the app's UI thread runs).
         /// </summary>
         static void Measure(string code, string packets)
         {
@@ -128,7 +129,8 @@ namespace garderen.Tests
             {
                 var parts = packet.Split('x');
                 for (int i = 0; i < (parts.Length > 1 ? int.Parse(parts[1]) : 1); i++)
-                    sensor.Push(characteristic, Hex(parts[0].Trim()));
+                    foreach (var together in parts[0].Split(','))
+                        sensor.Push(characteristic, Hex(together.Trim()));
                 Host.RunUntilIdle();
             }
         }
@@ -176,6 +178,7 @@ namespace garderen.Tests
         [InlineData("TEMP", "05 DA 03 00 FF 02", "temp=37")]
         [InlineData("SPO2", "81 48 61 05 x5|81 FF 7F 00|81 49 62 05 x9", "")]
         [InlineData("SPO2", "81 48 61 05 x5|81 FF 7F 00|81 49 62 05 x10", "oxpulse=73 spo2=98")]
+        [InlineData("SPO2", "81 48 61 05, 80 0A 0B 0C 0D 0E 0F 10 11 12 13 x10", "oxpulse=72 spo2=97")]
         [InlineData("BLPR", "00 40|00 96", "")]
         [InlineData("BLPR", "01 00 10 00 0B 00 00 00 3C", "sys=120.01 dia=82.51 pulse=60")]
         [InlineData("WGHT", "00 00 00 C8 x10", "weight=20")]

@@ -79,11 +79,13 @@ namespace garderen.Droid.Bluetooth
             if (characteristic != null)
             {
                 byte[] data = characteristic.GetValue();
-                // The characteristic object is passed on, not the byte array copied here, so the
-                // receiver reads whatever value it holds when the post runs.
+                // The next notification overwrites the characteristic's value, maybe before this
+                // post runs, so the receiver gets a characteristic of its own holding this value.
+                var received = new BluetoothGattCharacteristic(characteristic.Uuid, characteristic.Properties, characteristic.Permissions);
+                received.SetValue(data);
                 new Handler(Looper.MainLooper).Post(() =>
                 {
-                    mReceiver.OnCharacteristicChanged(characteristic);
+                    mReceiver.OnCharacteristicChanged(received);
                 });
             }
         }

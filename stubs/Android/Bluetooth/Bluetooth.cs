@@ -21,6 +21,9 @@ namespace Android.Bluetooth
 
     public enum GattFormat { Float = 52 }
 
+    [Flags]
+    public enum GattPermission { }
+
     public class BluetoothManager : Java.Lang.Object
     {
         BluetoothManager() { }
@@ -271,6 +274,10 @@ namespace Android.Bluetooth
             this.descriptors = descriptors;
         }
 
+        /// <summary>A characteristic the app makes itself: no descriptors, no value until SetValue.</summary>
+        public BluetoothGattCharacteristic(UUID uuid, GattProperty properties, GattPermission permissions)
+            : this(uuid, properties, new List<BluetoothGattDescriptor>()) { Permissions = permissions; }
+
         internal byte[] Value { get; set; }
         internal bool NotificationsOn { get; set; }
 
@@ -279,9 +286,11 @@ namespace Android.Bluetooth
 
         public UUID Uuid { get; }
         public GattProperty Properties { get; }
+        public GattPermission Permissions { get; }
         public IList<BluetoothGattDescriptor> Descriptors => descriptors.ToList();
         public BluetoothGattDescriptor GetDescriptor(UUID uuid) => descriptors.FirstOrDefault(d => d.Uuid.Equals(uuid));
         public byte[] GetValue() => Value;
+        public bool SetValue(byte[] value) { Value = value; return true; }
 
         /// <summary>An IEEE-11073 32-bit FLOAT at offset (24-bit mantissa, 8-bit exponent), or null past the value's end.</summary>
         public Java.Lang.Float GetFloatValue(GattFormat formatType, int offset)
