@@ -180,7 +180,8 @@ namespace garderen.Tests
         [InlineData("SPO2", "81 48 61 05 x5|81 FF 7F 00|81 49 62 05 x10", "oxpulse=73 spo2=98")]
         [InlineData("SPO2", "81 48 61 05, 80 0A 0B 0C 0D 0E 0F 10 11 12 13 x10", "oxpulse=72 spo2=97")]
         [InlineData("BLPR", "00 40|00 96", "")]
-        [InlineData("BLPR", "01 00 10 00 0B 00 00 00 3C", "sys=120.01 dia=82.51 pulse=60")]
+        [InlineData("BLPR", "05 00 10 00 0B 00 00 00 3C", "sys=120.01 dia=82.51 pulse=60")]
+        [InlineData("BLPR", "00 00 80 00 52 00 61", "sys=128 dia=82")]
         [InlineData("WGHT", "00 00 00 C8 x10", "weight=20")]
         [InlineData("WGHT", "00 01 A3 AF 1C 52 FF 00 1E 0F A0 09 16 44 06 A4 x10", "weight=72.5 fat=0 bone=3 water=57")]
         [InlineData("GLCS", "00 00 5A 00 C8", "glucose=5 chol=5.18")]
@@ -196,8 +197,8 @@ namespace garderen.Tests
             Assert.Equal(values.Count > 0 ? ViewStates.Visible : ViewStates.Gone, App.View<Button>(Resource.Id.startMeasurement_save).Visibility);
             var shown = Shown();
             Assert.All(values, v => Assert.Equal(v.Value, shown[v.Key]));
-            if (code == "GLCS")
-                Assert.Equal(values.Keys.OrderBy(k => k), shown.Keys.OrderBy(k => k));
+            if (code is "GLCS" or "BLPR")
+                Assert.Equal(values.Keys.OrderBy(k => k), shown.Keys.Except(new[] { Types["map"] }).OrderBy(k => k));
         }
 
         [Fact]

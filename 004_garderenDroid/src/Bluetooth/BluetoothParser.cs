@@ -91,11 +91,13 @@ namespace garderen.Droid.Bluetooth
                     distolicString, Android.Resource.Style.TextAppearanceLarge);
 
                 // Dictionary.Add throws on a duplicate key, so the three measurement types must
-                // resolve to different objects.
+                // resolve to different objects. The pulse is a reading only when the packet flags
+                // and holds it.
                 Dictionary<MeasurementType, decimal> data1 = new Dictionary<MeasurementType, decimal>();
                 data1.Add(measurementTypeSystolic, systolic);
                 data1.Add(measurementTypeDiastolic, diastolic);
-                data1.Add(measurementTypeHeartRate, pulse);
+                if (hasPulseRate && data.Length > 8)
+                    data1.Add(measurementTypeHeartRate, pulse);
                 mCallback.OnBluetoothParserFinished(data1, true);
             }
         }

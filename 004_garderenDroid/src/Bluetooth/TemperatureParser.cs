@@ -44,9 +44,6 @@ namespace garderen.Droid.Bluetooth
                 Dictionary<MeasurementType, decimal> values = new Dictionary<MeasurementType, decimal>();
 
                 MeasurementType temperatureType = SharedData.GetMeasurementTypeByID("6b5d01f7-38ff-4c33-b24b-655c39e5d3d2");
-                // Added before the null check, so a missing type still throws here when
-                // Dictionary.Add gets a null key.
-                values.Add(temperatureType, temperature);
 
                 BluetoothHelper.TemperatureTypes temperatureLocation = 0;
                 if (isTempTypePresent && bytes.Length > 5)
@@ -59,6 +56,7 @@ namespace garderen.Droid.Bluetooth
 
                 if (temperatureType != null)
                 {
+                    values.Add(temperatureType, temperature);
                     temperature = temperatureType.ConvertValue(temperature);
 
                     mCallback.OnBluetoothParserProgress(100, 1000, (int)BluetoothHelper.ProgressType.Determinate);
