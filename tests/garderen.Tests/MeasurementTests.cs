@@ -144,19 +144,23 @@ namespace garderen.Tests
             .Select(v => v.Split('=')).ToDictionary(v => Types[v[0]], v => decimal.Parse(v[1], CultureInfo.InvariantCulture));
 
         [Theory]
-        [InlineData("TEMP", "00 70 01 00 FF", "temp=36.8")]
+        [InlineData("TEMP", "00 70 01 00 FF", "temp=36.8", false, true)]
         [InlineData("SPO2", "81 48 61 05 x10", "oxpulse=72 spo2=97", true)]
         [InlineData("BLPR", "00 40|00 96|04 00 80 00 52 00 61 00 42", "sys=128 dia=82 pulse=66")]
         [InlineData("WGHT", "00 01 A3 AF 1C 52 05 DC 1E 0F A0 09 16 44 06 A4 x10", "weight=72.5 fat=15 visceral=9")]
-        public void ASensorMeasuresAndTheResultIsSaved(string code, string packets, string expected, bool bluetoothOff = false)
+        public void ASensorMeasuresAndTheResultIsSaved(string code, string packets, string expected, bool bluetoothOff = false, bool bandFirst = false)
         {
             SignIn(server.Url, "patient", "patient");
             OpenCategory(code);
             // With Bluetooth off, the user allows the system's request to turn it on.
             BluetoothHost.Enabled = !bluetoothOff;
             BluetoothHost.AllowsEnable = true;
+            // A heart rate band, without the category's service, is found first: it is tried, then let go.
+            var band = bandFirst ? BluetoothHost.AddLePeripheral("Band", "00:1A:7D:DA:71:14", new LeService("0000180d-0000-1000-8000-00805f9b34fb",
+                new LeCharacteristic("00002a37-0000-1000-8000-00805f9b34fb", GattProperty.Notify))) : null;
             Measure(code, packets);
             Assert.True(Host.WaitFor(() => App.View<Button>(Resource.Id.startMeasurement_save).Visibility == ViewStates.Visible));
+            Assert.False(band?.IsConnected ?? false);
             Assert.Null(Host.Last<Dialog>());
             Assert.Equal(ViewStates.Visible, App.View<RelativeLayout>(Resource.Id.startMeasurement_layout_measurement).Visibility);
             Assert.Subset(Shown().ToHashSet(), Values(expected).ToHashSet());

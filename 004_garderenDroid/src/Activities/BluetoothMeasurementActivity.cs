@@ -647,6 +647,11 @@ namespace garderen.Droid.Activities
             try
             {
                 mGattCallback = new BluetoothCallback(this);
+                // The client of the device tried before is closed, so its connection is released.
+                if (mBluetoothGatt != null)
+                {
+                    mBluetoothGatt.Close();
+                }
                 // A reference comparison. It only matches when the very same BluetoothDevice
                 // object comes back. mPreviousDevice is never set in this class.
                 if (device == mPreviousDevice)

@@ -151,6 +151,9 @@ namespace Android.Devices
 
         internal bool InRange { get; private set; } = true;
 
+        /// <summary>Whether an app holds a GATT connection to the peripheral (one not disconnected or closed).</summary>
+        public bool IsConnected { get { lock (connections) return connections.Count > 0; } }
+
         /// <summary>Whether a connected app has enabled notifications or indications in the characteristic's CCCD.</summary>
         public bool IsSubscribed(string characteristicUuid)
         {
