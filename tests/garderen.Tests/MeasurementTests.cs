@@ -177,6 +177,21 @@ namespace garderen.Tests
             }
         }
 
+        /// <summary>With location off, a scan waits for it: the user is asked to turn it on, whether or not the app held the location permission before.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WithLocationOffTheScanAsksToTurnItOn(bool grantedBefore)
+        {
+            SignIn(server.Url, "patient", "patient");
+            OpenCategory("TEMP");
+            LocationHost.On = false;
+            Host.GrantedPermissions = grantedBefore ? null : new HashSet<string>();
+            App.Tap(Resource.Id.measurementCategory_startMeasurement);
+
+            Assert.Equal(App.Text(Resource.String.enable_location_service), Host.Last<Dialog>()?.Message);
+        }
+
         /// <summary>The parsers' byte rules, for a user who weighs in pounds: the values they give, none while unfinished.</summary>
         [Theory]
         [InlineData("TEMP", "05 DA 03 00 FF 02", "temp=37")]

@@ -526,7 +526,7 @@ namespace garderen.Droid.Activities
                 if (requestCode == REQUEST_ACCESS_COARSE_LOCATION)
                 {
                     Logger.Info("Access coarse location granted");
-                    DoScanBluetoothDevices();
+                    CheckLocationService();
                 }
             }
             catch (Exception ex)

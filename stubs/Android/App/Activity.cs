@@ -1,5 +1,5 @@
 // Stand-in of Android.App.Activity and Application for the Android host stand-in: the lifecycle the
-// host runs, for-result starts, permissions (always granted) and the content view.
+// host runs, for-result starts, permissions (the user grants them when asked) and the content view.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -96,9 +96,10 @@ namespace Android.App
                 Host.Post(action);
         }
 
-        /// <summary>Permissions are granted: the result comes back on the UI loop.</summary>
+        /// <summary>The user grants the permissions: the result comes back on the UI loop.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
+            Host.GrantedPermissions?.UnionWith(permissions);
             var grants = Array.ConvertAll(permissions, _ => Permission.Granted);
             Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, grants));
         }

@@ -37,6 +37,12 @@ namespace Android.App
 
         public static Activity Current => stack.LastOrDefault();
 
+        /// <summary>
+        /// The runtime permissions the user has granted; null (the default) when all are. A run sets
+        /// an empty set to have each one granted only when the app asks for it.
+        /// </summary>
+        public static HashSet<string> GrantedPermissions { get; set; }
+
         /// <summary>Dialogs, toasts, snackbars and notifications shown, oldest first.</summary>
         public static List<object> Shown { get; } = new List<object>();
 
@@ -57,6 +63,8 @@ namespace Android.App
             Android.Devices.NetworkHost.Reset();
             Android.Devices.BarcodeScanner.Reset();
             Android.Devices.MediaApps.Reset();
+            Android.Devices.LocationHost.Reset();
+            GrantedPermissions = null;
             // A phone always has a battery state: full and unplugged until a run sets another.
             SetSticky(new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraLevel, 100)
                 .PutExtra(Android.OS.BatteryManager.ExtraScale, 100).PutExtra(Android.OS.BatteryManager.ExtraPlugged, 0));

@@ -1,5 +1,5 @@
-// Stand-in of Android.Locations for the Android host stand-in: location is on, with the GPS and
-// network providers.
+// Stand-in of Android.Locations for the Android host stand-in: with location on (LocationHost), the
+// GPS and network providers are enabled.
 using System.Collections.Generic;
 
 namespace Android.Locations
@@ -11,6 +11,7 @@ namespace Android.Locations
         public static string GpsProvider => "gps";
         public static string NetworkProvider => "network";
 
-        public IList<string> GetProviders(bool enabledOnly) => new List<string> { "passive", GpsProvider, NetworkProvider };
+        public IList<string> GetProviders(bool enabledOnly) =>
+            enabledOnly && !Android.Devices.LocationHost.On ? new List<string> { "passive" } : new List<string> { "passive", GpsProvider, NetworkProvider };
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in of Android.Support.V4.Content for the Android host stand-in: permissions are granted,
-// colours come from the app's resources, a FileProvider Uri names the file under its root path.
+// Stand-in of Android.Support.V4.Content for the Android host stand-in: permissions as the host
+// grants them, colours come from the app's resources, a FileProvider Uri names the file under its
+// root path.
 using System.Linq;
 using Android.Content;
 using Android.Content.PM;
@@ -8,7 +9,8 @@ namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        public static Permission CheckSelfPermission(Context context, string permission) => Permission.Granted;
+        public static Permission CheckSelfPermission(Context context, string permission) =>
+            Android.App.Host.GrantedPermissions == null || Android.App.Host.GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
 
         public static int GetColor(Context context, int id) => context.Resources.GetColor(id).ToArgb();
     }
