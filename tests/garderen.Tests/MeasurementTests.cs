@@ -311,6 +311,29 @@ namespace garderen.Tests
         }
 
         [Fact]
+        public void BackOnTheCategoriesATapOpensTheCategoryShownAfterOneIsHiddenInThePreferences()
+        {
+            SignIn(server.Url, "patient", "patient");
+            OpenCategory("TEMP");
+            // The user unticks blood pressure in the preferences and goes back without saving.
+            Host.Current.FindViewById<Android.Support.Design.Widget.NavigationView>(Resource.Id.nav_view).SelectItem(Resource.Id.nav_preferences);
+            Host.RunUntilIdle();
+            var preferences = App.View<RecyclerView>(Resource.Id.preferences_recyclerView);
+            preferences.BindItem(((CheckableMeasurementCategoryAdapter)preferences.GetAdapter()).MeasurementCategories.FindIndex(c => c.Code == "BLPR")).ItemView.PerformClick();
+            Host.Current.OnBackPressed();
+            Host.RunUntilIdle();
+            Host.Current.OnBackPressed();
+            Host.RunUntilIdle();
+
+            var grid = App.View<RecyclerView>(Resource.Id.measurementCategories_recyclerView);
+            var shown = ((MeasurementCategoryAdapter)grid.GetAdapter()).MeasurementCategories;
+            Assert.DoesNotContain(shown, c => c.Code == "BLPR");
+            grid.BindItem(shown.FindIndex(c => c.Code == "TEMP")).ItemView.PerformClick();
+            Host.RunUntilIdle();
+            Assert.Equal(Category("TEMP").TranslatedName, App.View<TextView>(Resource.Id.toolbar_title).Text);
+        }
+
+        [Fact]
         public void BloodPressureIsEnteredByHand()
         {
             SignIn(server.Url, "patient", "patient");

@@ -50,8 +50,8 @@ namespace garderen.Droid.Fragments
 
             View view = inflater.Inflate(Resource.Layout.MeasurementCategoriesFragment, container, false);
 
-            // The visible categories are read again on every view creation, but the reused adapter
-            // and click handler keep the list captured at first creation.
+            // The visible categories are read again on every view creation, and the reused adapter
+            // is given them, so the grid and the click handler index the same list.
             categories = UserPreferences.Instance.GetVisibleMeasurementCategories();
 
             try
@@ -67,7 +67,7 @@ namespace garderen.Droid.Fragments
                     Logger.Debug("mAdapter created");
 
                     Logger.Debug("mAdapter setting item click event");
-                    // The handler indexes the categories list captured with the adapter. It uses
+                    // The handler indexes the categories list the adapter shows. It uses
                     // the same three ids as PatientHomeFragment, but here the first opens the ECG
                     // list, the second opens the ABPM activity and the third does nothing.
                     mAdapter.ItemClick += (object sender, int position) =>
@@ -92,6 +92,7 @@ namespace garderen.Droid.Fragments
                         ShowFragment(MeasurementCategoryFragment.NewInstance(categories[position]));
                     };
                 }
+                mAdapter.MeasurementCategories = categories;
 
                 mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.measurementCategories_recyclerView);
                 mRecyclerView.SetAdapter(mAdapter);
