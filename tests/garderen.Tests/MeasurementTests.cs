@@ -403,6 +403,16 @@ namespace garderen.Tests
             Assert.Equal(81.5m, Queue().Single().MeasurementValues[0].Value);
             var cached = OfflineHelper.Get<List<Measurement>>($"LAST_MEASUREMENTS_BY_CATEGORY_{Category("WGHT").Id}_AND_USER_{patient}");
             Assert.Equal(new[] { 80m, 81.5m }, cached.Select(m => m.MeasurementValues[0].Value));
+            // A category not opened before shows, offline, the latest values the dashboard kept.
+            Idle();
+            foreach (var _ in new[] { "categories", "dashboard" })
+            {
+                Host.Current.OnBackPressed();
+                Idle();
+            }
+            OpenCategory("BLPR");
+            Assert.Equal(128m, ((MeasurementValueAdapter)App.View<RecyclerView>(Resource.Id.measurementCategory_recyclerView).GetAdapter())
+                .MeasurementValues?.Single(v => v.MeasurementType.Id == Types["sys"]).Value);
 
             var up = Off(() => ServerStandIn.StartAsync());
             try

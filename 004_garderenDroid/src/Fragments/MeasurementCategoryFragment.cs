@@ -401,10 +401,10 @@ namespace garderen.Droid.Fragments
                         UIHelper.ShowServicesUnavailable(this);
 
                         lastMeasurement = OfflineHelper.GetLastMeasurementByCategory(MeasurementCategory);
-                        measurements = OfflineHelper.Get<List<Measurement>>(string.Format("LAST_MEASUREMENTS_BY_CATEGORY_{0}_AND_USER_{1}", MeasurementCategory.Id, UserHelper.CurrentUser.Id));
-                        // The offline latest measurement is added if missing and the list is
-                        // sorted by ascending date to match the server's sort order.
-                        if (!measurements.Contains(lastMeasurement))
+                        measurements = OfflineHelper.Get<List<Measurement>>(string.Format("LAST_MEASUREMENTS_BY_CATEGORY_{0}_AND_USER_{1}", MeasurementCategory.Id, UserHelper.CurrentUser.Id)) ?? new List<Measurement>();
+                        // The offline latest measurement, if any, is added if missing and the list
+                        // is sorted by ascending date to match the server's sort order.
+                        if (lastMeasurement != null && !measurements.Contains(lastMeasurement))
                         {
                             measurements.Add(lastMeasurement);
                         }
