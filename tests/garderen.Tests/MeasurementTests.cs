@@ -284,30 +284,39 @@ namespace garderen.Tests
             var luca = PatientId(server.Store, "luca.bianchi");
             foreach (var days in new[] { 300, 45, 20, 3 })
                 Post(server.Store, luca, "TEMP", DateTimeOffset.UtcNow.AddDays(-days), "temp=36.5");
+            // Early on the first day picked and late on the last: both days count whole.
+            Post(server.Store, luca, "TEMP", DateTime.Today.AddDays(-30).AddMinutes(1), "temp=36.6");
+            Post(server.Store, luca, "TEMP", DateTime.Today.AddDays(-3).AddMinutes(-2), "temp=36.7");
             SignIn(server.Url, "luca.bianchi", "luca");
             App.Tap(Resource.Id.home_history);
             Idle();
             var list = App.View<RecyclerView>(Resource.Id.measurements_recyclerView);
-            int Expected(DateTime from, string uncheckedCode)
+            int Expected(DateTime from, DateTime to, string uncheckedCode)
             {
                 lock (server.Store)
                     return server.Store.Measurements.Count(m => Store.Id(m["patient"]) == luca && Store.Str(m["measurementCategory"]["code"]) != uncheckedCode
-                        && Store.DateOf(m) >= from.Date.Add(DateTime.Now.TimeOfDay).ToUniversalTime());
+                        && Store.DateOf(m).LocalDateTime.Date >= from && Store.DateOf(m).LocalDateTime.Date <= to);
             }
-            Assert.Equal(Expected(DateTime.Today.AddYears(-1), null), list.GetAdapter().ItemCount);
+            Assert.Equal(Expected(DateTime.Today.AddYears(-1), DateTime.Today, null), list.GetAdapter().ItemCount);
 
-            App.Tap(Resource.Id.from_date_editText);
+            void Pick(int field, DateTime date)
+            {
+                App.Tap(field);
+                Host.Last<DatePickerDialog>().UpdateDate(date.Year, date.Month - 1, date.Day);
+                Host.Last<DatePickerDialog>().PressButton(DialogButtonType.Positive);
+                Idle();
+                Assert.Equal(date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), App.View<EditText>(field).Text);
+            }
             var from = DateTime.Today.AddDays(-30);
-            Host.Last<DatePickerDialog>().UpdateDate(from.Year, from.Month - 1, from.Day);
-            Host.Last<DatePickerDialog>().PressButton(DialogButtonType.Positive);
-            Idle();
-            Assert.Equal(from.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), App.View<EditText>(Resource.Id.from_date_editText).Text);
-            Assert.Equal(Expected(from, null), list.GetAdapter().ItemCount);
+            var to = DateTime.Today.AddDays(-4);
+            Pick(Resource.Id.from_date_editText, from);
+            Pick(Resource.Id.to_date_editText, to);
+            Assert.Equal(Expected(from, to, null), list.GetAdapter().ItemCount);
 
             var categories = App.View<RecyclerView>(Resource.Id.recyclerView_categories);
             categories.BindItem(((CheckableMeasurementCategoryAdapter)categories.GetAdapter()).MeasurementCategories.FindIndex(c => c.Code == "TEMP")).ItemView.PerformClick();
             Idle();
-            Assert.Equal(Expected(from, "TEMP"), list.GetAdapter().ItemCount);
+            Assert.Equal(Expected(from, to, "TEMP"), list.GetAdapter().ItemCount);
         }
 
         [Fact]

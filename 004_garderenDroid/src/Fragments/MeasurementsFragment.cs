@@ -57,6 +57,7 @@ namespace garderen.Droid.Fragments
 		protected MeasurementCategory mCheckedMeasurementCategory;
 
 		private const string EXTRA_TITLE = "EXTRA_TITLE";
+		private const string EXTRA_PATIENT_ID = "EXTRA_PATIENT_ID";
 		private const string EXTRA_SHOW_PATIENT_INFO = "EXTRA_SHOW_PATIENT_INFO";
 		private const string EXTRA_CHECKED_MEASUREMENT_CATEGORY = "EXTRA_CHECKED_MEASUREMENT_CATEGORY";
 		private const string EXTRA_FROM_DATE = "EXTRA_FROM_DATE";
@@ -136,6 +137,7 @@ namespace garderen.Droid.Fragments
 			{
 				Logger.Info("Getting data from saved instance state");
 				this.mTitle = savedInstanceState.GetString(EXTRA_TITLE);
+				this.mPatiendId = savedInstanceState.GetString(EXTRA_PATIENT_ID);
 				this.mShowPatientInfo = savedInstanceState.GetBoolean(EXTRA_SHOW_PATIENT_INFO);
 				var json = savedInstanceState.GetString(EXTRA_CHECKED_MEASUREMENT_CATEGORY);
 				// An absent or empty entry leaves the checked category null, matching
@@ -287,6 +289,7 @@ namespace garderen.Droid.Fragments
 			Logger.Info("Enter");
 			base.OnSaveInstanceState(outState);
 			outState.PutString(EXTRA_TITLE, this.mTitle);
+			outState.PutString(EXTRA_PATIENT_ID, this.mPatiendId);
 			outState.PutBoolean(EXTRA_SHOW_PATIENT_INFO, this.mShowPatientInfo);
 			// Written only when set; OnCreate treats a missing entry as no checked category.
 			if (this.mCheckedMeasurementCategory != null)
@@ -342,14 +345,13 @@ namespace garderen.Droid.Fragments
 				// adapter, cleared if clear was true, and the empty toast shows.
 				if (categoryIds.Count > 0)
 				{
-					// The fields hold only a day, so both bounds take the current time of day. For
-					// example, day 01/03/2024 at 14:05:09 in a UTC+1 zone gives
-					// 2024-03-01T14:05:09.000+01:00 before escaping.
-					var copyDate = DateTime.Now;
+					// The fields hold only a day, so the range runs from the start of the first day to
+					// the end of the last. For example, day 01/03/2024 in a UTC+1 zone gives
+					// 2024-03-01T00:00:00.000+01:00 before escaping.
 					var fromDate = DateTime.ParseExact(this.mFromDateEditText.Text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-					fromDate = new DateTime(fromDate.Year, fromDate.Month, fromDate.Day, copyDate.Hour, copyDate.Minute, copyDate.Second, DateTimeKind.Local);
+					fromDate = new DateTime(fromDate.Year, fromDate.Month, fromDate.Day, 0, 0, 0, DateTimeKind.Local);
 					var toDate = DateTime.ParseExact(this.mToDateEditText.Text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-					toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, copyDate.Hour, copyDate.Minute, copyDate.Second, DateTimeKind.Local);
+					toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59, 999, DateTimeKind.Local);
 
 					var api = string.Empty;
 					if (!string.IsNullOrEmpty(this.mPatiendId))
