@@ -111,12 +111,12 @@ namespace garderen.Droid.Adapters
                     viewHolder.PatientInfoLayout.Visibility = ViewStates.Visible;
                 }
 
+                // Holders are recycled, so the value subviews from the previous binding must be
+                // removed before new ones are added.
+                viewHolder.ValuesLayout.RemoveAllViews();
+
                 if (measurement.MeasurementValues != null)
                 {
-                    // Holders are recycled, so the value subviews from the previous binding must
-                    // be removed before new ones are added.
-                    viewHolder.ValuesLayout.RemoveAllViews();
-
                     for (int i = 0; i < measurement.MeasurementValues.Count; i++)
                     {
                         var measurementValue = measurement.MeasurementValues[i];
@@ -195,15 +195,13 @@ namespace garderen.Droid.Adapters
 
                         viewHolder.ValuesLayout.AddView(view);
                     }
-
-                    // Header icons are set only when the measurement has a value list; a recycled
-                    // holder otherwise keeps the icons of the previous measurement.
-                    string iconName = ResourceHelper.GetBlackIconName(measurement.MeasurementCategory, 24);
-                    viewHolder.Icon.SetImageResource(ResourceHelper.GetDrawableId(mContext, iconName));
-                    viewHolder.IconOffline.Visibility = measurement.IsOffline ? ViewStates.Visible : ViewStates.Gone;
-                    viewHolder.IconReport.Visibility = measurement.HasMedicalReports ? ViewStates.Visible : ViewStates.Gone;
-                    viewHolder.IconSelfMade.Visibility = measurement.IsSelfMade ? ViewStates.Visible : ViewStates.Gone;
                 }
+
+                string iconName = ResourceHelper.GetBlackIconName(measurement.MeasurementCategory, 24);
+                viewHolder.Icon.SetImageResource(ResourceHelper.GetDrawableId(mContext, iconName));
+                viewHolder.IconOffline.Visibility = measurement.IsOffline ? ViewStates.Visible : ViewStates.Gone;
+                viewHolder.IconReport.Visibility = measurement.HasMedicalReports ? ViewStates.Visible : ViewStates.Gone;
+                viewHolder.IconSelfMade.Visibility = measurement.IsSelfMade ? ViewStates.Visible : ViewStates.Gone;
             }
         }
 
