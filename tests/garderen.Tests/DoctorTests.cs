@@ -255,6 +255,26 @@ namespace garderen.Tests
         }
 
         [Fact]
+        public void WithTheServerDownAPatientIsNotAddedToTheGroupTheDoctorChangesTo()
+        {
+            var down = MeasurementTests.Off(() => ServerStandIn.StartAsync());
+            SignInDoctor(ServerStandIn.BaseUrl(down), "doctor2");
+            SearchByName("Ross", "Ma");
+            Results().BindItem(0).ItemView.PerformClick();
+            Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity && App.View<ProgressBar>(Resource.Id.progressBar).Visibility == ViewStates.Gone));
+            MeasurementTests.Off(async () => { await down.DisposeAsync(); return true; });
+
+            Host.Current.SelectOptionsItem(Resource.Id.nav_change_group);
+            Host.Last<Dialog>().PickItem(1);
+            Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+            Assert.Equal(string.Format(App.Text(Resource.String.patient_not_in_working_group), "Cardiologia Sud"), Host.Last<Dialog>().Message);
+            Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+
+            Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Title == App.Text(Resource.String.error)));
+            Assert.Equal(new[] { "Cardiologia Nord" }, UserHelper.CurrentUser.UserGroups.Select(g => g.Name));
+        }
+
+        [Fact]
         public void APatientNotFoundIsRegisteredAndThenFoundBySearch()
         {
             SignInDoctor(server.Url);

@@ -103,7 +103,7 @@ namespace garderen.Tests
         static int Count(Store store) { lock (store) return store.Measurements.Count; }
 
         /// <summary>Runs server work off the app's UI thread and waits for it.</summary>
-        static T Off<T>(Func<Task<T>> work)
+        internal static T Off<T>(Func<Task<T>> work)
         {
             var task = Task.Run(work);
             Assert.True(SpinWait.SpinUntil(() => task.IsCompleted, 15000));

@@ -363,9 +363,17 @@ namespace garderen.Droid.Fragments
                             GetString(Resource.String.attention),
                             async (s, e) =>
                             {
-                                var patientBeen = await UpdatePatientGroupAsync(UserHelper.CurrentUser, UserHelper.CurrentWorkingGroup);
-                                UserHelper.CurrentUser = patientBeen;
-                                LoadMeasurementsAsync();
+                                try
+                                {
+                                    var patientBeen = await UpdatePatientGroupAsync(UserHelper.CurrentUser, UserHelper.CurrentWorkingGroup);
+                                    UserHelper.CurrentUser = patientBeen;
+                                    LoadMeasurementsAsync();
+                                }
+                                catch (Exception ex)
+                                {
+                                    UserHelper.CurrentUser.UserGroups.Remove(UserHelper.CurrentWorkingGroup);
+                                    ManageError(ex);
+                                }
                             }, (s1, e1) =>
                             {
                                 ShowPatientActivity();
@@ -394,7 +402,7 @@ namespace garderen.Droid.Fragments
             Logger.Info("Group name: {0}", userGroup.Name);
 
             // This changes the patient object in place before the PUT. If the request fails, the
-            // local user still lists the group.
+            // caller takes the group out again.
             patient.UserGroups.Add(userGroup);
 
             return await Services.PutObjectAsync<User>("patients", patient);
