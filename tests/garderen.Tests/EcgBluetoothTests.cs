@@ -28,21 +28,28 @@ namespace garderen.Tests
             UserPreferences.Instance.EcgShowRealTime = Enable.No;
         });
 
-        [Fact]
-        public void ATenSecondRecordingOverBluetoothOpensTheReviewWithItsRate()
+        [Theory]
+        [InlineData(7500 * 16)]
+        // The first read ends inside a sample; the next one goes on from there.
+        [InlineData(63)]
+        public void ATenSecondRecordingOverBluetoothOpensTheReviewWithItsRate(int firstBytes)
         {
             StartBluetoothEcg();
             // Bluetooth is off: the user allows the app's request to turn it on.
             BluetoothHost.Enabled = false;
             BluetoothHost.AllowsEnable = true;
             var dongle = BluetoothHost.AddClassicDevice("45012 ABX M-ECG", "00:80:25:45:01:20");
-            int sent = 0;
-            // Streams 15 s at the start command, then 4 instants (one 64-byte read) at each keep-alive.
+            var stream = new List<byte>(Samples(0, 7500, 75));
+            int fed = 0;
+            // Streams 15 s from the start command (the first firstBytes at once, the rest at the first
+            // keep-alive), then 4 more instants (one 64-byte read) at each keep-alive.
             dongle.Responder = command =>
             {
-                var count = command[0] == 0x61 ? 7500 : command[0] == 0 ? 4 : 0;
-                sent += count;
-                return count == 0 ? null : Samples(sent - count, count, 75);
+                if (command[0] == 0)
+                    stream.AddRange(Samples(stream.Count / 16, 4, 75));
+                var answer = stream.Skip(fed).Take(command[0] == 0x61 ? firstBytes : stream.Count).ToArray();
+                fed += answer.Length;
+                return answer.Length == 0 ? null : answer;
             };
 
             App.Tap(Resource.Id.ecg_home_start);
@@ -61,6 +68,7 @@ namespace garderen.Tests
         [Theory]
         [InlineData("45012 ABX HOLTER", Resource.String.ecg_bluetooth_not_connected)]
         [InlineData("44999 ABX M-ECG", Resource.String.device_not_authorized)]
+        [InlineData("450 ABX M-ECG", Resource.String.device_not_authorized)]
         public void OnlyAnAbxDongleFromSerial45000IsUsed(string name, int message)
         {
             StartBluetoothEcg();

@@ -94,15 +94,23 @@ namespace garderen.Tests
             Assert.Equal(App.Text(lastText), App.View<TextView>(Resource.Id.ecg_instructions_text).Text);
         }
 
-        [Fact]
-        public void SixLeadTimedRecordingOfTenSecondsOpensTheReviewWithItsRateAndDuration()
+        [Theory]
+        [InlineData(64)]
+        // 512-byte transfers: the calibration fills one, each 64-byte ECG packet comes as a short one.
+        [InlineData(512)]
+        public void SixLeadTimedRecordingOfTenSecondsOpensTheReviewWithItsRateAndDuration(int maxPacketSize)
         {
             StartWithUsbEcg(Enable.No);
-            var dongle = UsbHost.Attach(EcgDongleBase.mVENDOR_ID, EcgDongleBase.mP6LEAD_PRODUCT_ID);
-            var stream = new List<byte>(SixLeadCalibration(1, 1, 1000, 1, 1000));
+            var dongle = UsbHost.Attach(EcgDongleBase.mVENDOR_ID, EcgDongleBase.mP6LEAD_PRODUCT_ID, maxPacketSize);
+            var transfers = new List<byte[]> { SixLeadCalibration(1, 1, 1000, 1, 1000).Concat(new byte[maxPacketSize - 64]).ToArray() };
             for (int i = 0; i < 15000; i += 15)
-                stream.AddRange(SixLeadEcg(1, k => Beat(i + k, 75), k => (short)(Beat(i + k, 75) / 2)));
-            dongle.Responder = command => command[2] == 0x0F ? stream.ToArray() : null;
+                transfers.Add(SixLeadEcg(1, k => Beat(i + k, 75), k => (short)(Beat(i + k, 75) / 2)));
+            dongle.Responder = command =>
+            {
+                if (command[2] == 0x0F)
+                    transfers.ForEach(dongle.Queue);
+                return null;
+            };
 
             App.Tap(Resource.Id.ecg_home_start);
             Assert.True(Host.WaitFor(() => Host.Last<Dialog>()?.Message == App.Text(Resource.String.question_ecg_duration)));
@@ -117,6 +125,8 @@ namespace garderen.Tests
         {
             StartWithUsbEcg(Enable.Yes);
             var dongle = UsbHost.Attach(EcgDongleBase.mVENDOR_ID, EcgDongleBase.mP12LEAD_PRODUCT_ID);
+            // A packet cut short comes before the recording; the live trace goes on without it.
+            dongle.Queue(new byte[] { 2, 2 });
 
             App.Tap(Resource.Id.ecg_home_start);
             Assert.True(Host.WaitFor(() => Host.Current is EcgRealTimeUsbActivity
@@ -134,6 +144,39 @@ namespace garderen.Tests
 
             SeeReview(60, 12);
             Assert.Equal(new byte[] { 2, 1, 0xA0, 0x3A, 0x17, 0x89, 0x48, 0xF4, 0x1A, 0x12, 5, 5, 0 }, dongle.Written.Skip(2).Take(13));
+
+            // A configuration change the review screen does not handle recreates it with its recording.
+            Host.Recreate();
+            SeeReview(60, 12);
+        }
+
+        /// <summary>
+        /// A long press on Start record asks for the length; 10 s is picked, and the recording ends
+        /// while two more ticks wait for the busy UI thread.
+        /// </summary>
+        [Fact]
+        public void ALiveRecordingOfAChosenLengthOpensOneReview()
+        {
+            StartWithUsbEcg(Enable.Yes);
+            var dongle = UsbHost.Attach(EcgDongleBase.mVENDOR_ID, EcgDongleBase.mP12LEAD_PRODUCT_ID);
+
+            App.Tap(Resource.Id.ecg_home_start);
+            var start = App.View<Button>(Resource.Id.start_record_button);
+            Assert.True(Host.WaitFor(() => start.Visibility == Android.Views.ViewStates.Visible, 10000));
+            start.PerformLongClick();
+            Host.RunUntilIdle();
+            Assert.Equal(App.Text(Resource.String.question_ecg_duration), Host.Last<Dialog>().Message);
+            Host.Last<Dialog>().PressButton(DialogButtonType.Positive);
+            foreach (byte set in new byte[] { 0, 1, 2 })
+                dongle.Queue(TwelveLeadCalibration(200, 1, 0, set));
+            for (int i = 0; i < 12000; i += 3)
+                dongle.Queue(TwelveLeadEcg((byte)(i / 3 + 1), k => Beat(i + k, 60)));
+            Assert.True(Host.WaitFor(() => App.View<TextView>(Resource.Id.ecg_duration).Text == $"9 {App.Text(Resource.String.seconds)}", 20000));
+            System.Threading.Thread.Sleep(2500);
+
+            Assert.True(Host.WaitFor(() => Host.Current is EcgActivity, 20000));
+            Host.RunFor(3000);
+            Assert.Single(Host.BackStack.OfType<EcgActivity>());
         }
 
         [Fact]
@@ -239,6 +282,21 @@ namespace garderen.Tests
 
             Assert.True(Peak(BiquadHelper.FILTER_NOTCH) < 0.01);
             Assert.True(Peak(BiquadHelper.FILTER_LOWPASS) > 0.5);
+        }
+
+        [Fact]
+        public void LivePointsAfterTheBufferWrapsTakeTheXOfTheirSlot()
+        {
+            var helper = new EcgRealTimeDrawingHelper(new EcgRealTimeBluetoothActivity());
+            helper.InitAll(1000);
+            var slots = helper.mPoints[0].Length;
+            List<double>[] Samples(int count) => new[] { Enumerable.Repeat(0.5, count).ToList() };
+
+            helper.CalculateAndAddPoints(Samples(slots - 10));
+            var firstSweep = helper.mPoints[0].Take(10).Select(p => p.X).ToArray();
+            helper.CalculateAndAddPoints(Samples(20));
+
+            Assert.Equal(firstSweep, helper.mPoints[0].Take(10).Select(p => p.X));
         }
 
         [Theory]

@@ -113,11 +113,15 @@ namespace garderen.Droid.Activities
                     var measurementId = Intent.GetStringExtra(INTENT_ECG_MEASUREMENT_ID_KEY);
                     var ecgDataFromRealTimeActivity = Intent.GetBooleanExtra(INTENT_ECG_DATA_FROM_REAL_TIME_KEY, false);
                     // The mEcgData null check stops a restored recording from being replaced by
-                    // the real-time helper's buffer, which is cleared right after it is taken.
-                    if (ecgDataFromRealTimeActivity && mEcgData == null)
+                    // the real-time helper's buffer, which is cleared right after it is taken; a
+                    // restored recording is drawn the same way.
+                    if (ecgDataFromRealTimeActivity)
                     {
-                        mEcgData = EcgRealTimeHelper.Instance.EcgData;
-                        EcgRealTimeHelper.Instance.ClearRecordData();
+                        if (mEcgData == null)
+                        {
+                            mEcgData = EcgRealTimeHelper.Instance.EcgData;
+                            EcgRealTimeHelper.Instance.ClearRecordData();
+                        }
 
                         var date = DateTime.Now;
                         var waveData = new RestMultipart

@@ -68,9 +68,9 @@ namespace garderen.Droid.Activities {
             mButtonNext.Click += delegate { mPager.ArrowScroll((int)FocusSearchDirection.Right); };
 
             mDownloadUserGuide = FindViewById<TextView>(Resource.Id.download_user_guide);
-            mDownloadUserGuide.Click += delegate {
+            mDownloadUserGuide.Click += async delegate {
                 try {
-                    CheckStoragePermission();
+                    await CheckStoragePermission();
                 }
                 catch (Exception ex) {
                     ManageError(ex, null);
@@ -88,12 +88,12 @@ namespace garderen.Droid.Activities {
         /// Copies the guide straight away when write permission is already held; otherwise it asks,
         /// and the copy continues from OnRequestPermissionsResult.
         /// </summary>
-        private void CheckStoragePermission() {
+        private async Task CheckStoragePermission() {
             Logger.Info(IsEnter);
             var status = ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteExternalStorage);
 
             if (status == Permission.Granted)
-                DownloadUserGuide();
+                await DownloadUserGuide();
             else
                 RequestPermissions(new string[] { Manifest.Permission.WriteExternalStorage },
                     REQUEST_WRITE_EXTERNAL_STORAGE);

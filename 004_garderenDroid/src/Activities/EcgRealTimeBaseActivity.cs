@@ -476,6 +476,12 @@ namespace garderen.Droid.Activities
         }
         private async Task FinishRecordingAsync()
         {
+            // The duration timer is stopped first, so neither a later tick nor the second check of
+            // the same tick starts the stop and the review screen again.
+            if (mDurationTimer == null || !mDurationTimer.Enabled)
+                return;
+            mDurationTimer.Stop();
+
             this.SetLoading(true);
 
             try

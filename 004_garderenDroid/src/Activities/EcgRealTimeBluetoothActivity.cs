@@ -304,9 +304,9 @@ namespace garderen.Droid.Activities
 		{
 			Logger.Info("Enter");
 			// Assumes the name starts with a 5-digit serial, e.g. "45012 ABX M-ECG" gives 45012,
-			// which is accepted. A shorter or non-numeric prefix throws from Substring or
-			// int.Parse.
-			var serialNumber = int.Parse(device.Name.Substring(0, 5));
+			// which is accepted. A prefix that is not a number gives 0, which is refused; the name
+			// ends with the 9-character suffix, so it has 5 characters to read.
+			int.TryParse(device.Name.Substring(0, 5), out var serialNumber);
 			Logger.Info("Device serial number: {0}", serialNumber);
 			var isValid = serialNumber >= 45000;
 			Logger.Info("Is serial number valid: {0}", isValid);
@@ -399,8 +399,7 @@ namespace garderen.Droid.Activities
 
 				// Read data from streaming
 				var numBytes = 64; // bytes returned from read()
-				// The whole 64-byte buffer is stored each time, whatever count Read returns, so a
-				// short read also stores bytes left over from earlier reads.
+				// Each read's bytes are copied out of the buffer, which the next read reuses.
 				var data = new byte[numBytes];
 				int bytes = 0; // return value of read()
 
@@ -427,16 +426,18 @@ namespace garderen.Droid.Activities
 				{
 					// Read from the InputStream
 					bytes = mInputStream.Read(data, 0, data.Length);
+					var received = new byte[bytes];
+					Array.Copy(data, received, bytes);
 					// Live display and recording are independent; one buffer can go to both
 					// stores.
 					if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
 					{
-						EcgRealTimeHelper.Instance.RawDataBytes.Put(data);
+						EcgRealTimeHelper.Instance.RawDataBytes.Put(received);
 					}
 					if (EcgRealTimeHelper.Instance.StartRecording)
 					{
 						// Save raw data to memory
-						EcgRealTimeHelper.Instance.FullRawDataBytes.AddRange(data);
+						EcgRealTimeHelper.Instance.FullRawDataBytes.AddRange(received);
 					}
 				}
 

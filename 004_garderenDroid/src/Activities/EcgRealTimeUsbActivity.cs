@@ -35,6 +35,7 @@ namespace garderen.Droid.Activities
 		private UsbBroadcastReceiver mUsbReceiver;
 		private UsbInterface mUsbInterface;
 		private UsbDeviceConnection mUsbConnection;
+		private readonly object mConnectionLock = new object();
 
 		private UsbEndpoint mReadEndpoint;
 		private UsbEndpoint mWriteEndpoint;
@@ -81,13 +82,13 @@ namespace garderen.Droid.Activities
 		{
 			await Task.Run(() =>
 			{
-				// Finish is called from a background thread, and execution continues into the
-				// device lookup after it.
+				// Finish is called from a background thread; the device lookup is skipped after it.
 				if (!this.PackageManager.HasSystemFeature(Android.Content.PM.PackageManager.FeatureUsbHost))
 				{
 					Logger.Debug(GetString(Resource.String.usb_not_supported));
 					ShowToast(GetString(Resource.String.usb_not_supported), ToastLength.Short);
 					this.Finish();
+					return;
 				}
 
 				// Get Ecg Dongle USB device
@@ -214,6 +215,10 @@ namespace garderen.Droid.Activities
 			Logger.Info("Enter");
 			return Task.Run(() =>
 			{
+				// The read loop keeps its own reference, as OnDestroy may close and clear the field
+				// while it runs.
+				var connection = mUsbConnection;
+
 				// Get "Stop" command package
 				var stopData = mEcgDongleProtocol.CreateStopCommandPackage();
 
@@ -229,7 +234,7 @@ namespace garderen.Droid.Activities
 				int length = -1;
 
 				// Start command
-				mUsbConnection.BulkTransfer(mWriteEndpoint, startData, startData.Length, USB_TIMEOUT);
+				connection.BulkTransfer(mWriteEndpoint, startData, startData.Length, USB_TIMEOUT);
 
 				Stopwatch timer = Stopwatch.StartNew();
 
@@ -239,22 +244,27 @@ namespace garderen.Droid.Activities
 					try
 					{
 						// Read from Usb dongle
-						length = mUsbConnection.BulkTransfer(mReadEndpoint, buffer, buffer.Length, USB_TIMEOUT);
+						length = connection.BulkTransfer(mReadEndpoint, buffer, buffer.Length, USB_TIMEOUT);
 
 						// A timeout returns a negative value and is skipped; the loop keeps
 						// polling until cancellation.
 						if (length > 0)
 						{
+							// Only the bytes this read returned are kept, in an array of their own,
+							// since the next read reuses the buffer.
+							var data = new byte[length];
+							Array.Copy(buffer, data, length);
+
 							if (UserPreferences.Instance.EcgShowRealTime == Enable.Yes)
 							{
 								// Save raw data to memory
-								EcgRealTimeHelper.Instance.RawDataBytes.Put(buffer);
+								EcgRealTimeHelper.Instance.RawDataBytes.Put(data);
 							}
 
 							if (EcgRealTimeHelper.Instance.StartRecording)
 							{
 								// Save raw data to memory
-								EcgRealTimeHelper.Instance.FullRawDataBytes.AddRange(buffer);
+								EcgRealTimeHelper.Instance.FullRawDataBytes.AddRange(data);
 							}
 						}
 					}
@@ -267,7 +277,7 @@ namespace garderen.Droid.Activities
 				Logger.Info("Operation completed/cancelled");
 
 				// Stop
-				length = mUsbConnection.BulkTransfer(mWriteEndpoint, stopData, stopData.Length, USB_TIMEOUT);
+				length = connection.BulkTransfer(mWriteEndpoint, stopData, stopData.Length, USB_TIMEOUT);
 				Logger.Info("Stop command send: {0}", length > 0);
 
 				CloseConnection();
@@ -277,13 +287,16 @@ namespace garderen.Droid.Activities
 		private void CloseConnection()
 		{
 			Logger.Info("Enter");
-			// Close connection
-			if (mUsbConnection != null && mUsbInterface != null)
+			// Close connection; OnDestroy and the read loop may both get here, so one at a time.
+			lock (mConnectionLock)
 			{
-				mUsbConnection.ReleaseInterface(mUsbInterface);
-				mUsbConnection.Close();
-				mUsbInterface = null;
-				mUsbConnection = null;
+				if (mUsbConnection != null && mUsbInterface != null)
+				{
+					mUsbConnection.ReleaseInterface(mUsbInterface);
+					mUsbConnection.Close();
+					mUsbInterface = null;
+					mUsbConnection = null;
+				}
 			}
 		}
 

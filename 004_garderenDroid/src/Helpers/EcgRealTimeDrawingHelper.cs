@@ -251,7 +251,8 @@ namespace garderen.Droid.Helpers
                 var waveValue = 0f;
 
                 // lastIndex keeps the write position at the start of this batch, so x grows with
-                // wavesIndex; after a wrap it is zeroed and x restarts from the left edge.
+                // wavesIndex; after a wrap it is set back by wavesIndex and x restarts from the left
+                // edge.
                 var lastIndex = mLastIndexes[lead];
 
                 // For each point in wave...
@@ -273,9 +274,9 @@ namespace garderen.Droid.Helpers
                         // we go back to the first slot in mPoints[i]
                         mLastIndexes[lead] = 0;
 
-                        // Resetting lastIndex here while wavesIndex keeps counting means x after a
-                        // wrap starts at wavesIndex, not at zero.
-                        lastIndex = 0;
+                        // wavesIndex keeps counting, so lastIndex makes up for it and x follows the
+                        // slot.
+                        lastIndex = -wavesIndex;
                     }
 
                     /* time in seconds */
@@ -325,7 +326,8 @@ namespace garderen.Droid.Helpers
 
                 if (lead == 0)
                 {
-                    var prevX = 0f;
+                    // With no empty slot after the draw index, the last slot is the last written.
+                    var prevX = leadPoints[leadPoints.Length - 1].X;
                     // Finds the last written x before the first empty slot; the strip copied from
                     // the grid reaches 25 px past it to erase the old trace ahead of the sweep.
                     for (int j = (index > 0) ? index : 1; j < leadPoints.Length; ++j)

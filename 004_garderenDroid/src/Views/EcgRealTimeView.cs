@@ -192,6 +192,10 @@ namespace garderen.Droid.Views
                             catch (Exception e)
                             {
                                 Logger.Error(e, "ParsingError");
+
+                                // The bytes that failed are dropped, so the next batch is parsed
+                                // without them.
+                                mTempBytes.Clear();
                             }
                         }
                     }
@@ -260,6 +264,8 @@ namespace garderen.Droid.Views
                             if (canvas != null)
                             {
                                 UnlockCanvasAndPost(canvas);
+                                // A posted canvas is not unlocked again if the next frame fails.
+                                canvas = null;
                                 
                                 // yield a bit
                                 Thread.Sleep(1);

@@ -104,9 +104,9 @@ namespace Android.App
             Host.Post(() => OnRequestPermissionsResult(requestCode, permissions, grants));
         }
 
-        internal void PerformCreate()
+        internal void PerformCreate(Bundle savedInstanceState = null)
         {
-            OnCreate(null);
+            OnCreate(savedInstanceState);
             AfterCreate();
             OnStart();
             PerformResume();
@@ -145,6 +145,8 @@ namespace Android.App
             OnDestroy();
             ResetReceivers(this);
         }
+
+        internal void PerformSaveInstanceState(Bundle outState) => OnSaveInstanceState(outState);
 
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);
     }

@@ -1,5 +1,6 @@
 // Stand-in of the Android host: starts the app, keeps the activity back stack, and runs the one UI
-// loop that RunOnUiThread, Handler.Post and awaits in activities post to. Runs and tests drive it.
+// loop that RunOnUiThread, Handler.Post and awaits in activities post to; it recreates an activity as
+// after a configuration change. Runs and tests drive it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -121,6 +122,29 @@ namespace Android.App
                 activity.PerformCreate();
                 below?.PerformStop();
             });
+        }
+
+        /// <summary>
+        /// Recreates the current activity as the system does after a configuration change that it
+        /// does not handle itself: the activity saves its state and is destroyed, and a new one for
+        /// the same intent is created with that state.
+        /// </summary>
+        public static Activity Recreate()
+        {
+            var old = Current;
+            var state = new Android.OS.Bundle();
+            old.PerformPause();
+            old.PerformSaveInstanceState(state);
+            old.PerformStop();
+            old.PerformDestroy();
+            var activity = (Activity)Activator.CreateInstance(old.GetType());
+            activity.Intent = old.Intent;
+            activity.caller = old.caller;
+            activity.requestCode = old.requestCode;
+            stack[stack.Count - 1] = activity;
+            activity.PerformCreate(state);
+            RunUntilIdle();
+            return activity;
         }
 
         internal static void Finish(Activity activity)

@@ -1,5 +1,5 @@
 // Stand-in of Android.Views.View and ViewGroup for the Android host stand-in: views keep their state
-// (id, visibility, enabled, tag, focus, size), raise their events (click, touch), and are
+// (id, visibility, enabled, tag, focus, size), raise their events (click, long click, touch), and are
 // laid out once when they join an activity's window (size of the display, then of the parent).
 using System;
 using System.Collections.Generic;
@@ -97,6 +97,15 @@ namespace Android.Views
         }
 
         public event EventHandler<LongClickEventArgs> LongClick;
+
+        /// <summary>Raises the long-click handlers, as a long press does; false when there are none.</summary>
+        public virtual bool PerformLongClick()
+        {
+            if (LongClick == null)
+                return false;
+            LongClick(this, new LongClickEventArgs());
+            return true;
+        }
 
         public event EventHandler<FocusChangeEventArgs> FocusChange
         {
