@@ -6,7 +6,6 @@ using Android.App;
 using Android.Content;
 using Android.Devices;
 using Android.Support.Design.Widget;
-using Android.Support.V7.Widget;
 using Android.Widget;
 using garderen.Domain;
 using garderen.Droid;
@@ -29,13 +28,9 @@ namespace garderen.Tests
         {
             if (doctor)
             {
-                App.SignInFromLogin(server.Url, "doctor1", "doctor1");
-                Assert.True(Host.WaitFor(() => Host.Current is HomeActivity && App.View<EditText>(Resource.Id.patient_last_name) != null));
-                App.View<EditText>(Resource.Id.patient_last_name).Text = "Rossini";
-                App.View<EditText>(Resource.Id.patient_first_name).Text = "Anna";
-                App.Tap(Resource.Id.patient_search);
-                Assert.True(Host.WaitFor(() => Host.Current is PatientSelectionActivity && App.View<RecyclerView>(Resource.Id.recyclerView).GetAdapter()?.ItemCount > 0));
-                App.View<RecyclerView>(Resource.Id.recyclerView).BindItem(0).ItemView.PerformClick();
+                DoctorTests.SignInDoctor(server.Url);
+                DoctorTests.SearchByName("Rossini", "Anna");
+                DoctorTests.Results().BindItem(0).ItemView.PerformClick();
                 Assert.True(Host.WaitFor(() => Host.Current is PatientMainActivity && App.View<ProgressBar>(Resource.Id.progressBar).Visibility == Android.Views.ViewStates.Gone));
             }
             else

@@ -23,7 +23,7 @@ namespace garderen.Tests
         public DoctorTests(ServerFixture server) => this.server = server;
 
         /// <summary>Signs the doctor in (picking the first group when asked) and waits for the patient search.</summary>
-        static void SignInDoctor(string url, string doctor = "doctor1")
+        internal static void SignInDoctor(string url, string doctor = "doctor1")
         {
             App.SignInFromLogin(url, doctor, doctor);
             if (doctor != "doctor1")
@@ -34,7 +34,7 @@ namespace garderen.Tests
             Assert.True(Host.WaitFor(() => Host.Current is HomeActivity && App.View<Button>(Resource.Id.patient_search) != null));
         }
 
-        static void SearchByName(string lastName, string firstName)
+        internal static void SearchByName(string lastName, string firstName)
         {
             TypeName(lastName, firstName);
             App.Tap(Resource.Id.patient_search);
@@ -46,7 +46,7 @@ namespace garderen.Tests
             App.View<EditText>(Resource.Id.patient_first_name).Text = firstName;
         }
 
-        static RecyclerView Results()
+        internal static RecyclerView Results()
         {
             Assert.True(Host.WaitFor(() => Host.Current is PatientSelectionActivity && App.View<ProgressBar>(Resource.Id.progressBar).Visibility == ViewStates.Gone));
             return App.View<RecyclerView>(Resource.Id.recyclerView);
