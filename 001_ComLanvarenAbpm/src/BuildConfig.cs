@@ -10,11 +10,11 @@ namespace Com.Lanvaren.Abpm
 	public sealed class BuildConfig : global::Java.Lang.Object {
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='APPLICATION_ID']"
 		[Register ("APPLICATION_ID")]
-		public const string ApplicationId = (string) "com.lanvaren.abpm";
+		public const string ApplicationId = "com.lanvaren.abpm";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='BUILD_TYPE']"
 		[Register ("BUILD_TYPE")]
-		public const string BuildType = (string) "debug";
+		public const string BuildType = "debug";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='DEBUG']"
 		[Register ("DEBUG")]
@@ -29,15 +29,15 @@ namespace Com.Lanvaren.Abpm
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='FLAVOR']"
 		[Register ("FLAVOR")]
-		public const string Flavor = (string) "";
+		public const string Flavor = "";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='VERSION_CODE']"
 		[Register ("VERSION_CODE")]
-		public const int VersionCode = (int) 1;
+		public const int VersionCode = 1;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.lanvaren.abpm']/class[@name='BuildConfig']/field[@name='VERSION_NAME']"
 		[Register ("VERSION_NAME")]
-		public const string VersionName = (string) "1.0";
+		public const string VersionName = "1.0";
 
 		/// <summary>
 		/// Shared by the static DEBUG read above, so it must be initialized before that getter
@@ -78,7 +78,7 @@ namespace Com.Lanvaren.Abpm
 				return;
 
 			const string __id = "()V";
-			var __r = _members.InstanceMethods.StartCreateInstance (__id, ((object) this).GetType (), null);
+			var __r = _members.InstanceMethods.StartCreateInstance (__id, GetType (), null);
 			// The new local reference passes to this wrapper before the Java constructor finishes.
 			SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
 			_members.InstanceMethods.FinishCreateInstance (__id, this, null);

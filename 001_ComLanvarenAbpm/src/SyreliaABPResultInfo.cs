@@ -141,14 +141,11 @@ namespace Com.Lanvaren.Abpm
 			if (Handle != IntPtr.Zero)
 				return;
 
-			try {
-				var __r = _members.InstanceMethods.StartCreateInstance ("()V", this.GetType (), null);
-				// The handle is attached between allocation and the Java ()V constructor, so the
-				// managed peer is already bound if that constructor calls back into it.
-				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
-				_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
-			} finally {
-			}
+			var __r = _members.InstanceMethods.StartCreateInstance ("()V", GetType (), null);
+			// The handle is attached between allocation and the Java ()V constructor, so the
+			// managed peer is already bound if that constructor calls back into it.
+			SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
+			_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
 		}
 
 		/// <summary>

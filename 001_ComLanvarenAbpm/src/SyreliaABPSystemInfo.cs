@@ -60,7 +60,7 @@ namespace Com.Lanvaren.Abpm
 			const string __id = "()V";
 			// Passing the runtime type lets a managed subclass get its own Java peer class rather
 			// than the base one.
-			var __r = _members.InstanceMethods.StartCreateInstance (__id, ((object) this).GetType (), null);
+			var __r = _members.InstanceMethods.StartCreateInstance (__id, GetType (), null);
 			// The new-instance reference is local, so ownership passes to this wrapper, which
 			// promotes it and releases the local one.
 			SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
