@@ -85,13 +85,13 @@ namespace Com.Lanvaren.Abpm
 		}
 
 		[Register ("OpenDevice_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", "")]
-		public static unsafe int OpenDevice_reply (SyreliaUsbBuffer p0)
+		public static unsafe int OpenDevice_reply (SyreliaUsbBuffer reply)
 		{
 			// One argument slot for each Java parameter; the count must match the signature in the
 			// lookup key.
 			var __args = stackalloc JniArgumentValue [1];
 			// A null buffer is passed to Java as null rather than rejected here.
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			// The int returned by Java is passed through unchanged; this wrapper applies no check
 			// to it.
 			return _members.StaticMethods.InvokeInt32Method ("OpenDevice_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", __args);
@@ -105,10 +105,10 @@ namespace Com.Lanvaren.Abpm
 		}
 
 		[Register ("CloseDevice_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", "")]
-		public static unsafe int CloseDevice_reply (SyreliaUsbBuffer p0)
+		public static unsafe int CloseDevice_reply (SyreliaUsbBuffer reply)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			return _members.StaticMethods.InvokeInt32Method ("CloseDevice_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", __args);
 		}
 
@@ -120,27 +120,27 @@ namespace Com.Lanvaren.Abpm
 		}
 
 		[Register ("SyncTime_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", "")]
-		public static unsafe int SyncTime_reply (SyreliaUsbBuffer p0)
+		public static unsafe int SyncTime_reply (SyreliaUsbBuffer reply)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			return _members.StaticMethods.InvokeInt32Method ("SyncTime_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", __args);
 		}
 
 		[Register ("GetSystemInfo_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)Lcom/lanvaren/abpm/SyreliaABPSystemInfo;", "")]
-		public static unsafe SyreliaABPSystemInfo GetSystemInfo_reply (SyreliaUsbBuffer p0)
+		public static unsafe SyreliaABPSystemInfo GetSystemInfo_reply (SyreliaUsbBuffer reply)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			var __rm = _members.StaticMethods.InvokeObjectMethod ("GetSystemInfo_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)Lcom/lanvaren/abpm/SyreliaABPSystemInfo;", __args);
 			return global::Java.Lang.Object.GetObject<global::Com.Lanvaren.Abpm.SyreliaABPSystemInfo> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}
 
 		[Register ("GetResultInfo_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)Lcom/lanvaren/abpm/SyreliaABPResultInfo;", "")]
-		public static unsafe SyreliaABPResultInfo GetResultInfo_reply (SyreliaUsbBuffer p0)
+		public static unsafe SyreliaABPResultInfo GetResultInfo_reply (SyreliaUsbBuffer reply)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			var __rm = _members.StaticMethods.InvokeObjectMethod ("GetResultInfo_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)Lcom/lanvaren/abpm/SyreliaABPResultInfo;", __args);
 			return global::Java.Lang.Object.GetObject<global::Com.Lanvaren.Abpm.SyreliaABPResultInfo> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}
@@ -150,28 +150,28 @@ namespace Com.Lanvaren.Abpm
 		/// as null.
 		/// </summary>
 		[Register ("InitializeDevice_cmd", "(Lcom/lanvaren/abpm/SyreliaABPSystemInfo;)Lcom/lanvaren/abpm/SyreliaUsbBuffer;", "")]
-		public static unsafe SyreliaUsbBuffer InitializeDevice_cmd (SyreliaABPSystemInfo p0)
+		public static unsafe SyreliaUsbBuffer InitializeDevice_cmd (SyreliaABPSystemInfo systemInfo)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((systemInfo == null) ? IntPtr.Zero : systemInfo.Handle);
 			var __rm = _members.StaticMethods.InvokeObjectMethod ("InitializeDevice_cmd.(Lcom/lanvaren/abpm/SyreliaABPSystemInfo;)Lcom/lanvaren/abpm/SyreliaUsbBuffer;", __args);
 			return global::Java.Lang.Object.GetObject<global::Com.Lanvaren.Abpm.SyreliaUsbBuffer> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}
 
 		[Register ("InitializeDevice_reply", "(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", "")]
-		public static unsafe int InitializeDevice_reply (SyreliaUsbBuffer p0)
+		public static unsafe int InitializeDevice_reply (SyreliaUsbBuffer reply)
 		{
 			var __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : p0.Handle);
+			__args [0] = new JniArgumentValue ((reply == null) ? IntPtr.Zero : reply.Handle);
 			return _members.StaticMethods.InvokeInt32Method ("InitializeDevice_reply.(Lcom/lanvaren/abpm/SyreliaUsbBuffer;)I", __args);
 		}
 
 		[Register ("GetResultInfo_cmd", "(I)Lcom/lanvaren/abpm/SyreliaUsbBuffer;", "")]
-		public static unsafe SyreliaUsbBuffer GetResultInfo_cmd (int p0)
+		public static unsafe SyreliaUsbBuffer GetResultInfo_cmd (int recordNumber)
 		{
 			var __args = stackalloc JniArgumentValue [1];
 			// The value is passed as a Java int with no range check on this side.
-			__args [0] = new JniArgumentValue (p0);
+			__args [0] = new JniArgumentValue (recordNumber);
 			var __rm = _members.StaticMethods.InvokeObjectMethod ("GetResultInfo_cmd.(I)Lcom/lanvaren/abpm/SyreliaUsbBuffer;", __args);
 			return global::Java.Lang.Object.GetObject<global::Com.Lanvaren.Abpm.SyreliaUsbBuffer> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 		}

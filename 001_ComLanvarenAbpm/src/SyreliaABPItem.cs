@@ -154,19 +154,19 @@ namespace Com.Lanvaren.Abpm
 		/// null.
 		/// </summary>
 		[Register ("valueOf", "(Ljava/lang/String;)Lcom/lanvaren/abpm/SyreliaABPItem;", "")]
-		public static new unsafe global::Com.Lanvaren.Abpm.SyreliaABPItem ValueOf (string p0)
+		public static new unsafe global::Com.Lanvaren.Abpm.SyreliaABPItem ValueOf (string name)
 		{
 			// Creates a local reference to a Java string. The Java call does not take ownership of
 			// it.
-			var jnienv_p0 = JNIEnv.NewString (p0);
+			var native_name = JNIEnv.NewString (name);
 			try {
 				var __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (jnienv_p0);
+				__args [0] = new JniArgumentValue (native_name);
 				var __rm = _members.StaticMethods.InvokeObjectMethod ("valueOf.(Ljava/lang/String;)Lcom/lanvaren/abpm/SyreliaABPItem;", __args);
 				return global::Java.Lang.Object.GetObject<global::Com.Lanvaren.Abpm.SyreliaABPItem> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
 				// Deleted in finally so the local reference is freed even when valueOf throws.
-				JNIEnv.DeleteLocalRef (jnienv_p0);
+				JNIEnv.DeleteLocalRef (native_name);
 			}
 		}
 
