@@ -47,7 +47,7 @@ namespace garderen.Domain
         /// Time in HH:MM
         /// 6:30h = 6.0h + 30/60 = 6.5
         /// </summary>
-        public double SpecialtStart { get; set; }
+        public double SpecialStart { get; set; }
 
         /// <summary>
         /// Time in HH:MM
