@@ -169,7 +169,7 @@ namespace garderen.Domain
                             CalculateBMI(measurementType);
                             break;
                         case "41f17186-afe2-4227-b13d-23ebe147d56d":
-                            CalculateBRM(measurementType);
+                            CalculateBMR(measurementType);
                             break;
                     }
                 }
@@ -246,7 +246,7 @@ namespace garderen.Domain
         /// <summary>
         /// Basal metabolic rate: a·weight + b·height − c·age + d, with coefficients chosen by sex.
         /// </summary>
-        protected void CalculateBRM(MeasurementType measurementType)
+        protected void CalculateBMR(MeasurementType measurementType)
         {
             if (Patient == null || Patient.UserInfo == null)
             {
@@ -273,10 +273,10 @@ namespace garderen.Domain
             {
                 // Height here stays in centimetres. For example a male of 70 kg, 175 cm, aged 30
                 // gives 962.5 + 875 − 202.8 + 66 = 1700.7.
-                decimal brm = a * weight + b * height - c * age + d;
+                decimal bmr = a * weight + b * height - c * age + d;
                 MeasurementValue measurementValue = new MeasurementValue();
                 measurementValue.MeasurementType = measurementType;
-                measurementValue.Value = brm;
+                measurementValue.Value = bmr;
                 MeasurementValues.Add(measurementValue);
             }
         }
