@@ -110,10 +110,10 @@ namespace garderen.Network
 
             if (!string.IsNullOrEmpty(response))
             {
-                var hateaosUser = JsonHelper.FromJson<HateoasUser>(response);
-                if (hateaosUser != null)
+                var hateoasUser = JsonHelper.FromJson<HateoasUser>(response);
+                if (hateoasUser != null)
                 {
-                    result = hateaosUser.Principal;
+                    result = hateoasUser.Principal;
                     result.Password = password;
                 }
             }
@@ -123,7 +123,7 @@ namespace garderen.Network
         }
 
         /// <summary>
-        ///  Returns the api resource based on the URL, will not try to parse as Hateaos
+        ///  Returns the api resource based on the URL, will not try to parse as Hateoas
         /// </summary>
         /// <param name="apiName">The API endpoint path (no leading "/" or trailing "/")</param>
         /// <param name="username">Username.</param>
