@@ -1,7 +1,7 @@
 namespace garderen
 {
 	/// <summary>
-	/// Mandatory measurement field dto for sorting
+	/// A rule naming the measurement types a category must hold
 	/// </summary>
 	public class MandatoryMeasurementField {
 		/// <summary>

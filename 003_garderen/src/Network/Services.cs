@@ -458,7 +458,7 @@ namespace garderen.Network
                                 fileWriter.Write(Encoding.UTF8.GetBytes(string.Format("Content-Disposition: form-data; name=\"" + 
                                         contentDispositionNameForBytes + "\"; filename=\"file\"\r\n")));
                                 fileWriter.Write(Encoding.UTF8.GetBytes("Content-Type: application/octet-stream\r\n\r\n"));
-                                // Write the jpeg.
+                                // Write the bytes of the file.
                                 fileWriter.Write((byte[])postData);
                                 fileWriter.Write(Encoding.UTF8.GetBytes("\r\n--" + boundary));
                                 if(string.IsNullOrEmpty(multipartJson))
