@@ -51,7 +51,7 @@ namespace garderen.Droid.Helpers
         private int[] mLastIndexes;
         private int[] mLastDrawPointIndexes;
 
-        private int mPointsPrefixedLenght;
+        private int mPointsPrefixedLength;
         private BiquadHelper[] mBiquadHelpers;
 
         private double mPixelPerSec;
@@ -120,12 +120,12 @@ namespace garderen.Droid.Helpers
 
             // Buffer length is the samples that fit across the width: 1000 px at 250 px/s is 4 s,
             // times 500 samples/s gives 2000 points.
-            mPointsPrefixedLenght = (int)(seconds * mDataParser.GetSamplesPerSecond());
+            mPointsPrefixedLength = (int)(seconds * mDataParser.GetSamplesPerSecond());
         }
 
         private void InitVariables()
         {
-            Logger.Info("Enter - Points prefixed length: {0}", mPointsPrefixedLenght);
+            Logger.Info("Enter - Points prefixed length: {0}", mPointsPrefixedLength);
 
             if (mPoints != null)
             {
@@ -165,7 +165,7 @@ namespace garderen.Droid.Helpers
             /* Initialize the mPoints array. */
             for (int index = 0; index < numberOfLeads; index++)
             {
-                mPoints[index] = new PointStruct[mPointsPrefixedLenght];
+                mPoints[index] = new PointStruct[mPointsPrefixedLength];
 
                 mBiquadHelpers[index] = new BiquadHelper();
                 mBiquadHelpers[index].SetFilterType(BiquadHelper.FILTER_LOWPASS);

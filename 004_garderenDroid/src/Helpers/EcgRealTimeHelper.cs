@@ -12,7 +12,7 @@ namespace garderen.Droid.Helpers
     public class EcgRealTimeHelper
     {
         object _leadLockObject = new object();
-        private CancellationTokenSource mCancellationTokenSoruce;
+        private CancellationTokenSource mCancellationTokenSource;
         private ArrayBlockingQueue mRawDataBytes;
         private List<byte> mFullRawDataBytes;
         private double[] mLeads;
@@ -27,11 +27,11 @@ namespace garderen.Droid.Helpers
         {
             get
             {
-                if (mCancellationTokenSoruce == null)
+                if (mCancellationTokenSource == null)
                 {
-                    mCancellationTokenSoruce = new CancellationTokenSource();
+                    mCancellationTokenSource = new CancellationTokenSource();
                 }
-                return mCancellationTokenSoruce;
+                return mCancellationTokenSource;
             }
         }
 
@@ -116,7 +116,7 @@ namespace garderen.Droid.Helpers
         public void Clear()
         {
             mRawDataBytes = null;
-            mCancellationTokenSoruce = null;
+            mCancellationTokenSource = null;
             mLeads = null;
         }
 
