@@ -176,10 +176,10 @@ namespace garderen.Droid.Helpers
 
             // Gives two millivolt rows per lead plus a half-row margin. Three leads give 6.5 rows,
             // which at 100 px/mV makes a 650 px high view.
-            var waveMmSecHeight = 2 * EcgMetaData.NumberOfSignals + 0.5;
+            var milliVoltRows = 2 * EcgMetaData.NumberOfSignals + 0.5;
 
             ViewWidth = availableViewWidth;
-            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * waveMmSecHeight);
+            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * milliVoltRows);
 
             Logger.Debug("View Height: {0}", ViewHeight);
 
@@ -242,9 +242,9 @@ namespace garderen.Droid.Helpers
             EcgMetaData.NumberOfSignals = newWaves.Length;
 
             // Has no half-row margin here, unlike the screen view.
-            var waveMmSecHeight = 2 * EcgMetaData.NumberOfSignals;
+            var milliVoltRows = 2 * EcgMetaData.NumberOfSignals;
 
-            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * waveMmSecHeight);
+            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * milliVoltRows);
             ViewWidth = Convert.ToInt32(secondForPage * mPixelPerSec);
             Logger.Debug("ViewHeight: {0}, ViewWidth: {1}", ViewHeight, ViewWidth);
 
@@ -396,7 +396,7 @@ namespace garderen.Droid.Helpers
 
             // Stores the view width in seconds, so xPos comes out as second times pixels per
             // second.
-            double totMmSec = ViewWidth / mBoxSizePx / EcgSettings.MmSec;
+            double secondsPerPage = ViewWidth / mBoxSizePx / EcgSettings.MmSec;
 
             int mVOffsetCount = 0;
             for (int i = 0; i < EcgMetaData.Waves.Length; i++)
@@ -408,16 +408,16 @@ namespace garderen.Droid.Helpers
                 float dVoltage = 0;
                 float xPos = 0;
                 float second = 0;
-                float microvolt = 0;
+                float milliVolt = 0;
 
                 for (int s = 0; s < EcgMetaData.Waves[mVOffsetCount].Length; s++)
                 {
-                    microvolt = (float)EcgMetaData.Waves[mVOffsetCount][s];
-                    dVoltage = (microvolt + waveMilliVoltOffset) * pixelPerMilliVolt;
+                    milliVolt = (float)EcgMetaData.Waves[mVOffsetCount][s];
+                    dVoltage = (milliVolt + waveMilliVoltOffset) * pixelPerMilliVolt;
                     // Flips the value because canvas Y grows downward.
                     dVoltage = ViewHeight - dVoltage;
                     second = (float)s / (float)EcgMetaData.SamplesPerSecond;
-                    xPos = (float)(second / totMmSec) * ViewWidth;
+                    xPos = (float)(second / secondsPerPage) * ViewWidth;
 
                     tempPoint = new PointStruct()
                     {

@@ -108,11 +108,11 @@ namespace garderen.Droid.Helpers
             mPixelPerSec = EcgSettings.MmSec * mBoxSizePx;
 
             /* each line between center and screen height chart for record x */
-            var n = 2 * mDataParser.GetNumberOfLeads() + 0.5;
+            var milliVoltRows = 2 * mDataParser.GetNumberOfLeads() + 0.5;
 
             // Two millivolt rows per lead plus half a row of margin; with 3 leads and 100 px/mV
             // the height is 650 px.
-            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * n);
+            ViewHeight = Convert.ToInt32(pixelPerMilliVolt * milliVoltRows);
             Logger.Debug("View Height: {0}", ViewHeight);
 
             ViewWidth = viewWidth;

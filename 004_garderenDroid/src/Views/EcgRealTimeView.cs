@@ -113,7 +113,7 @@ namespace garderen.Droid.Views
                         }
                     }
 
-                    var temp = 0;
+                    var leadsIndex = 0;
                     var index = 0;
 
                     // loop until we are completely done
@@ -155,10 +155,10 @@ namespace garderen.Droid.Views
                                     {
                                         for (index = 0; index < mLeads[1].Count; index++)
                                         {
-                                            temp = EcgRealTimeHelper.Instance.LeadsIndex;
-                                            if (temp < EcgRealTimeHelper.Instance.Leads.Length)
+                                            leadsIndex = EcgRealTimeHelper.Instance.LeadsIndex;
+                                            if (leadsIndex < EcgRealTimeHelper.Instance.Leads.Length)
                                             {
-                                                EcgRealTimeHelper.Instance.Leads[temp] =
+                                                EcgRealTimeHelper.Instance.Leads[leadsIndex] =
                                                     mLeads[1][index];
                                                 EcgRealTimeHelper.Instance.LeadsIndex++;
                                             }
