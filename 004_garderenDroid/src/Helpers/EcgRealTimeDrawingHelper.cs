@@ -350,7 +350,7 @@ namespace garderen.Droid.Helpers
 
                 /* write the lead name */
                 var adjust = ((mPoints.Length - lead - 1) * 2 + 1);
-                var height = (float)(ViewHeight - (adjust * pixelPerMilliVolt));
+                var height = ViewHeight - (adjust * pixelPerMilliVolt);
 
                 canvas.DrawRoundRect(5, height - mTextPaint.TextSize, 5 + mTextPaint.MeasureText(Constants.LEAD_NAMES[lead]), height + 10, 5F, 5F, mLeadsNameRectPaint);
                 canvas.DrawText(Constants.LEAD_NAMES[lead], 5, height, mTextPaint);
