@@ -74,16 +74,16 @@ namespace garderen.Droid.Service
         /// <returns>The notification identifier.</returns>
         private int GetNotificationId()
         {
-            var ret = garderen.Helpers.PreferenceHelper.Instance.GetInteger("SHARED_PREFERENCES_EXPORT_PDF_NOTIFICATION_COUNT", 0) + 1;
+            var ret = garderen.Helpers.PreferenceHelper.Instance.GetInteger(garderen.Helpers.PreferenceHelper.KEY_EXPORT_PDF_NOTIFICATION_COUNT, 0) + 1;
             // When the counter reaches int.MaxValue the stored value resets to 0, so the next id
             // is 1 again; the current call still returns int.MaxValue.
             if (ret < int.MaxValue)
             {
-                garderen.Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_EXPORT_PDF_NOTIFICATION_COUNT", ret);
+                garderen.Helpers.PreferenceHelper.Instance.SetInteger(garderen.Helpers.PreferenceHelper.KEY_EXPORT_PDF_NOTIFICATION_COUNT, ret);
             }
             else
             {
-                garderen.Helpers.PreferenceHelper.Instance.SetInteger("SHARED_PREFERENCES_EXPORT_PDF_NOTIFICATION_COUNT", 0);
+                garderen.Helpers.PreferenceHelper.Instance.SetInteger(garderen.Helpers.PreferenceHelper.KEY_EXPORT_PDF_NOTIFICATION_COUNT, 0);
             }
 
             return ret;
