@@ -109,7 +109,7 @@ namespace garderen.Droid.Service
             // progress bar.
             if (totalPage > 0)
             {
-                // totalCount > 0 means the progress is running
+                // totalPage > 0 means the progress is running
                 var contentText = string.Format("{0} {1} {2} {3} {4}",
                     GetString(Resource.String.ecg_export_in_progress_notification),
                     GetString(Resource.String.page),
