@@ -67,7 +67,7 @@ namespace garderen.Droid.Activities
 			{
 				SetLoading(true);
 
-				if (!MandatoryFiledsError())
+				if (!MandatoryFieldsError())
 				{
 					User patient = BuildBaseUserObject();
 

@@ -113,7 +113,7 @@ namespace garderen.Droid.Activities
                 SetLoading(true);
                 // Returns true when a required field is empty. Those fields already show their
                 // error messages.
-                if (!MandatoryFiledsError())
+                if (!MandatoryFieldsError())
                 {
                     Domain.User patient = BuildBaseUserObject();
                     if (patient != null)

@@ -238,7 +238,7 @@ namespace garderen.Droid.Activities
         /// Returns true if any required field is empty. Every check runs, so all empty fields show
         /// their errors at once.
         /// </summary>
-        protected bool MandatoryFiledsError()
+        protected bool MandatoryFieldsError()
         {
             var fieldsErrors = new List<bool>();
 
@@ -257,28 +257,28 @@ namespace garderen.Droid.Activities
         }
 
         /// <summary>
-        /// Clears any old error, then flags the field only if it is empty. maxFiledLength only
+        /// Clears any old error, then flags the field only if it is empty. maxFieldLength only
         /// changes the message and is not checked against the text.
         /// </summary>
-        private bool CheckField(Android.Support.Design.Widget.TextInputLayout inputLayout, int maxFiledLength = 0)
+        private bool CheckField(Android.Support.Design.Widget.TextInputLayout inputLayout, int maxFieldLength = 0)
         {
             inputLayout.Error = null;
             bool emptyField = string.IsNullOrEmpty(inputLayout.EditText.Text);
             if (emptyField)
             {
-                SetFiledError(inputLayout, maxFiledLength);
+                SetFieldError(inputLayout, maxFieldLength);
             }
             return emptyField;
         }
 
-        private void SetFiledError(Android.Support.Design.Widget.TextInputLayout inputLayout, int maxFiledLength = 0)
+        private void SetFieldError(Android.Support.Design.Widget.TextInputLayout inputLayout, int maxFieldLength = 0)
         {
             string fieldError = GetString(Resource.String.field_mandatory);
             // With a limit, the message includes it. For example, a limit of 50 formats 50 into
             // field_mandatory_chars_limit.
-            if (maxFiledLength > 0)
+            if (maxFieldLength > 0)
             {
-                fieldError = string.Format(GetString(Resource.String.field_mandatory_chars_limit), maxFiledLength);
+                fieldError = string.Format(GetString(Resource.String.field_mandatory_chars_limit), maxFieldLength);
             }
             inputLayout.Error = fieldError;
         }
