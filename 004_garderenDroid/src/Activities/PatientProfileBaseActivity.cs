@@ -502,7 +502,7 @@ namespace garderen.Droid.Activities
             // the tax code unchanged.
             if (requestCode == 1000 && resultCode == Result.Ok)
             {
-                var taxCode = BarcodeScannerHelper.GetTexCodeFromIntent(data);
+                var taxCode = BarcodeScannerHelper.GetTaxCodeFromIntent(data);
                 Logger.Info("Scanned tax code: {0}", taxCode);
                 mTaxCode.Text = taxCode;
             }

@@ -241,7 +241,7 @@ namespace garderen.Droid.Fragments
 			if ((requestCode == 1000) 
 			    && (resultCode == (int)Result.Ok))
 			{
-				var taxCode = BarcodeScannerHelper.GetTexCodeFromIntent(data);
+				var taxCode = BarcodeScannerHelper.GetTaxCodeFromIntent(data);
 				Logger.Info("Scanned tax code: {0}", taxCode);
 				this.mTaxCode.Text = taxCode;
 			}

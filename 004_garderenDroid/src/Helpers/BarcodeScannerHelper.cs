@@ -116,7 +116,7 @@ namespace garderen.Droid.Helpers
         /// <summary>
         /// Returns null when the result intent has no SCAN_RESULT extra.
         /// </summary>
-        public static string GetTexCodeFromIntent(Intent intent)
+        public static string GetTaxCodeFromIntent(Intent intent)
         {
             Logger.Info("Enter");
 
