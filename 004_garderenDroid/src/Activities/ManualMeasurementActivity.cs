@@ -195,9 +195,9 @@ namespace garderen.Droid.Activities
             {
                 mandatoryFieldResults = new Dictionary<string, bool>();
 
-                foreach (string type in mMandatoryField.MeasurementTypeIDs)
+                foreach (string typeId in mMandatoryField.MeasurementTypeIDs)
                 {
-                    mandatoryFieldResults.Add(type, false);
+                    mandatoryFieldResults.Add(typeId, false);
                 }
             }
 

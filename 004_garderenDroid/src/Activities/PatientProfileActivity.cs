@@ -109,7 +109,7 @@ namespace garderen.Droid.Activities {
         #endregion
 
         #region Private & protected methods
-        private void CheckBirthDate(DateTime birthDate) {
+        private void SetBirthDate(DateTime birthDate) {
             // Uses the same dd/MM/yyyy format that BirthDateEditText_DatePick parses, so the
             // picker reopens on the chosen date.
             mBirthDate.Text = birthDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -123,7 +123,7 @@ namespace garderen.Droid.Activities {
 
             // The keyboard is hidden so it does not cover the date picker.
             UIHelper.DismissKeyboard(mBirthDate);
-            UIHelper.ShowDatePicker(this, CheckBirthDate, time);
+            UIHelper.ShowDatePicker(this, SetBirthDate, time);
         }
         #endregion
     }

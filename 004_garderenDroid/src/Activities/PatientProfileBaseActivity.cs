@@ -312,12 +312,12 @@ namespace garderen.Droid.Activities
         {
             try
             {
-                List<State> stats;
+                List<State> states;
                 try
                 {
                     SetLoading(true);
-                    stats = await Services.GetListAsync<State>("states");
-                    var adapter = new ArrayAdapter<State>(this, Resource.Layout.select_dialog_item_material, stats);
+                    states = await Services.GetListAsync<State>("states");
+                    var adapter = new ArrayAdapter<State>(this, Resource.Layout.select_dialog_item_material, states);
                     RunOnUiThread(() =>
                     {
                         var autoCompleteTextView = mBirthStateInputLayout.EditText as AutoCompleteTextView;
