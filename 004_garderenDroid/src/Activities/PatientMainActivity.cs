@@ -70,7 +70,7 @@ namespace garderen.Droid.Activities
 						if (measurement.MeasurementCategory.Id == "200a1fa1-cd1f-47cd-8c21-cfa5f28dd890")
 						{
 							Intent intent = new Intent(this, typeof(EcgActivity));
-							intent.PutExtra("INTENT_ECG_MEASUREMENT_ID_KEY", measurement.Id);
+							intent.PutExtra(EcgActivity.INTENT_ECG_MEASUREMENT_ID_KEY, measurement.Id);
 
 							StartActivity(intent);
 						}

@@ -122,7 +122,7 @@ namespace garderen.Droid.Activities
                            // When this package is missing, storage permission is requested before
                            // scanning. The scan resumes in OnRequestPermissionsResult once the
                            // permission is granted.
-                           if (!PackageHelper.IsAppInstalled(this, "com.google.zxing.client.android"))
+                           if (!PackageHelper.IsAppInstalled(this, BarcodeScannerHelper.ZXING_PACKAGE_NAME))
                            {
                                if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) == Permission.Granted)
                                {
@@ -500,7 +500,7 @@ namespace garderen.Droid.Activities
             base.OnActivityResult(requestCode, resultCode, data);
             // Only results for request code 1000 with Result.Ok are used. A cancelled scan leaves
             // the tax code unchanged.
-            if (requestCode == 1000 && resultCode == Result.Ok)
+            if (requestCode == BarcodeScannerHelper.TAX_CODE_SCANNER_REQUEST_CODE && resultCode == Result.Ok)
             {
                 var taxCode = BarcodeScannerHelper.GetTaxCodeFromIntent(data);
                 Logger.Info("Scanned tax code: {0}", taxCode);
