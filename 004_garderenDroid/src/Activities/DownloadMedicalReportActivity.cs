@@ -168,9 +168,7 @@ namespace garderen.Droid.Activities
                 catch (System.Net.WebException webEx)
                 {
                     File.Delete(path);
-                    bool isOnline = await NetworkHelper.IsOnline();
-
-                    if (!isOnline)
+                    if (!await NetworkHelper.IsOnline())
                     {
                         // Offline with LoginNeeded sends the user to login; LoginRenewed
                         // retries once this attempt is over, with no limit on attempts.

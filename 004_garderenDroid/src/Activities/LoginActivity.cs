@@ -89,8 +89,7 @@ namespace garderen.Droid.Activities
 					AlertDialog.Builder builder = new AlertDialog.Builder(this);
 					builder.SetTitle(Resource.String.server_url);
 
-					LayoutInflater inflater = LayoutInflater.From(this);
-					View view = inflater.Inflate(Resource.Layout.Configuration, null);
+					View view = LayoutInflater.From(this).Inflate(Resource.Layout.Configuration, null);
 					builder.SetView(view);
 
 					EditText editText = view.FindViewById<EditText>(Resource.Id.configuration_server_url);
@@ -434,9 +433,7 @@ namespace garderen.Droid.Activities
 			{
 				if (!await NetworkHelper.IsOnline())
 				{
-					NetworkStates state = NetworkHelper.GetLatestState();
-
-					switch (state)
+					switch (NetworkHelper.GetLatestState())
 					{
 						case NetworkStates.LoginNeeded:
 							{

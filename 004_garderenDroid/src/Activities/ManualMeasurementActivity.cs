@@ -57,8 +57,7 @@ namespace garderen.Droid.Activities
                 mTitle.Text = mMeasurementCategory.TranslatedName;
 
                 mIcon = FindViewById<ImageView>(Resource.Id.addMeasurement_icon);
-                string whiteIconName = ResourceHelper.GetWhiteIconName(mMeasurementCategory);
-                mIcon.SetImageResource(ResourceHelper.GetDrawableId(this, whiteIconName));
+                mIcon.SetImageResource(ResourceHelper.GetDrawableId(this, ResourceHelper.GetWhiteIconName(mMeasurementCategory)));
 
                 mHeaderLayout = FindViewById<RelativeLayout>(Resource.Id.addMeasurement_headerLayout);
                 mHeaderLayout.SetBackgroundColor(Color.ParseColor(mMeasurementCategory.Color));
@@ -123,8 +122,7 @@ namespace garderen.Droid.Activities
                 view.FindViewById<TextView>(Resource.Id.measurementValueEdit_type).Text = string.Format("{0}{1}: ", type.TranslatedName, isMandatory ? "*" : null);
                 view.FindViewById<TextView>(Resource.Id.measurementValueEdit_unit).SetText(UIHelper.FromHtml(type.GetMeasurementUnit()), TextView.BufferType.Spannable);
 
-                string blackIconName = ResourceHelper.GetBlackIconName(type);
-                view.FindViewById<ImageView>(Resource.Id.measurementValueEdit_icon).SetImageResource(ResourceHelper.GetDrawableId(this, blackIconName));
+                view.FindViewById<ImageView>(Resource.Id.measurementValueEdit_icon).SetImageResource(ResourceHelper.GetDrawableId(this, ResourceHelper.GetBlackIconName(type)));
 
                 view.FindViewById<EditText>(Resource.Id.measurementValueEdit_value).Hint = rangeText;
 
@@ -271,8 +269,7 @@ namespace garderen.Droid.Activities
                     // reads it with that culture.
                     value = value.Replace(",", ".");
 
-                    string separator = UIHelper.GetDecimalSeparator();
-                    value = value.Replace(".", separator);
+                    value = value.Replace(".", UIHelper.GetDecimalSeparator());
 
                     // Throws FormatException for text that still isn't a number after the
                     // separator swap, such as "1.2.3" or "1,234.5".

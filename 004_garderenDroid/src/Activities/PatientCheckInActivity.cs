@@ -40,15 +40,12 @@ namespace garderen.Droid.Activities
 				Initialize(GetString(Resource.String.patient_checkin), HomeButtonStyles.Back);
 
 				// Fill the tax code field according to the value sent by patient identity activity
-				var taxCode = Intent.GetStringExtra(EXTRA_TAX_CODE);
-				mTaxCode.Text = taxCode;
+				mTaxCode.Text = Intent.GetStringExtra(EXTRA_TAX_CODE);
 
 				// Fill the name field according to the value sent by patient identity activity
-				var firstName = Intent.GetStringExtra(EXTRA_FIRST_NAME);
-				mFirstNameInputLayout.EditText.Text = firstName;
+				mFirstNameInputLayout.EditText.Text = Intent.GetStringExtra(EXTRA_FIRST_NAME);
 
-				var lastName = Intent.GetStringExtra(EXTRA_LAST_NAME);
-				mLastNameInputLayout.EditText.Text = lastName;
+				mLastNameInputLayout.EditText.Text = Intent.GetStringExtra(EXTRA_LAST_NAME);
 
 				// Nascondo il gruppo di assegnamento dell'utente in quanto deve essere
 				// assunto come default il gruppo corrente

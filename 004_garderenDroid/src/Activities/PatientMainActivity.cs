@@ -227,9 +227,7 @@ namespace garderen.Droid.Activities
 
 							mi = sm.Add(MENU_GROUP_MEASUREMENT_CATEGORIES, i, 0, mc.TranslatedName);
 
-							string drawableName = ResourceHelper.GetBlackIconName(mc);
-
-							mi.SetIcon(ResourceHelper.GetDrawableId(this, drawableName));
+							mi.SetIcon(ResourceHelper.GetDrawableId(this, ResourceHelper.GetBlackIconName(mc)));
 						}
 					}
 				}

@@ -210,19 +210,17 @@ namespace garderen.Droid.Activities
         {
             var weight = mWeightInputLayout.EditText.Text;
             var height = mHeightInputLayout.EditText.Text;
-            UserInfo userInfo = new UserInfo
+            return new UserInfo
             {
                 Sex = mSexInputLayout.EditText.Text.Equals("M") ? Sex.Male : Sex.Female,
                 Weight = decimal.Parse(!string.IsNullOrEmpty(weight) ? weight.Replace(",", ".") : "0", CultureInfo.InvariantCulture),
                 Height = decimal.Parse(!string.IsNullOrEmpty(height) ? height.Replace(",", ".") : "0", CultureInfo.InvariantCulture)
             };
-
-            return userInfo;
         }
 
         private UserDetail BuildUserDetailObj()
         {
-            UserDetail userDetail = new UserDetail
+            return new UserDetail
             {
                 BirthState = mSelectedBirthState,
                 BirthCity = mSelectedBirthCity,
@@ -230,8 +228,6 @@ namespace garderen.Droid.Activities
                 DomicileCity = mSelectedDomicileCity,
                 DomicileAddress = GetStringOrNull(mDomicileAddressInputLayout.EditText)
             };
-
-            return userDetail;
         }
 
         /// <summary>
@@ -300,8 +296,7 @@ namespace garderen.Droid.Activities
                 autoCompleteTextView.ShowDropDown();
             };
 
-            var adapter = new ArrayAdapter<T>(this, Resource.Layout.select_dialog_item_material, items);
-            autoCompleteTextView.Adapter = adapter;
+            autoCompleteTextView.Adapter = new ArrayAdapter<T>(this, Resource.Layout.select_dialog_item_material, items);
         }
 
         /// <summary>
@@ -447,8 +442,7 @@ namespace garderen.Droid.Activities
         private async Task SearchCity(AutoCompleteTextView autoCompleteTextView, string startString)
         {
             var cities = await Services.GetListAsync<Domain.City>("cities/by-name-starts-with?name=" + startString);
-            var adapter = new ArrayAdapter<Domain.City>(this, Resource.Layout.select_dialog_item_material, cities);
-            autoCompleteTextView.Adapter = adapter;
+            autoCompleteTextView.Adapter = new ArrayAdapter<Domain.City>(this, Resource.Layout.select_dialog_item_material, cities);
             autoCompleteTextView.ShowDropDown();
         }
 

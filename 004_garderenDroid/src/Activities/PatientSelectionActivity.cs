@@ -193,9 +193,7 @@ namespace garderen.Droid.Activities
                         // even if the request fails.
                         patient.TaxCode = mTaxCode;
 
-                        User user = await Services.PutObjectAsync<User>("patients", patient);
-
-                        return user;
+                        return await Services.PutObjectAsync<User>("patients", patient);
                     }
                     finally
                     {
@@ -254,9 +252,7 @@ namespace garderen.Droid.Activities
             }
             catch (System.Net.WebException ex)
             {
-                bool isOnline = await NetworkHelper.IsOnline();
-
-                if (!isOnline)
+                if (!await NetworkHelper.IsOnline())
                 {
                     // LoginNeeded sends the user to login; after a renewed login the search is
                     // retried from the first page, with no limit on retries.
@@ -295,9 +291,7 @@ namespace garderen.Droid.Activities
             // again if the request fails.
             patient.UserGroups.Add(userGroup);
 
-            User user = await Services.PutObjectAsync<User>("patients", patient);
-
-            return user;
+            return await Services.PutObjectAsync<User>("patients", patient);
         }
 
         private void StartMainActivity(User user)

@@ -117,8 +117,7 @@ namespace garderen.Droid.Activities
                         TryTakePictureFromGallery();
                     });
 
-                    var dialog = builder.Create();
-                    dialog.Show();
+                    builder.Create().Show();
                 };
 
                 mEdit = FindViewById<FloatingActionButton>(Resource.Id.profile_edit);
