@@ -47,14 +47,14 @@ namespace garderen.Droid.Activities
 
                 mEcgTypesSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_ecg_types);
 
-                // NONE means nothing chosen yet, so no button is checked; every other value is
+                // Unknown means nothing chosen yet, so no button is checked; every other value is
                 // used directly as a child index and must exist in the layout.
                 if(UserPreferences.Instance.EcgTypes != EcgTypes.Unknown)
                 {
                     ((RadioButton)mEcgTypesSegmentedGroup.GetChildAt((int)UserPreferences.Instance.EcgTypes)).Checked = true;
                 }
 
-                // EcgShowRealTime and EcgWarningEnable have no NONE check, so every stored value
+                // EcgShowRealTime and EcgWarningEnable have no Unknown check, so every stored value
                 // must map to a button.
                 mEcgShowRealTimeSegmentedGroup = FindViewById<Info.Hoang8f.Android.Segmented.SegmentedGroup>(Resource.Id.preferences_ecg_show_real_time_yes_no);
                 ((RadioButton)mEcgShowRealTimeSegmentedGroup.GetChildAt((int)UserPreferences.Instance.EcgShowRealTime)).Checked = true;
