@@ -131,7 +131,7 @@ namespace garderen.Helpers
                     break;
 
                 // BPF: H(s) = (s/Q) / (s^2 + s/Q + 1)  (constant 0 dB peak gain)
-                case 3:
+                case (int)FilterType.BpfConstantPeak:
                     this.b0 = alpha;
                     this.b1 = 0;
                     this.b2 = -alpha;
@@ -151,7 +151,7 @@ namespace garderen.Helpers
                     break;
 
                 // APF: H(s) = (s^2 - s/Q + 1) / (s^2 + s/Q + 1)
-                case 5:
+                case (int)FilterType.Apf:
                     this.b0 = 1 - alpha;
                     this.b1 = -2 * cs;
                     this.b2 = 1 + alpha;
@@ -161,7 +161,7 @@ namespace garderen.Helpers
                     break;
 
                 // peakingEQ H(s) = (s^2 + s*(A/Q) + 1) / (s^2 + s/(A*Q) + 1)
-                case 6:
+                case (int)FilterType.PeakingEq:
                     this.b0 = 1 + alpha * A;
                     this.b1 = -2 * cs;
                     this.b2 = 1 - alpha * A;
@@ -171,7 +171,7 @@ namespace garderen.Helpers
                     break;
 
                 // LowShelf: H(s) = A * (s^2 + (sqrt(A)/Q)*s + A)/(A*s^2 + (sqrt(A)/Q)*s + 1)
-                case 7:
+                case (int)FilterType.LowShelf:
                     double beta = sn * Math.Sqrt(A * A * A * (1 / S - 1) + 2 * A);
                     this.b0 = A * ((A + 1) - (A - 1) * cs + beta);
                     this.b1 = 2 * A * ((A - 1) - (A + 1) * cs);
@@ -182,7 +182,7 @@ namespace garderen.Helpers
                     break;
 
                 // HighShelf: H(s) = A * (A*s^2 + (sqrt(A)/Q)*s + 1)/(s^2 + (sqrt(A)/Q)*s + A)
-                case 8:
+                case (int)FilterType.HighShelf:
                     beta = sn * Math.Sqrt(A * A * A * (1 / S - 1) + 2 * A);
                     this.b0 = A * ((A + 1) + (A - 1) * cs + beta);
                     this.b1 = -2 * A * ((A - 1) + (A + 1) * cs);

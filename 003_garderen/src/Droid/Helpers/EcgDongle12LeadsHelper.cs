@@ -1068,7 +1068,7 @@ namespace garderen.Droid.Helpers
             Logger.Info("Enter");
 
             var count = GetMinCount();
-            double[][] leads = new double[12][];
+            double[][] leads = new double[LEADS_COUNT][];
             for (int i = 0; i < leads.Length; i++)
             {
                 leads[i] = new double[count];

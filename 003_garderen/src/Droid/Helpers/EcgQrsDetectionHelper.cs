@@ -35,12 +35,12 @@ namespace garderen.Droid.Helpers
                 helper.SetSampleRate(samplesPerSecond);
 
                 // Lowpass 15Hz
-                helper.SetFilterType(0);
+                helper.SetFilterType(BiquadHelper.FILTER_LOWPASS);
                 helper.SetF0(15);
                 ecgValuesClone = helper.Process(ecgValuesClone);
 
                 // Highpass 5Hz
-                helper.SetFilterType(1);
+                helper.SetFilterType(BiquadHelper.FILTER_HIGHPASS);
                 helper.SetF0(5);
                 ecgValuesClone = helper.Process(ecgValuesClone);
 
@@ -79,12 +79,12 @@ namespace garderen.Droid.Helpers
                 BiquadHelper helper = new BiquadHelper();
                 helper.SetSampleRate(samplesPerSecond);
                 // Lowpass 15Hz
-                helper.SetFilterType(0);
+                helper.SetFilterType(BiquadHelper.FILTER_LOWPASS);
                 helper.SetF0(15);
                 leadClone = helper.Process(leadClone);
 
                 // Highpass 5Hz
-                helper.SetFilterType(1);
+                helper.SetFilterType(BiquadHelper.FILTER_HIGHPASS);
                 helper.SetF0(5);
                 leadClone = helper.Process(leadClone);
 
