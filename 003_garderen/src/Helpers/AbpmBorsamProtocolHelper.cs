@@ -376,27 +376,26 @@ namespace garderen.Helpers
             var timeRange = new HolterTimeRange();
 
             int index = 0;
-            timeRange.DayStartTime = ParseTimeSpanFrom4Bytes(data, ref index);
-            timeRange.DayEndTime = ParseTimeSpanFrom4Bytes(data, ref index);
+            timeRange.DayStartTime = ParseTimeSpanFrom2Bytes(data, ref index);
+            timeRange.DayEndTime = ParseTimeSpanFrom2Bytes(data, ref index);
 
             index += 2;
 
-            timeRange.NightStartTime = ParseTimeSpanFrom4Bytes(data, ref index);
-            timeRange.NightEndTime = ParseTimeSpanFrom4Bytes(data, ref index);
+            timeRange.NightStartTime = ParseTimeSpanFrom2Bytes(data, ref index);
+            timeRange.NightEndTime = ParseTimeSpanFrom2Bytes(data, ref index);
 
             index += 2;
 
-            timeRange.SpecialStartTime = ParseTimeSpanFrom4Bytes(data, ref index);
-            timeRange.SpecialEndTime = ParseTimeSpanFrom4Bytes(data, ref index);
+            timeRange.SpecialStartTime = ParseTimeSpanFrom2Bytes(data, ref index);
+            timeRange.SpecialEndTime = ParseTimeSpanFrom2Bytes(data, ref index);
 
             return timeRange;
         }
 
         /// <summary>
-        /// Despite the name, this reads two BCD bytes, hour then minute, and moves the index on by
-        /// two.
+        /// Reads two BCD bytes, hour then minute, and moves the index on by two.
         /// </summary>
-        private static TimeSpan ParseTimeSpanFrom4Bytes(byte[] data, ref int startIndex)
+        private static TimeSpan ParseTimeSpanFrom2Bytes(byte[] data, ref int startIndex)
         {
             var hh = BytesHelper.ByteToHexString(data[startIndex++]);
             var mm = BytesHelper.ByteToHexString(data[startIndex++]);
