@@ -125,17 +125,17 @@ namespace garderen.Helpers
 
 			var groups = CurrentDoctor.UserGroups.Select(i => i.Name).ToArray();
 			var workingGroupName = groups.FirstOrDefault();
-			var groupId = 0;
+			var checkedItem = 0;
 			if (CurrentWorkingGroup != null && groups.Contains(CurrentWorkingGroup.Name))
 			{
 				workingGroupName = CurrentWorkingGroup.Name;
-				groupId = Array.FindIndex(groups, i => i.Equals(workingGroupName));
+				checkedItem = Array.FindIndex(groups, i => i.Equals(workingGroupName));
 			}
 
 			var builder = new AlertDialog.Builder(context);
 			builder.SetTitle(Translator.Translate("select_working_group_title"));
 			builder.SetCancelable(false); // This blocks the 'BACK' button  
-			builder.SetSingleChoiceItems(groups, groupId, (sender, e) =>
+			builder.SetSingleChoiceItems(groups, checkedItem, (sender, e) =>
 			{
 				workingGroupName = groups[e.Which];
 			});

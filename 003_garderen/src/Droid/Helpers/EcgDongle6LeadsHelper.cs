@@ -122,7 +122,7 @@ namespace garderen.Droid.Helpers
             byte hid = 0;
             byte packageId = 0;
             byte control = 0;
-            short fq = 0;
+            short sample = 0;
             int count = 0;
             int j = 0;
 
@@ -187,11 +187,11 @@ namespace garderen.Droid.Helpers
                     byte reserved = bytes[j++];
                     for (int i = 0; i < 15; i++)
                     {
-                        fq = BitConverter.ToInt16(bytes, j);
-                        mChannel2.Add(fq);
+                        sample = BitConverter.ToInt16(bytes, j);
+                        mChannel2.Add(sample);
                         j += 2;
-                        fq = BitConverter.ToInt16(bytes, j);
-                        mChannel3.Add(fq);
+                        sample = BitConverter.ToInt16(bytes, j);
+                        mChannel3.Add(sample);
                         j += 2;
                     }
                     count++;
@@ -229,18 +229,18 @@ namespace garderen.Droid.Helpers
                 // Scaling is raw * coefficient / (EcgDataRangeMax * SamplesForAveraging). For
                 // example, raw 2000, coefficient 4.0, range 1000 and averaging 8 give 2000*4/8000
                 // = 1.0. This needs a calibration packet to have been parsed first.
-                double deltaBuf = mChannel2[i] * mCalibrationData.SecondLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
-                double deltaBuf1 = mChannel3[i] * mCalibrationData.ThirdLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
+                double sampleII = mChannel2[i] * mCalibrationData.SecondLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
+                double sampleIII = mChannel3[i] * mCalibrationData.ThirdLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
                 for (int j = 0; j < LEADS_COUNT; j++)
                 {
                     // Output order: 0 = II-III, 1 = II, 2 = III, 3 = -II+III/2, 4 = -III+II/2, 5 =
                     // (II+III)/2. Lead II at index 1 is the lead the beat detector reads.
-                    if (j == 0) leads[j][i] = deltaBuf - deltaBuf1;    // II-III
-                    if (j == 1) leads[j][i] = deltaBuf;                // II
-                    if (j == 2) leads[j][i] = deltaBuf1;               // III
-                    if (j == 3) leads[j][i] = -deltaBuf + deltaBuf1 / 2; // -II+III/2
-                    if (j == 4) leads[j][i] = -deltaBuf1 + deltaBuf / 2; // -III+II/2
-                    if (j == 5) leads[j][i] = (deltaBuf + deltaBuf1) / 2;   // (II+III)/2
+                    if (j == 0) leads[j][i] = sampleII - sampleIII;    // II-III
+                    if (j == 1) leads[j][i] = sampleII;                // II
+                    if (j == 2) leads[j][i] = sampleIII;               // III
+                    if (j == 3) leads[j][i] = -sampleII + sampleIII / 2; // -II+III/2
+                    if (j == 4) leads[j][i] = -sampleIII + sampleII / 2; // -III+II/2
+                    if (j == 5) leads[j][i] = (sampleII + sampleIII) / 2;   // (II+III)/2
                 }
             }
 
@@ -280,8 +280,8 @@ namespace garderen.Droid.Helpers
         public override void ParseRealTimeData(byte[] bytes, ref List<double>[] leads)
         {
             byte packageId = 0;
-            double deltaBuf = 0;
-            double deltaBuf1 = 0;
+            double sampleII = 0;
+            double sampleIII = 0;
             int j = 0;
 
             byte hid = bytes[j++];
@@ -320,20 +320,20 @@ namespace garderen.Droid.Helpers
                 byte reserved = bytes[j++];
                 for (int i = 0; i < 15; i++)
                 {
-                    Int16 fq = BitConverter.ToInt16(bytes, j);
+                    Int16 rawII = BitConverter.ToInt16(bytes, j);
                     j += 2;
                     // This uses the same scaling and lead order as CalculateLeads, so live and
                     // recorded leads agree.
-                    deltaBuf = fq * mCalibrationData.SecondLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
-                    Int16 fr = BitConverter.ToInt16(bytes, j);
+                    sampleII = rawII * mCalibrationData.SecondLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
+                    Int16 rawIII = BitConverter.ToInt16(bytes, j);
                     j += 2;
-                    deltaBuf1 = fr * mCalibrationData.ThirdLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
-                    leads[0].Add(deltaBuf - deltaBuf1);
-                    leads[1].Add(deltaBuf);
-                    leads[2].Add(deltaBuf1);
-                    leads[3].Add(-deltaBuf + deltaBuf1 / 2);   // -II+III/2
-                    leads[4].Add(-deltaBuf1 + deltaBuf / 2);   // -III+II/2
-                    leads[5].Add((deltaBuf + deltaBuf1) / 2);  // (II+III)/2
+                    sampleIII = rawIII * mCalibrationData.ThirdLeadCalibration / (EcgDataRangeMax * mCalibrationData.SamplesForAveraging);
+                    leads[0].Add(sampleII - sampleIII);
+                    leads[1].Add(sampleII);
+                    leads[2].Add(sampleIII);
+                    leads[3].Add(-sampleII + sampleIII / 2);   // -II+III/2
+                    leads[4].Add(-sampleIII + sampleII / 2);   // -III+II/2
+                    leads[5].Add((sampleII + sampleIII) / 2);  // (II+III)/2
                 }
             }
             else

@@ -131,7 +131,7 @@ namespace garderen.Droid.Helpers
             double zeroLevel = 0.003;
             // At 1000 Hz this is 120 samples. The counter is not reset when a sample rises above
             // zeroLevel, so the samples need not be consecutive.
-            int pos = (int)(0.12 * samplesPerSecond);
+            int quietSampleCount = (int)(0.12 * samplesPerSecond);
             int curSampleCounter = 0;
             int i;
             for (i = 0; i < len; i++)
@@ -139,11 +139,11 @@ namespace garderen.Droid.Helpers
                 if (clone[i] <= zeroLevel)
                 {
                     curSampleCounter++;
-                    if (curSampleCounter >= pos) // time = 0.12s
+                    if (curSampleCounter >= quietSampleCount) // time = 0.12s
                     {
                         // The start is set back by the same 0.12 s, so that quiet stretch is kept
                         // before the integrated part.
-                        startPos = Math.Max(i - pos, 0);
+                        startPos = Math.Max(i - quietSampleCount, 0);
                         break;
                     }
                 }
@@ -345,15 +345,15 @@ namespace garderen.Droid.Helpers
         private int FindMin(double[] data, int from, int to)
         {
             Logger.Debug("Wave lenght: {0}, from: {1}, to: {2}", data.Length, from, to);
-            double max = double.MaxValue;
+            double min = double.MaxValue;
             int idx = 0;
             if (from < to)
             {
                 for (int i = from; i <= to; i++)
                 {
-                    if (data[i] <= max)
+                    if (data[i] <= min)
                     {
-                        max = data[i];
+                        min = data[i];
                         idx = i;
                     }
                 }
@@ -362,9 +362,9 @@ namespace garderen.Droid.Helpers
             {
                 for (int i = from; i >= to; i--)
                 {
-                    if (data[i] <= max)
+                    if (data[i] <= min)
                     {
-                        max = data[i];
+                        min = data[i];
                         idx = i;
                     }
                 }
