@@ -84,7 +84,7 @@ namespace garderen.Helpers
                 case "GLCS":
                     return "0000fff0-0000-1000-8000-00805f9b34fb";
                 default:
-                    return (String)null;
+                    return null;
             }
         }
 
@@ -104,7 +104,7 @@ namespace garderen.Helpers
                 case "GLCS":
                     return "0000fff4-0000-1000-8000-00805f9b34fb";
                 default:
-                    return (String)null;
+                    return null;
             }
         }
 
