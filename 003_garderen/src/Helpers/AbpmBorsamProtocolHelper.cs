@@ -117,9 +117,9 @@ namespace garderen.Helpers
                 Email = UserHelper.CurrentUser?.Email,
                 RecordingTime = DateTime.Now
             };
-            var custonJson = JsonHelper.ToJson(patientData);
-            Logger.Debug("Patient JSON: {0}", custonJson);
-            var data = Encoding.UTF8.GetBytes(custonJson);
+            var customJson = JsonHelper.ToJson(patientData);
+            Logger.Debug("Patient JSON: {0}", customJson);
+            var data = Encoding.UTF8.GetBytes(customJson);
 
             // The data starts with the JSON length, two zero bytes, then the length again, each in
             // platform byte order and before the JSON itself.

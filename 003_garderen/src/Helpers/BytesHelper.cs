@@ -39,10 +39,10 @@ namespace garderen.Helpers
         /// Writes the value as four hex digits, high byte first, and reverses them when asked;
         /// negative values use their two's complement, so -1 becomes FF FF.
         /// </summary>
-        public static byte[] ShortToHexBytes(short value, bool isLittelEndian = false)
+        public static byte[] ShortToHexBytes(short value, bool isLittleEndian = false)
         {
             var bytesValue = HexStringToBytes(value.ToString("X4"));
-            if (isLittelEndian)
+            if (isLittleEndian)
             {
                 Array.Reverse(bytesValue);
             }
