@@ -32,18 +32,18 @@ namespace garderen.Droid.Bluetooth
             if (data.Length == 2)
             {
                 var flag = data[0];
-                var pulse = Convert.ToDecimal(data[1]);
+                var pressure = Convert.ToDecimal(data[1]);
 
-                Logger.Info("flag: {0}, pressure: {1}", flag, pulse);
+                Logger.Info("flag: {0}, pressure: {1}", flag, pressure);
 
                 // Pressure is scaled against 255 as a percentage, so 128 gives 50 and 255 gives
                 // 100.
-                mProgress = Convert.ToInt32(pulse * 100 / (decimal)255.0);
+                mProgress = Convert.ToInt32(pressure * 100 / (decimal)255.0);
                 mCallback.OnBluetoothParserProgress(mProgress, 500, -1);
 
-                decimal pulseRateValue = measurementTypeSystolic.ConvertValue(pulse);
+                decimal pressureValue = measurementTypeSystolic.ConvertValue(pressure);
 
-                string stringValue = string.Format("{0} {1}", pulseRateValue.ToString("#,0.##"), measurementTypeSystolic.GetMeasurementUnit());
+                string stringValue = string.Format("{0} {1}", pressureValue.ToString("#,0.##"), measurementTypeSystolic.GetMeasurementUnit());
                 mCallback.OnBluetoothParserShowValues(null, 0, stringValue, Android.Resource.Style.TextAppearanceLarge);
             }
             else
@@ -93,12 +93,12 @@ namespace garderen.Droid.Bluetooth
                 // Dictionary.Add throws on a duplicate key, so the three measurement types must
                 // resolve to different objects. The pulse is a reading only when the packet flags
                 // and holds it.
-                Dictionary<MeasurementType, decimal> data1 = new Dictionary<MeasurementType, decimal>();
-                data1.Add(measurementTypeSystolic, systolic);
-                data1.Add(measurementTypeDiastolic, diastolic);
+                Dictionary<MeasurementType, decimal> values = new Dictionary<MeasurementType, decimal>();
+                values.Add(measurementTypeSystolic, systolic);
+                values.Add(measurementTypeDiastolic, diastolic);
                 if (hasPulseRate && data.Length > 8)
-                    data1.Add(measurementTypeHeartRate, pulse);
-                mCallback.OnBluetoothParserFinished(data1, true);
+                    values.Add(measurementTypeHeartRate, pulse);
+                mCallback.OnBluetoothParserFinished(values, true);
             }
         }
     }
@@ -140,24 +140,24 @@ namespace garderen.Droid.Bluetooth
                     cholesterol = ConvertHelper.CholesterolMilligramsPerDecilitreToMillimolesPerLitre(cholesterol);
                 }
 
-                Dictionary<MeasurementType, decimal> data1 = new Dictionary<MeasurementType, decimal>();
+                Dictionary<MeasurementType, decimal> values = new Dictionary<MeasurementType, decimal>();
 
                 // A zero reading is treated as not measured, so it is left out of the stored
                 // results and shown as "-".
                 if (glucose > decimal.Zero)
                 {
-                    data1.Add(measurementTypeGlucose, glucose);
+                    values.Add(measurementTypeGlucose, glucose);
                 }
 
                 if (cholesterol > decimal.Zero)
                 {
-                    data1.Add(measurementTypeCholesterol, cholesterol);
+                    values.Add(measurementTypeCholesterol, cholesterol);
                 }
 
                 mCallback.OnBluetoothParserProgress(100, 1000, 0);
 
                 decimal glucoseValue = measurementTypeGlucose.ConvertValue(glucose);
-                decimal cholesterol1 = measurementTypeCholesterol.ConvertValue(cholesterol);
+                decimal cholesterolValue = measurementTypeCholesterol.ConvertValue(cholesterol);
 
                 string glucoseString = string.Empty;
                 string cholesterolString = string.Empty;
@@ -171,9 +171,9 @@ namespace garderen.Droid.Bluetooth
                     glucoseString = string.Format("{0}: -", measurementTypeGlucose.TranslatedName);
                 }
 
-                if (cholesterol1 > decimal.Zero)
+                if (cholesterolValue > decimal.Zero)
                 {
-                    cholesterolString = string.Format("{0}: {1} {2}", measurementTypeCholesterol.TranslatedName, cholesterol1.ToString("#,0.##"), measurementTypeCholesterol.GetMeasurementUnit());
+                    cholesterolString = string.Format("{0}: {1} {2}", measurementTypeCholesterol.TranslatedName, cholesterolValue.ToString("#,0.##"), measurementTypeCholesterol.GetMeasurementUnit());
                 }
                 else
                 {
@@ -185,7 +185,7 @@ namespace garderen.Droid.Bluetooth
                     cholesterolString,
                     Android.Resource.Style.TextAppearanceMedium);
 
-                mCallback.OnBluetoothParserFinished(data1, true);
+                mCallback.OnBluetoothParserFinished(values, true);
             }
         }
     }
