@@ -39,7 +39,7 @@ namespace garderen.Droid.Bluetooth
                 // Pressure is scaled against 255 as a percentage, so 128 gives 50 and 255 gives
                 // 100.
                 mProgress = Convert.ToInt32(pressure * 100 / (decimal)255.0);
-                mCallback.OnBluetoothParserProgress(mProgress, 500, -1);
+                mCallback.OnBluetoothParserProgress(mProgress, 500, (int)BluetoothHelper.ProgressType.Indeterminate);
 
                 decimal pressureValue = measurementTypeSystolic.ConvertValue(pressure);
 
@@ -78,7 +78,7 @@ namespace garderen.Droid.Bluetooth
                 }
 
                 mProgress = 100;
-                mCallback.OnBluetoothParserProgress(mProgress, 1000, -1);
+                mCallback.OnBluetoothParserProgress(mProgress, 1000, (int)BluetoothHelper.ProgressType.Indeterminate);
 
                 decimal sysValue = measurementTypeSystolic.ConvertValue(systolic);
                 // The diastolic value is converted with the systolic measurement type.
@@ -154,7 +154,7 @@ namespace garderen.Droid.Bluetooth
                     values.Add(measurementTypeCholesterol, cholesterol);
                 }
 
-                mCallback.OnBluetoothParserProgress(100, 1000, 0);
+                mCallback.OnBluetoothParserProgress(100, 1000, (int)BluetoothHelper.ProgressType.Determinate);
 
                 decimal glucoseValue = measurementTypeGlucose.ConvertValue(glucose);
                 decimal cholesterolValue = measurementTypeCholesterol.ConvertValue(cholesterol);
