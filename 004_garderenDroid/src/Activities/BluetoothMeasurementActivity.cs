@@ -716,11 +716,11 @@ namespace garderen.Droid.Activities
 
                 // The service UUID depends on the measurement category. A device without that
                 // service is skipped, and the next queued device is tried.
-                string characteristic = BluetoothHelper.BluetoothServiceByMeasurementCategory(mMeasurementCategory.Code);
-                BluetoothGattService service = mBluetoothGatt.GetService(Java.Util.UUID.FromString(characteristic));
+                string serviceUuid = BluetoothHelper.BluetoothServiceByMeasurementCategory(mMeasurementCategory.Code);
+                BluetoothGattService service = mBluetoothGatt.GetService(Java.Util.UUID.FromString(serviceUuid));
                 // The UUID string comparison is case-sensitive, so the helper's UUIDs must be
                 // lowercase, the way Java UUID.toString returns them.
-                if (service != null && service.Uuid.ToString().Equals(characteristic))
+                if (service != null && service.Uuid.ToString().Equals(serviceUuid))
                 {
                     Logger.Info("Service found");
                     InitNotifications(service);
@@ -769,8 +769,8 @@ namespace garderen.Droid.Activities
             Logger.Info("Enter");
             try
             {
-                string characteristic = BluetoothHelper.BluetoothCharacteristicByMeasurementCategory(mMeasurementCategory.Code);
-                mCharacteristic = service.GetCharacteristic(Java.Util.UUID.FromString(characteristic));
+                string characteristicUuid = BluetoothHelper.BluetoothCharacteristicByMeasurementCategory(mMeasurementCategory.Code);
+                mCharacteristic = service.GetCharacteristic(Java.Util.UUID.FromString(characteristicUuid));
                 if (mCharacteristic == null)
                 {
                     Logger.Warn(GetString(Resource.String.ble_characteristic_not_found));
@@ -902,11 +902,11 @@ namespace garderen.Droid.Activities
             }
         }
 
-        protected void SetLayout(Layouts state)
+        protected void SetLayout(Layouts layout)
         {
             try
             {
-                switch (state)
+                switch (layout)
                 {
                     case Layouts.WaitingBluetooth:
                         mLayout.SetBackgroundResource(Resource.Color.colorRed);
