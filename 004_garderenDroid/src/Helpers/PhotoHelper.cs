@@ -191,7 +191,7 @@ namespace garderen.Droid.Helpers
             // Asks the media scanner to index the new photo so it appears in the gallery.
             AddPhotoToGallery(activity, imagePath);
             Bitmap bitMap;
-            bitMap = DecodeSampledBitmapFromPatch(imagePath, 512, 512);
+            bitMap = DecodeSampledBitmapFromPath(imagePath, 512, 512);
             return ImageOrientationValidator(bitMap, imagePath);
         }
 
@@ -249,25 +249,25 @@ namespace garderen.Droid.Helpers
         {
             string path = GetPathFromPhoto(uri, activity);
 
-            return DecodeSampledBitmapFromPatch(path, 512, 512);
+            return DecodeSampledBitmapFromPath(path, 512, 512);
         }
 
         // Decode a bitmap setting the size
-        private static Bitmap DecodeSampledBitmapFromPatch(string patch, int newHeight, int newWidth)
+        private static Bitmap DecodeSampledBitmapFromPath(string path, int newHeight, int newWidth)
         {
             // cargar el bitmap de manera eficiente al size
             BitmapFactory.Options options = new BitmapFactory.Options();
             // The first pass reads only the dimensions, so the sample size can be chosen before
             // any pixels are loaded.
             options.InJustDecodeBounds = true;
-            BitmapFactory.DecodeFile(patch, options);
+            BitmapFactory.DecodeFile(path, options);
 
             // Calculate inSampleSize
             options.InSampleSize = CalculateInSampleSize(options, newWidth, newHeight);
             options.InJustDecodeBounds = false;
 
             // Start Decoding bitmap with newsize
-            Bitmap bitmap = BitmapFactory.DecodeFile(patch, options);
+            Bitmap bitmap = BitmapFactory.DecodeFile(path, options);
 
             // Scale to the max size in case the size of the picture is still too big after decoding
             return ScaleBitmapToMaxSize(bitmap, newHeight, newWidth);
