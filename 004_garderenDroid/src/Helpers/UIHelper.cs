@@ -486,7 +486,7 @@ namespace garderen.Droid.Helpers
         /// </summary>
         public static ISpanned FromHtml(string html)
         {
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.N)
             {
                 return Html.FromHtml(html, FromHtmlOptions.ModeLegacy);
             }
@@ -544,7 +544,7 @@ namespace garderen.Droid.Helpers
 
         public static void SetTextAppearance(Context ctx, TextView textView, int resId)
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.M)
             {
                 textView.SetTextAppearance(resId);
             }
