@@ -269,7 +269,7 @@ namespace garderen.Droid.Helpers
 
                     // The lambda captures the snackbar variable itself, so the close button
                     // dismisses this same snackbar.
-                    snackbar.SetAction(activity.GetString(Resource.String.close).ToUpperInvariant(), (Action<View>)(obj => snackbar.Dismiss()));
+                    snackbar.SetAction(activity.GetString(Resource.String.close).ToUpperInvariant(), obj => snackbar.Dismiss());
                     snackbar.Show();
                 }
             }
