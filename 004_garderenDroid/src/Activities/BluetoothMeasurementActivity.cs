@@ -742,16 +742,13 @@ namespace garderen.Droid.Activities
             Logger.Debug("Enter");
             try
             {
-                IList<BluetoothGattService> services = mBluetoothGatt.Services;
-                foreach (BluetoothGattService gattService in services)
+                foreach (BluetoothGattService gattService in mBluetoothGatt.Services)
                 {
                     Logger.Debug("SERVICE: {0}", gattService.Uuid.ToString());
-                    IList<BluetoothGattCharacteristic> characteristics = gattService.Characteristics;
-                    foreach (BluetoothGattCharacteristic characteristic in characteristics)
+                    foreach (BluetoothGattCharacteristic characteristic in gattService.Characteristics)
                     {
                         Logger.Debug(">>> CHARACTERISTIC: {0}", characteristic.Uuid.ToString());
-                        IList<BluetoothGattDescriptor> descriptors = characteristic.Descriptors;
-                        foreach (BluetoothGattDescriptor descriptor in descriptors)
+                        foreach (BluetoothGattDescriptor descriptor in characteristic.Descriptors)
                         {
                             Logger.Debug(">>>>>> DESCRIPTOR: {0}", descriptor.Uuid.ToString());
                         }

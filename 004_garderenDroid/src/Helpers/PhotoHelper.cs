@@ -77,8 +77,7 @@ namespace garderen.Droid.Helpers
             try
             {
                 byte[] encodeByte = Base64.Decode(encodedString, Base64Flags.Default);
-                Bitmap bitmap = BitmapFactory.DecodeByteArray(encodeByte, 0, encodeByte.Length);
-                return bitmap;
+                return BitmapFactory.DecodeByteArray(encodeByte, 0, encodeByte.Length);
             }
             catch (Exception exception)
             {

@@ -214,9 +214,8 @@ namespace garderen.Droid.Helpers
         public static View GetRootView(Activity activity)
         {
             ViewGroup viewGroup = activity.FindViewById<ViewGroup>(Android.Resource.Id.Content);
-            View view = viewGroup.GetChildAt(0);
 
-            return view;
+            return viewGroup.GetChildAt(0);
         }
 
         /// <summary>
@@ -406,9 +405,7 @@ namespace garderen.Droid.Helpers
 
         public static Point GetDisplaySize(Context context)
         {
-            Point size = new Point(context.Resources.DisplayMetrics.WidthPixels, context.Resources.DisplayMetrics.HeightPixels);
-
-            return size;
+            return new Point(context.Resources.DisplayMetrics.WidthPixels, context.Resources.DisplayMetrics.HeightPixels);
         }
 
         public static float GetDisplayDensity(Context context)
@@ -521,9 +518,8 @@ namespace garderen.Droid.Helpers
         public static string GetDecimalSeparator()
         {
             Java.Text.DecimalFormatSymbols formatSymbols = new Java.Text.DecimalFormatSymbols();
-            char separator = formatSymbols.DecimalSeparator;
 
-            return $"{separator}";
+            return $"{formatSymbols.DecimalSeparator}";
         }
 
         /// <summary>
