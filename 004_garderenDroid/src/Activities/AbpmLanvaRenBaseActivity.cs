@@ -14,13 +14,13 @@ namespace garderen.Droid.Activities
     [Activity(Label = "AbpmLanvaRenBaseActivity")]
     public abstract class AbpmLanvaRenBaseActivity : AbpmBaseActivity
     {
-        protected AbpmLanvaRenrHelper mLanvaRenHelper;
+        protected AbpmLanvaRenHelper mLanvaRenHelper;
         
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
 
-            mLanvaRenHelper = new AbpmLanvaRenrHelper(this);
+            mLanvaRenHelper = new AbpmLanvaRenHelper(this);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace garderen.Droid.Activities
                 var progressBar = FindViewById<ProgressBar>(Resource.Id.abpm_holter_progressbar);
                 // This replaces the helper the base OnCreate already created, so only this
                 // instance gets the progress handler.
-                mLanvaRenHelper = new AbpmLanvaRenrHelper(this);
+                mLanvaRenHelper = new AbpmLanvaRenHelper(this);
                 mLanvaRenHelper.DownloadProgressChanged += (object sender, ProgressEventArgs e) =>
                 {
                     progressBar.Max = e.Max;

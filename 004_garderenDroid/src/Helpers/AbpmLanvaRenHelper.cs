@@ -19,7 +19,7 @@ namespace garderen.Droid.Helpers
     /// Talks to the LanvaRen blood-pressure recorder over USB bulk transfers: connect after
     /// permission, send coded commands, decode replies.
     /// </summary>
-    public class AbpmLanvaRenrHelper : IUsbCallback
+    public class AbpmLanvaRenHelper : IUsbCallback
     {
         #region Events
 
@@ -53,7 +53,7 @@ namespace garderen.Droid.Helpers
 
         #region Constructors
 
-        public AbpmLanvaRenrHelper(Context context)
+        public AbpmLanvaRenHelper(Context context)
         {
             Logger.Info("Enter");
 
