@@ -139,7 +139,7 @@ namespace garderen.Droid.Activities
 			await UploadAsync(values, patientId);
 			// This command runs only after the upload has returned, and its response code is
 			// checked.
-			var command = AbpmBorsamProtocolHelper.CreateCommand(208);
+			var command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_RESET_CUSTOM_DATA);
 			await ExecuteCommandAsync(command, true, 500);
 		}
 			
@@ -149,7 +149,7 @@ namespace garderen.Droid.Activities
 			{
 				var watch = Stopwatch.StartNew();
 				var timeRange = await GetTimeRangeAsync();				
-				var command = AbpmBorsamProtocolHelper.CreateCommand(144);
+				var command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_GET_RECORD_NUM);
 				var data = await ExecuteCommandAsync(command, false, 500);
 				var recordNumber = AbpmBorsamProtocolHelper.GetShortDataResponse(data);
 				Logger.Info("Record number: {0}", recordNumber);
@@ -163,9 +163,9 @@ namespace garderen.Droid.Activities
 					progressEventHandler?.Invoke(new ProgressEventArgs(i, recordNumber));
 					var index = BytesHelper.ShortToHexBytes((short)i, BitConverter.IsLittleEndian);
 					var counter = BytesHelper.ShortToHexBytes(cnt, BitConverter.IsLittleEndian);
-					command = AbpmBorsamProtocolHelper.CreateCommand(145, index.Concat(counter).ToArray());
+					command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_GET_BP_DATA_USB, index.Concat(counter).ToArray());
 					data = await ExecuteCommandAsync(command, false, 500);
-					pressureDataList.AddRange(AbpmBorsamProtocolHelper.GetDataFromResponse(data, 4));
+					pressureDataList.AddRange(AbpmBorsamProtocolHelper.GetDataFromResponse(data, AbpmBorsamProtocolHelper.LENGHT_SN_CUR_CNT_BYTES));
 					i += cnt;
 					// The last request asks only for the records that remain.
 					if (recordNumber - i < DOWNLOAD_HOLTER_DATA_STEP)
@@ -189,9 +189,9 @@ namespace garderen.Droid.Activities
 		protected async Task<HolterPatientData> GetPatientDataFromDeviceAsync()
 		{
 			Logger.Info("Enter");
-			var command = AbpmBorsamProtocolHelper.CreateCommand(102, new byte[] { 0x00, 0x00, 0xFF, 0xFF });
+			var command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_GET_CUSTOM_DATA, new byte[] { 0x00, 0x00, 0xFF, 0xFF });
 			var data = await ExecuteCommandAsync(command, false, 2000);
-			var stringData = Encoding.UTF8.GetString(AbpmBorsamProtocolHelper.GetDataFromResponse(data, 4));
+			var stringData = Encoding.UTF8.GetString(AbpmBorsamProtocolHelper.GetDataFromResponse(data, AbpmBorsamProtocolHelper.LENGHT_SN_CUR_CNT_BYTES));
 			return stringData == null ? null : stringData.FromJson<HolterPatientData>();
 		}
 
@@ -228,7 +228,7 @@ namespace garderen.Droid.Activities
 		private async Task<bool> CheckDeviceIdAsync()
 		{
 			Logger.Info("Enter");
-			var command = AbpmBorsamProtocolHelper.CreateCommand(100);
+			var command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_GET_DEVICE_ID);
 			var resp = await ExecuteCommandAsync(command, false, 1500);
 			var data = AbpmBorsamProtocolHelper.GetDataFromResponse(resp);
 			var str = BytesHelper.BytesToHexString(data);
@@ -242,7 +242,7 @@ namespace garderen.Droid.Activities
 		protected async Task<HolterTimeRange> GetTimeRangeAsync()
 		{
 			Logger.Info("Enter");
-			var command = AbpmBorsamProtocolHelper.CreateCommand(104);
+			var command = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_GET_AUTO_PARA_1);
 			var data = await ExecuteCommandAsync(command, false, 500);
 			return AbpmBorsamProtocolHelper.GetTimeRangeFromResponse(data);
 		}

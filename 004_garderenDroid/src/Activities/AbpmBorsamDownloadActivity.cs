@@ -30,7 +30,7 @@ namespace garderen.Droid.Activities
 
 				// A missing extra gives 0 ticks, so TimeSpan.Zero is passed as the morning start,
 				// not null.
-				var morningStartTime = TimeSpan.FromTicks(Intent.GetLongExtra("EXTRA_WAKEUP_TIME_TICKS", 0L));
+				var morningStartTime = TimeSpan.FromTicks(Intent.GetLongExtra(AbpmHomeActivity.EXTRA_WAKEUP_TIME_TICKS, 0L));
 				// Not awaited. Errors are handled inside DownloadAsync.
 				DownloadAsync(morningStartTime);
 

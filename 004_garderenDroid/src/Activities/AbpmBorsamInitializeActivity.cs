@@ -235,14 +235,14 @@ namespace garderen.Droid.Activities
             // hold valid text when the sequence starts.
             await Task.Run(async () =>
             {
-                byte[] cmd = AbpmBorsamProtocolHelper.CreateCommand(0xB0,
+                byte[] cmd = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_START_PROGRAMMING,
                     null);
                 await ExecuteCommandAsync(cmd, true, 500);
 
                 cmd = AbpmBorsamProtocolHelper.CreateSetInitialInflateCommand(mInitialPressureEditBox.Text);
                 await ExecuteCommandAsync(cmd, true, 500);
 
-                cmd = AbpmBorsamProtocolHelper.CreateCommand(0xA0,
+                cmd = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_SET_CLOCK_TIME,
                     AbpmBorsamProtocolHelper.DateNowToBytes());
                 await ExecuteCommandAsync(cmd, true, 500);
 
@@ -252,14 +252,14 @@ namespace garderen.Droid.Activities
                 cmd = CreateSetAutoParam2Command();
                 await ExecuteCommandAsync(cmd, true, 500);
 
-                cmd = AbpmBorsamProtocolHelper.CreateCommand(0xD0,
+                cmd = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_RESET_CUSTOM_DATA,
                     null);
                 await ExecuteCommandAsync(cmd, true, 500);
 
                 cmd = AbpmBorsamProtocolHelper.CreateSetCustomDataCommand();
                 await ExecuteCommandAsync(cmd, true, 500);
 
-                cmd = AbpmBorsamProtocolHelper.CreateCommand(0xB1,
+                cmd = AbpmBorsamProtocolHelper.CreateCommand(AbpmBorsamProtocolHelper.COMMAND_CODE_STOP_PROGRAMMING,
                     null);
                 // The last command gets 3000 ms instead of 500 ms.
                 await ExecuteCommandAsync(cmd, true, 3000);

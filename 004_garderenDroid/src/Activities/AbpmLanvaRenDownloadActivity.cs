@@ -39,7 +39,7 @@ namespace garderen.Droid.Activities
 
                 // A missing extra gives zero ticks, which is a wake-up time of 00:00 and not a
                 // null, so the user is not prompted for it.
-                var wakeupTime = TimeSpan.FromTicks(Intent.GetLongExtra("EXTRA_WAKEUP_TIME_TICKS", 0));
+                var wakeupTime = TimeSpan.FromTicks(Intent.GetLongExtra(AbpmHomeActivity.EXTRA_WAKEUP_TIME_TICKS, 0));
                 // Not awaited. Errors are handled inside DownloadAsync.
                 DownloadAsync(wakeupTime);
             }

@@ -61,9 +61,9 @@ namespace garderen.Droid.Helpers
 
             // The same action string is used for the pending intent and the receiver filter; they
             // must match for the permission answer to arrive.
-            mPendingIntent = PendingIntent.GetBroadcast(mContext, 0, new Intent("garderen.Droid.USB_PERMISSION"), 0);
+            mPendingIntent = PendingIntent.GetBroadcast(mContext, 0, new Intent(UsbBroadcastReceiver.ACTION_USB_PERMISSION), 0);
 
-            var filter = new IntentFilter("garderen.Droid.USB_PERMISSION");
+            var filter = new IntentFilter(UsbBroadcastReceiver.ACTION_USB_PERMISSION);
             var usbReceiver = new UsbBroadcastReceiver(this);
             mContext.RegisterReceiver(usbReceiver, filter);
         }

@@ -39,12 +39,12 @@ namespace garderen.Helpers
         {
             mVendorId = vendorId;
             mProductId = productId;
-            mUsbManager = context.GetSystemService("usb") as UsbManager;
+            mUsbManager = context.GetSystemService(Context.UsbService) as UsbManager;
 
             // The same action string is used for the pending intent and the receiver filter, so
             // the permission reply reaches the receiver registered here.
-            mPermissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent("garderen.Droid.USB_PERMISSION"), 0);
-            IntentFilter filter = new IntentFilter("garderen.Droid.USB_PERMISSION");
+            mPermissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent(UsbBroadcastReceiver.ACTION_USB_PERMISSION), 0);
+            IntentFilter filter = new IntentFilter(UsbBroadcastReceiver.ACTION_USB_PERMISSION);
             mUsbReceiver = new UsbBroadcastReceiver(this);
             context.RegisterReceiver(mUsbReceiver, filter);
         }
