@@ -28,7 +28,7 @@ namespace garderen.Droid.Activities
     [Activity(Label = "AbpmBorsamInitializeActivity", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, WindowSoftInputMode = SoftInput.StateAlwaysHidden)]
     public class AbpmBorsamInitializeActivity : AbpmBorsamBaseActivity, AdapterView.IOnItemSelectedListener
     {
-        protected Spinner mPreconfgiuredSettingsSpinner;
+        protected Spinner mPreconfiguredSettingsSpinner;
         protected EditText mInitialPressureEditBox;
         protected EditText mDayStartEditBox;
         protected EditText mDayEndEditBox;
@@ -96,7 +96,7 @@ namespace garderen.Droid.Activities
 
                 mMaxInflatedPressureEditBox = FindViewById<EditText>(Resource.Id.abpm_holter_max_inflated_pressure);
 
-                mPreconfgiuredSettingsSpinner = FindViewById<Spinner>(Resource.Id.abpm_holter_configuration_spinner);
+                mPreconfiguredSettingsSpinner = FindViewById<Spinner>(Resource.Id.abpm_holter_configuration_spinner);
                 // Each preset carries its own initial pressure, day and night intervals and
                 // maximum inflation; the spinner shows Name because ToString returns it.
                 var dataAdapter = new ArrayAdapter(this, Resource.Layout.support_simple_spinner_dropdown_item,
@@ -121,11 +121,11 @@ namespace garderen.Droid.Activities
                             Config = Constants.ABPM_HOLTER_PEDIATRIC_CONFIG
                         }
                     });
-                mPreconfgiuredSettingsSpinner.Adapter = dataAdapter;
+                mPreconfiguredSettingsSpinner.Adapter = dataAdapter;
                 // Assigning the listener makes the spinner report the first item once it is laid
                 // out, which fills the pressure and interval boxes with the adult preset before
                 // any user choice.
-                mPreconfgiuredSettingsSpinner.OnItemSelectedListener = this;
+                mPreconfiguredSettingsSpinner.OnItemSelectedListener = this;
 
                 mDayAlarmDisabledCheckBox = FindViewById<CheckBox>(Resource.Id.abpm_holter_day_alarm_disabled);
                 mNightAlarmDisabledCheckBox = FindViewById<CheckBox>(Resource.Id.abpm_holter_night_alarm_disabled);
@@ -229,7 +229,7 @@ namespace garderen.Droid.Activities
         private async Task DoInitializeAsync()
         {
             Logger.Info("Enter");
-            System.Diagnostics.Stopwatch wath = System.Diagnostics.Stopwatch.StartNew();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 
             // The worker thread reads the EditText values directly, so those fields must already
             // hold valid text when the sequence starts.
@@ -269,7 +269,7 @@ namespace garderen.Droid.Activities
             SetResult(Result.Ok);
             Finish();
 
-            Logger.Debug("Elapsed time(ms): {0}", wath.ElapsedMilliseconds);
+            Logger.Debug("Elapsed time(ms): {0}", watch.ElapsedMilliseconds);
         }
 
         /// <summary>

@@ -245,24 +245,24 @@ namespace garderen.Droid.Helpers
             {
                 var receivedData = 0;
 
-                var usbEpOut = mUsbInterface.GetEndpoint(0);
-                var usbEpIn = mUsbInterface.GetEndpoint(1);
+                var usbEpIn = mUsbInterface.GetEndpoint(0);
+                var usbEpOut = mUsbInterface.GetEndpoint(1);
 
                 var data = buffer.Data.ToArray();
 
                 if (buffer.Length > 0)
                 {
                     // Integer division: a trailing part shorter than 64 bytes is not sent.
-                    var sendRetries = buffer.Length / 64;
+                    var chunkCount = buffer.Length / 64;
 
-                    for (var i = 0; i < sendRetries; i++)
+                    for (var i = 0; i < chunkCount; i++)
                     {
-                        mUsbConnection.BulkTransfer(usbEpIn, data, i * 64, 64, 3000);
+                        mUsbConnection.BulkTransfer(usbEpOut, data, i * 64, 64, 3000);
                     }
 
                     while (true)
                     {
-                        var status = mUsbConnection.BulkTransfer(usbEpOut, data, receivedData, 64, 3000);
+                        var status = mUsbConnection.BulkTransfer(usbEpIn, data, receivedData, 64, 3000);
 
                         if (status < 1) break;
 

@@ -32,14 +32,14 @@ namespace garderen.Droid.Utility
             OnFocusChangeListener = this;
         }
 
-        public EditTextSelection(Context context, IAttributeSet arg1) : base(context, arg1)
+        public EditTextSelection(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             mContext = context;
             SetOnClickListener(this);
             OnFocusChangeListener = this;
         }
 
-        public EditTextSelection(Context context, IAttributeSet arg1, int arg2) : base(context, arg1, arg2)
+        public EditTextSelection(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
             mContext = context;
             SetOnClickListener(this);
