@@ -22,7 +22,7 @@ namespace garderen.Droid.Activities
     /// </summary>
     public class BaseActivity : AppCompatActivity
     {
-        protected const string IsEnter = "Enter";
+        protected const string LOG_ENTER = "Enter";
         protected const string ACTIVITY_KEY = CrashlyticsHelper.KEY_ACTIVITY;
 
         protected Android.Support.V4.Widget.DrawerLayout mDrawerLayout;

@@ -46,7 +46,7 @@ namespace garderen.Droid.Activities {
 
         #region Initialization
         protected override void OnCreate(Bundle savedInstanceState) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             base.OnCreate(savedInstanceState);
             Crashlytics.SetString(ACTIVITY_KEY, nameof(EcgInstructionsActivity));
 
@@ -89,7 +89,7 @@ namespace garderen.Droid.Activities {
         /// and the copy continues from OnRequestPermissionsResult.
         /// </summary>
         private async Task CheckStoragePermission() {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             var status = ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteExternalStorage);
 
             if (status == Permission.Granted)
@@ -104,7 +104,7 @@ namespace garderen.Droid.Activities {
         /// RunOnUiThread because dialogs must be shown on the UI thread.
         /// </summary>
         private async Task DownloadUserGuide() {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             await Task.Run(async () => {
                 var dir = Path.Combine(Environment.ExternalStorageDirectory.AbsolutePath, Environment.DirectoryDownloads);
                 var filePath = Path.Combine(dir, "GalmetixEcgUserGuideV1.pdf");
@@ -135,7 +135,7 @@ namespace garderen.Droid.Activities {
         /// already at that path.
         /// </summary>
         private async Task DoDownload(string filePath) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             var stream = Assets.Open("GalmetixEcgUserGuideV1.pdf");
             FileStream fs = new FileStream(filePath, FileMode.Create);
             await stream.CopyToAsync(fs);
@@ -144,7 +144,7 @@ namespace garderen.Droid.Activities {
         }
 
         private void NotifyDownloadCompleted(string fileName, string filePath, string mimeType) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             RunOnUiThread(() => {
                 DownloadManager dmg = DownloadManager.FromContext(this);
                 // Registers the copied file with the system download list so it shows up as a

@@ -31,7 +31,7 @@ namespace garderen.Droid.Activities {
 
         #region Initialization
         protected override void OnCreate(Bundle savedInstanceState) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             base.OnCreate(savedInstanceState);
             Crashlytics.SetString(ACTIVITY_KEY, nameof(EcgMainActivity));
             SetContentView(Resource.Layout.EcgMainActivity);
@@ -59,13 +59,13 @@ namespace garderen.Droid.Activities {
             }
         }
         protected override void OnResume() {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             base.OnResume();
             Crashlytics.SetString(ACTIVITY_KEY, nameof(EcgMainActivity));
         }
 
         protected override void OnDestroy() {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             base.OnDestroy();
         }
 
@@ -73,7 +73,7 @@ namespace garderen.Droid.Activities {
 
         #region BaseActivity overrides
         public override bool OnCreateOptionsMenu(IMenu menu) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             MenuInflater.Inflate(Resource.Menu.EcgHomeMenu, menu);
             // Login shows only when signed out; logout and profile show only when signed in.
             menu.FindItem(Resource.Id.nav_login).SetVisible(UserHelper.CurrentUser == null);
@@ -83,7 +83,7 @@ namespace garderen.Droid.Activities {
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             if (item.ItemId == Resource.Id.nav_logout) {
                 UIHelper.ShowQuestion(this, GetString(Resource.String.logout_question),
                     null, (sender, args) => Logout());
@@ -111,7 +111,7 @@ namespace garderen.Droid.Activities {
         #region HomeActivity Private & protected methods
 
         protected void Logout() {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             UserHelper.Logout(true);
 
             // Logging out from the recordings list closes the activity, since that list needs a

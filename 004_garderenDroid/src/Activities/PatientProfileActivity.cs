@@ -37,7 +37,7 @@ namespace garderen.Droid.Activities {
 
         #region Initialization
         protected override void OnCreate(Bundle savedInstanceState) {
-            Logger.Info(IsEnter);
+            Logger.Info(LOG_ENTER);
             base.OnCreate(savedInstanceState);
             Crashlytics.SetString(ACTIVITY_KEY, nameof(PatientProfileActivity));
             SetContentView(Resource.Layout.PatientProfileActivity);
