@@ -117,8 +117,7 @@ namespace garderen.Droid.Activities
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.record_number), recordNum, Environment.NewLine);
             }
 
-            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
-            return result;
+            return await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
         }
 
         /// <summary>
@@ -146,8 +145,7 @@ namespace garderen.Droid.Activities
                 questionBuilder.AppendFormat("{0}: {1}{2}", GetString(Resource.String.taxcode), user.TaxCode, Environment.NewLine);
             }
 
-            var result = await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
-            return result;
+            return await UIHelper.WaitQuestionResultTask(this, GetString(Resource.String.attention), questionBuilder.ToString(), GetString(Resource.String.yes), GetString(Resource.String.no));
         }
 
         /// <summary>

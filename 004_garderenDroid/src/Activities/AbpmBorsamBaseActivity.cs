@@ -99,8 +99,7 @@ namespace garderen.Droid.Activities
 			// activity.
 			if (!mDeviceAuthorized.HasValue)
 			{
-				var valid = await CheckDeviceIdAsync();
-				mDeviceAuthorized = valid;
+				mDeviceAuthorized = await CheckDeviceIdAsync();
 			}
 		}		
 
@@ -145,7 +144,7 @@ namespace garderen.Droid.Activities
 			
 		private async Task<AbpmHolterValue> DownloadValuesAsync(Action<ProgressEventArgs> progressEventHandler = null)
 		{
-			var task = await Task.Run(async () =>
+			return await Task.Run(async () =>
 			{
 				var watch = Stopwatch.StartNew();
 				var timeRange = await GetTimeRangeAsync();				
@@ -183,7 +182,6 @@ namespace garderen.Droid.Activities
 					AbpmHolterMeasurements = measurements
 				};
 			});
-			return task;
 		}
 		
 		protected async Task<HolterPatientData> GetPatientDataFromDeviceAsync()

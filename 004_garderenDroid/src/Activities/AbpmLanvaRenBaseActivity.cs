@@ -38,8 +38,7 @@ namespace garderen.Droid.Activities
             {
                 Logger.Warn("Patient of device is different form logged patient!");
 
-                var currentDoc = UserHelper.CurrentDoctor;
-                if (currentDoc == null)
+                if (UserHelper.CurrentDoctor == null)
                 {
                     throw new AbpmException(AbpmException.Type.DifferentPatient);
                 }

@@ -311,8 +311,7 @@ namespace garderen.Droid.Activities
 		{
 			// The spinner position indexes source directly. This assumes the adapter was built
 			// from this same array.
-			var valueInSeconds = source[spinner.SelectedItemPosition];
-			return valueInSeconds;
+			return source[spinner.SelectedItemPosition];
 		}
 	}
 }

@@ -164,8 +164,7 @@ namespace garderen.Droid.Activities
                     {
                         // Retries the whole save, checks included, while the network state is
                         // LoginRenewed, with no limit on retries.
-                        bool result = await SaveMeasurement();
-                        return result;
+                        return await SaveMeasurement();
                     }
                     else
                     {

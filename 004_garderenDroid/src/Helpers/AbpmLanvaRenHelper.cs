@@ -168,7 +168,7 @@ namespace garderen.Droid.Helpers
         {
             Logger.Info("Record number: {0}", systemInfo.RecordNum);
 
-            var holterValue = await Task.Run(async () =>
+            return await Task.Run(async () =>
             {
                 var returnValue = new AbpmHolterValue
                 {
@@ -211,8 +211,6 @@ namespace garderen.Droid.Helpers
 
                 return returnValue;
             });
-
-            return holterValue;
         }
 
         public async Task ResetDevice()
@@ -241,7 +239,7 @@ namespace garderen.Droid.Helpers
         /// </summary>
         private async Task<SyreliaUsbBuffer> ExecuteCommandAsync(SyreliaUsbBuffer buffer)
         {
-            var readBuffer = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var receivedData = 0;
 
@@ -283,8 +281,6 @@ namespace garderen.Droid.Helpers
                 return null;
 
             });
-
-            return readBuffer;
         }
 
         #endregion

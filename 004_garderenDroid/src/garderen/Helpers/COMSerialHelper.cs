@@ -75,7 +75,7 @@ namespace garderen.Helpers
 
             Stopwatch watch = Stopwatch.StartNew();
 
-            byte[] response = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var list = new List<byte>();
                 // The buffer is sized from the endpoint packet size set in OnPermissionGranted, so
@@ -100,8 +100,6 @@ namespace garderen.Helpers
 
                 return responseBytes;
             });
-
-            return response;
         }
 
         public void CloseConnection()
