@@ -194,7 +194,7 @@ namespace garderen.Droid.Activities
 				// The user Id is split into three 12-character fields. For example, a 36-character
 				// Id gives characters 0-11, 12-23 and 24-35. Substring throws if the Id is shorter
 				// than 36 characters.
-				string patientName = id.Substring(00, segmentLength);
+				string patientName = id.Substring(0, segmentLength);
 				string patientId = id.Substring(segmentLength, segmentLength);
 				string bedId = id.Substring((segmentLength * 2), segmentLength);
 				var systemInfo = new Com.Lanvaren.Abpm.SyreliaABPSystemInfo

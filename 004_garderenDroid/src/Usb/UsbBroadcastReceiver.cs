@@ -38,7 +38,7 @@ namespace garderen.Droid.Usb
         #region Abstract Methods
 
         /// <summary>
-        ///     Fires when a subscribred USB event occurs.
+        ///     Fires when a subscribed USB event occurs.
         /// </summary>
         /// <param name="context">Context of the receiver</param>
         /// <param name="intent">Intent of the receiver</param>
