@@ -92,7 +92,7 @@ namespace garderen.Droid.Activities
 				}
 
 				// Get Ecg Dongle USB device
-				var device = mUsbManager.DeviceList.Values.FirstOrDefault(it => IsJustDevice(it));
+				var device = mUsbManager.DeviceList.Values.FirstOrDefault(it => IsEcgDongle(it));
 
 				if (device == null)
 				{
@@ -121,7 +121,7 @@ namespace garderen.Droid.Activities
 			Logger.Info("Enter");
 			try
 			{
-				if (IsJustDevice(device) && device.InterfaceCount > 0)
+				if (IsEcgDongle(device) && device.InterfaceCount > 0)
 				{
 					OpenConnection(device);
 				}
@@ -142,7 +142,7 @@ namespace garderen.Droid.Activities
 		public void OnDeviceAttached(UsbDevice device)
 		{
 			Logger.Info("Enter");
-			if (IsJustDevice(device))
+			if (IsEcgDongle(device))
 			{
 				mUsbManager.RequestPermission(device, mPermissionIntent);
 			}
@@ -151,7 +151,7 @@ namespace garderen.Droid.Activities
 		public void OnDeviceDetached(UsbDevice device)
 		{
 			Logger.Info("Enter");
-			if (IsJustDevice(device))
+			if (IsEcgDongle(device))
 			{
 				DeviceDisconnectedAsync();
 			}
@@ -159,7 +159,7 @@ namespace garderen.Droid.Activities
 
 		#endregion
 
-		private bool IsJustDevice(UsbDevice device)
+		private bool IsEcgDongle(UsbDevice device)
 		{
 			// Accepts only the known vendor with either the 6-lead or 12-lead product id.
 			var just = device.VendorId == EcgDongleBase.mVENDOR_ID &&
