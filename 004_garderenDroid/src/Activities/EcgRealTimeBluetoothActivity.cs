@@ -290,9 +290,7 @@ namespace garderen.Droid.Activities
 		{
 			// Only devices whose advertised name ends with this suffix are accepted; a null or
 			// empty name is rejected before EndsWith is called.
-			bool isEcgDevice = !String.IsNullOrEmpty(device.Name) && device.Name.EndsWith("ABX M-ECG");
-
-			return isEcgDevice;
+			return !String.IsNullOrEmpty(device.Name) && device.Name.EndsWith("ABX M-ECG");
 		}
 
 		/// <summary>

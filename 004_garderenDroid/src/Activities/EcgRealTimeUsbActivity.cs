@@ -162,11 +162,9 @@ namespace garderen.Droid.Activities
 		private bool IsEcgDongle(UsbDevice device)
 		{
 			// Accepts only the known vendor with either the 6-lead or 12-lead product id.
-			var just = device.VendorId == EcgDongleBase.mVENDOR_ID &&
+			return device.VendorId == EcgDongleBase.mVENDOR_ID &&
 				(device.ProductId == EcgDongleBase.mP6LEAD_PRODUCT_ID ||
 				device.ProductId == EcgDongleBase.mP12LEAD_PRODUCT_ID);
-
-			return just;
 		}
 
 		/// <summary>
