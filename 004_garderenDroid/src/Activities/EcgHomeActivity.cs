@@ -72,7 +72,7 @@ namespace garderen.Droid.Activities
             Logger.Info("Enter");
 
             base.OnCreate(savedInstanceState);
-            Crashlytics.SetString("activity", "EcgHomeActivity");
+            Crashlytics.SetString(ACTIVITY_KEY, "EcgHomeActivity");
             SetContentView(Resource.Layout.EcgHomeActivity);
 
             try
@@ -125,7 +125,7 @@ namespace garderen.Droid.Activities
                     StartActivity(new Intent(this, typeof(PreferencesActivity)));
                 };
 
-                Services.SetDefaultApiUrl(PreferenceHelper.Instance.GetString("SHARED_PREFERENCES_SERVER_URL", "https://livecapture.example/live_capture/"));
+                Services.SetDefaultApiUrl(PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_SERVER_URL, "https://livecapture.example/live_capture/"));
 
                 // Not awaited; OnCreate returns at once and loading errors are handled inside
                 // LoadDataAsync.
@@ -158,7 +158,7 @@ namespace garderen.Droid.Activities
                         SharedData.Ranges.Clear();
                         SharedData.Ranges.AddRange(ranges);
                         // The downloaded ranges are also stored offline under "RANGES".
-                        OfflineHelper.Save("RANGES", SharedData.Ranges);
+                        OfflineHelper.Save(OfflineHelper.RANGES, SharedData.Ranges);
                     }
                 }
                 else
@@ -212,8 +212,8 @@ namespace garderen.Droid.Activities
         /// </summary>
         protected bool IsLogged()
         {
-            var username = PreferenceHelper.Instance.GetString("SHARED_PREFERENCES_USERNAME");
-            var password = PreferenceHelper.Instance.GetString("SHARED_PREFERENCES_PASSWORD");
+            var username = PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_USERNAME);
+            var password = PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_PASSWORD);
             return !String.IsNullOrEmpty(username) && !String.IsNullOrEmpty(password); ;
         }
 
@@ -245,7 +245,7 @@ namespace garderen.Droid.Activities
         {
             Range range = new Range()
             {
-                Min = 0,
+                Min = DEFAULT_ECG_RANGE_MIN,
                 Max = DEFAULT_ECG_RANGE_MAX,
                 Name = DEFAULT_ECG_RANGE_NAME,
                 MeasurementType = new MeasurementType()
@@ -260,7 +260,7 @@ namespace garderen.Droid.Activities
             {
                 new RangeItem()
                 {
-                    Min = 0,
+                    Min = DEFAULT_ECG_LOW_RANGE_ITEM_MIN,
                     Max = DEFAULT_ECG_LOW_RANGE_ITEM_MAX,
                     Name = DEFAULT_ECG_LOW_RANGE_NAME,
                     RangeItemLevel = new RangeItemLevel()

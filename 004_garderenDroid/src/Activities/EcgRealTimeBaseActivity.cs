@@ -632,7 +632,7 @@ namespace garderen.Droid.Activities
             await Task.Run(() => { EcgRealTimeHelper.Instance.EcgData = this.CreateEcgData(skipFirstSeconds); });
 
             var intent = new Intent(this, typeof(EcgActivity));
-            intent.PutExtra("INTENT_ECG_DATA_KEY", true);
+            intent.PutExtra(EcgActivity.INTENT_ECG_DATA_FROM_REAL_TIME_KEY, true);
             this.StartActivity(intent);
             this.Finish();
         }
