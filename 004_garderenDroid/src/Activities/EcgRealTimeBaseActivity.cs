@@ -457,7 +457,7 @@ namespace garderen.Droid.Activities
                 // Whatever the dialog sets in seconds is read by the running tick handler, because
                 // the closure captures the variable. If the user picks nothing within 3 seconds,
                 // the dialog closes and manualStop turns on, while seconds stays at 60.
-                var dialg = UIHelper.ShowQuestion(this, GetString(Resource.String.question_ecg_duration), null,
+                var dialog = UIHelper.ShowQuestion(this, GetString(Resource.String.question_ecg_duration), null,
                     (s, e) => { seconds = 10; }, (s, e) => { seconds = 30; },
                     "10 " + GetString(Resource.String.seconds),
                     "30 " + GetString(Resource.String.seconds),
@@ -465,9 +465,9 @@ namespace garderen.Droid.Activities
                 );
                 new Handler().PostDelayed(() =>
                 {
-                    if (dialg.IsShowing)
+                    if (dialog.IsShowing)
                     {
-                        dialg.Dismiss();
+                        dialog.Dismiss();
                         manualStop = true;
                     }
                 }, 3000);
