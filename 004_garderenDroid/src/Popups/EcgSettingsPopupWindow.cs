@@ -59,7 +59,7 @@ namespace garderen.Droid.Popups
         /// <summary>
         /// The value of the checked choice, or the current one when none is checked.
         /// </summary>
-        private double Checked(int[] ids, double[] values, double current)
+        private double CheckedValue(int[] ids, double[] values, double current)
         {
             for (int i = 0; i < ids.Length; i++)
             {
@@ -75,9 +75,9 @@ namespace garderen.Droid.Popups
         private void Save()
         {
             Logger.Info("Enter");
-            mSettings.MmSec = Checked(MM_SEC_IDS, MM_SEC_VALUES, mSettings.MmSec);
-            mSettings.MmPerMVolt = Checked(MM_MV_IDS, MM_MV_VALUES, mSettings.MmPerMVolt);
-            mSettings.Filter = Checked(FILTER_IDS, FILTER_VALUES, mSettings.Filter);
+            mSettings.MmSec = CheckedValue(MM_SEC_IDS, MM_SEC_VALUES, mSettings.MmSec);
+            mSettings.MmPerMVolt = CheckedValue(MM_MV_IDS, MM_MV_VALUES, mSettings.MmPerMVolt);
+            mSettings.Filter = CheckedValue(FILTER_IDS, FILTER_VALUES, mSettings.Filter);
             mSettings.FilterEnable = mView.FindViewById<CompoundButton>(Resource.Id.ecg_filter_switch).Checked;
 
             mDialog.Dismiss();
