@@ -131,7 +131,7 @@ namespace garderen.Droid.Activities
                         };
                         // The measurement is built locally with a value of 0 until it is uploaded;
                         // the real heart rate comes from CalculateBpmAsync.
-                        mMeasurement = Measurement.CreateEcgMeasurement(date, waveData, new decimal(0));
+                        mMeasurement = Measurement.CreateEcgMeasurement(date, waveData, 0);
                         if (UserHelper.CurrentUser != null)
                         {
                             mMeasurement.Patient = UserHelper.CurrentUser;

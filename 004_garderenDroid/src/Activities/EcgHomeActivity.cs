@@ -214,7 +214,7 @@ namespace garderen.Droid.Activities
         {
             var username = PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_USERNAME);
             var password = PreferenceHelper.Instance.GetString(PreferenceHelper.KEY_PASSWORD);
-            return !String.IsNullOrEmpty(username) && !String.IsNullOrEmpty(password); ;
+            return !String.IsNullOrEmpty(username) && !String.IsNullOrEmpty(password);
         }
 
         protected void UpdateButtons()

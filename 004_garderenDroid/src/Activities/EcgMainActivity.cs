@@ -36,7 +36,7 @@ namespace garderen.Droid.Activities {
             Crashlytics.SetString(ACTIVITY_KEY, nameof(EcgMainActivity));
             SetContentView(Resource.Layout.EcgMainActivity);
             
-            isOrientationChange = savedInstanceState != null ? true : false;
+            isOrientationChange = savedInstanceState != null;
 
             // Clears any orientation lock so the screen follows the device.
             RequestedOrientation = ScreenOrientation.Unspecified;
