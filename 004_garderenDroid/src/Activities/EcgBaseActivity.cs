@@ -259,9 +259,8 @@ namespace garderen.Droid.Activities
         }
 
         /// <summary>
-        /// The "waveform" part of the upload. The code never had its layout; this is the one the
-        /// server reads: the leads one after another, each sample a little-endian 8-byte double
-        /// in mV.
+        /// The "waveform" part of the upload, laid out as the server reads it: the leads one after
+        /// another, each sample a little-endian 8-byte double in mV.
         /// </summary>
         protected byte[] ConvertWavesToBytes(double[][] waves)
         {
