@@ -154,7 +154,7 @@ namespace garderen.Droid.Fragments
 				};
 
 				this.mSearchButton = view.FindViewById<Button>(Resource.Id.patient_search);
-				this.mSearchButton.Click += (sender, e) => this.SerachPatients();
+				this.mSearchButton.Click += (sender, e) => this.SearchPatients();
 
 				this.mRegisterButton = view.FindViewById<Android.Support.Design.Widget.FloatingActionButton>(Resource.Id.patient_register);
 				this.mRegisterButton.Click += (sender, e) => 
@@ -175,7 +175,7 @@ namespace garderen.Droid.Fragments
 			return view;
 		}
 
-		private void SerachPatients()
+		private void SearchPatients()
 		{
 			Logger.Info("Enter");
 			bool canSearch = false;
