@@ -53,7 +53,7 @@ namespace garderen.Droid.Fragments
 		protected PagedList<Measurement> mMeasurements;
 		protected string mTitle;
 		protected bool mShowPatientInfo;
-		protected string mPatiendId;
+		protected string mPatientId;
 		protected MeasurementCategory mCheckedMeasurementCategory;
 
 		private const string EXTRA_TITLE = "EXTRA_TITLE";
@@ -84,7 +84,7 @@ namespace garderen.Droid.Fragments
 			MeasurementsFragment fragment = new MeasurementsFragment
 			{
 				mTitle = title,
-				mPatiendId = patientId,
+				mPatientId = patientId,
 				mFromDate = fromDate,
 			};
 			return fragment;
@@ -103,7 +103,7 @@ namespace garderen.Droid.Fragments
 			MeasurementsFragment fragment = new MeasurementsFragment
 			{
 				mTitle = title,
-				mPatiendId = patientId,
+				mPatientId = patientId,
 				mFromDate = fromDate,
 				mCheckedMeasurementCategory = checkedMeasurementCategory,
 			};
@@ -137,7 +137,7 @@ namespace garderen.Droid.Fragments
 			{
 				Logger.Info("Getting data from saved instance state");
 				this.mTitle = savedInstanceState.GetString(EXTRA_TITLE);
-				this.mPatiendId = savedInstanceState.GetString(EXTRA_PATIENT_ID);
+				this.mPatientId = savedInstanceState.GetString(EXTRA_PATIENT_ID);
 				this.mShowPatientInfo = savedInstanceState.GetBoolean(EXTRA_SHOW_PATIENT_INFO);
 				var json = savedInstanceState.GetString(EXTRA_CHECKED_MEASUREMENT_CATEGORY);
 				// An absent or empty entry leaves the checked category null, matching
@@ -289,7 +289,7 @@ namespace garderen.Droid.Fragments
 			Logger.Info("Enter");
 			base.OnSaveInstanceState(outState);
 			outState.PutString(EXTRA_TITLE, this.mTitle);
-			outState.PutString(EXTRA_PATIENT_ID, this.mPatiendId);
+			outState.PutString(EXTRA_PATIENT_ID, this.mPatientId);
 			outState.PutBoolean(EXTRA_SHOW_PATIENT_INFO, this.mShowPatientInfo);
 			// Written only when set; OnCreate treats a missing entry as no checked category.
 			if (this.mCheckedMeasurementCategory != null)
@@ -354,11 +354,11 @@ namespace garderen.Droid.Fragments
 					toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59, 999, DateTimeKind.Local);
 
 					var api = string.Empty;
-					if (!string.IsNullOrEmpty(this.mPatiendId))
+					if (!string.IsNullOrEmpty(this.mPatientId))
 					{
 						// Number + 1 requests the page after the last one held. Null parameters
 						// are dropped, so userGroupId is omitted when there is no working group.
-						api = Services.RemoveNullParamsFromGetApi("measurements/by-categories-and-user?userId={0}&from={1}&to={2}&page={3}&userGroupId={4}&sort=date,desc", this.mPatiendId, Uri.EscapeDataString(fromDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK")), Uri.EscapeDataString(toDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK")), this.mMeasurements.Number + 1, UserHelper.CurrentWorkingGroup?.Id);
+						api = Services.RemoveNullParamsFromGetApi("measurements/by-categories-and-user?userId={0}&from={1}&to={2}&page={3}&userGroupId={4}&sort=date,desc", this.mPatientId, Uri.EscapeDataString(fromDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK")), Uri.EscapeDataString(toDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK")), this.mMeasurements.Number + 1, UserHelper.CurrentWorkingGroup?.Id);
 					}
 					else
 					{
@@ -434,9 +434,9 @@ namespace garderen.Droid.Fragments
 				// reloads from page one; mFromDate and mToDate are not changed here, so saved
 				// state keeps their earlier values.
 				var currentDate = DateTime.ParseExact(editText.Text, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-				UIHelper.ShowDatePicker(this.Context, (e1) =>
+				UIHelper.ShowDatePicker(this.Context, (date) =>
 				{
-					editText.Text = e1.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+					editText.Text = date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
 					this.LoadMeasurementsAsync();
 				}, currentDate);
 			};
