@@ -365,8 +365,8 @@ namespace garderen.Droid.Fragments
                             {
                                 try
                                 {
-                                    var patientBeen = await UpdatePatientGroupAsync(UserHelper.CurrentUser, UserHelper.CurrentWorkingGroup);
-                                    UserHelper.CurrentUser = patientBeen;
+                                    var updatedPatient = await UpdatePatientGroupAsync(UserHelper.CurrentUser, UserHelper.CurrentWorkingGroup);
+                                    UserHelper.CurrentUser = updatedPatient;
                                     LoadMeasurementsAsync();
                                 }
                                 catch (Exception ex)
