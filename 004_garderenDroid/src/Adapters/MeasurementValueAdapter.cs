@@ -147,10 +147,10 @@ namespace garderen.Droid.Adapters
             int margin = (int)(widthPx / 2);
 
             // A range whose Max equals Min makes this zero, and the division below throws.
-            decimal rangeWith = range.Max - range.Min;
+            decimal rangeWidth = range.Max - range.Min;
 
             // Pixels per unit of value; range 0 to 200 over 992 px gives 4.96 px per unit.
-            decimal itemPerPixel = (decimal)measureWidth / rangeWith;
+            decimal pixelsPerUnit = (decimal)measureWidth / rangeWidth;
 
             // Clearing first keeps a recycled holder from stacking bars from earlier bindings.
             viewHolder.RangeLayout.RemoveAllViews();
@@ -175,10 +175,10 @@ namespace garderen.Droid.Adapters
                 rllpView = new RelativeLayout.LayoutParams(0, 0);
                 rllpView.Height = (int)UIHelper.ConvertDpToPixel(mContext, (int)height);
                 rllpView.AddRule(LayoutRules.CenterVertical);
-                rllpView.Width = (int)((sub.Max - sub.Min) * itemPerPixel);
+                rllpView.Width = (int)((sub.Max - sub.Min) * pixelsPerUnit);
                 // Sub-ranges are placed by their Min relative to the range Min, so they may leave
                 // gaps or overlap as the data allows.
-                rllpView.LeftMargin = (int)((sub.Min - range.Min) * itemPerPixel) + margin;
+                rllpView.LeftMargin = (int)((sub.Min - range.Min) * pixelsPerUnit) + margin;
                 viewHolder.RangeLayout.AddView(imageView, rllpView);
             }
 
@@ -196,7 +196,7 @@ namespace garderen.Droid.Adapters
                     rllpView.Width = (int)UIHelper.ConvertDpToPixel(mContext, (int)lineWidth);
                     rllpView.Height = (int)UIHelper.ConvertDpToPixel(mContext, (int)lineHeight);
                     rllpView.AddRule(LayoutRules.CenterVertical);
-                    rllpView.LeftMargin = (int)((rangeItem.Min - range.Min) * itemPerPixel) + margin;
+                    rllpView.LeftMargin = (int)((rangeItem.Min - range.Min) * pixelsPerUnit) + margin;
 
                     viewHolder.RangeLayout.AddView(imageView, rllpView);
                 }
@@ -209,7 +209,7 @@ namespace garderen.Droid.Adapters
                     rllpView.Width = (int)UIHelper.ConvertDpToPixel(mContext, (int)lineWidth);
                     rllpView.Height = (int)UIHelper.ConvertDpToPixel(mContext, (int)lineHeight);
                     rllpView.AddRule(LayoutRules.CenterVertical);
-                    rllpView.LeftMargin = (int)((rangeItem.Max - range.Min) * itemPerPixel) + margin;
+                    rllpView.LeftMargin = (int)((rangeItem.Max - range.Min) * pixelsPerUnit) + margin;
 
                     viewHolder.RangeLayout.AddView(imageView, rllpView);
                 }
@@ -223,7 +223,7 @@ namespace garderen.Droid.Adapters
             rllpView.AddRule(LayoutRules.CenterVertical);
             // No margin is added because the marker's left edge sits half a marker left of the
             // value, centring it on the value; values outside the range fall beyond the bar.
-            rllpView.LeftMargin = (int)((measurementValue.Value - range.Min) * itemPerPixel);
+            rllpView.LeftMargin = (int)((measurementValue.Value - range.Min) * pixelsPerUnit);
             viewHolder.RangeLayout.AddView(imageView, rllpView);
         }
 
