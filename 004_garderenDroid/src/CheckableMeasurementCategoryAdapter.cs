@@ -74,10 +74,10 @@ namespace garderen.Droid
 
             if (MeasurementCategories != null)
             {
-                var measurement = MeasurementCategories[position];
+                var measurementCategory = MeasurementCategories[position];
 
                 // checkbox
-                vh.CheckBox.Checked = measurement.Checked;
+                vh.CheckBox.Checked = measurementCategory.Checked;
                 // The position is stored as a Java Integer tag so the shared click listener can
                 // tell which category a recycled checkbox belongs to; it is rewritten on every
                 // bind because holders are reused.
@@ -87,11 +87,11 @@ namespace garderen.Droid
                 vh.CheckBox.SetOnClickListener(this);
 
                 // icon
-                var iconName = ResourceHelper.GetIconName(measurement, 192, null);
+                var iconName = ResourceHelper.GetIconName(measurementCategory, 192, null);
                 vh.Icon.SetImageResource(ResourceHelper.GetDrawableId(mContext, iconName));
                 // Unchecked categories are drawn at half opacity so the icon mirrors the checkbox
                 // state.
-                vh.Icon.Alpha = measurement.Checked ? 1f : 0.5f;
+                vh.Icon.Alpha = measurementCategory.Checked ? 1f : 0.5f;
             }
         }
 
