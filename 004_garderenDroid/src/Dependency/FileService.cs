@@ -15,11 +15,11 @@ namespace garderen.Droid.Dependency
         public byte[] ReadAllBytes(string filename)
         {
 	    // The name is joined unchanged, so it may contain subfolders that must already exist.
-	    string fiopath = string.Format ("{0}/{1}",GetDataDir(), filename); 
-            Java.IO.File file = new Java.IO.File(fiopath);
+	    string path = string.Format ("{0}/{1}",GetDataDir(), filename); 
+            Java.IO.File file = new Java.IO.File(path);
 	    Java.IO.FileInputStream fileInputStream = new Java.IO.FileInputStream(file);
-	    int lenghtBytes = 1024, count = 0;
-            byte[] aux = new byte[lenghtBytes];
+	    int lengthBytes = 1024, count = 0;
+            byte[] aux = new byte[lengthBytes];
             List<byte> bytes = new List<byte>();
 
             // Copies in 1 KB chunks until Read returns -1 at end of file.

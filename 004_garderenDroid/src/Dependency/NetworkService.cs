@@ -26,11 +26,11 @@ namespace garderen.Droid.Dependency
         public bool IsOnline()
         {
             Logger.Info("Enter");
-            Context mContext = GetContext() as Context;
+            Context context = GetContext() as Context;
 
             // Uses NetworkInfo, which is deprecated on newer Android versions but still returns
             // the active network here.
-            ConnectivityManager connectivityManager = (ConnectivityManager)mContext.GetSystemService(Context.ConnectivityService);
+            ConnectivityManager connectivityManager = (ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
             NetworkInfo activeNetworkInfo = connectivityManager.ActiveNetworkInfo;
 
             bool online = activeNetworkInfo != null && activeNetworkInfo.IsConnected;
@@ -42,14 +42,14 @@ namespace garderen.Droid.Dependency
         public bool IsOnAirMode()
         {
             Logger.Info("Enter");
-            Context mContext = GetContext() as Context;
+            Context context = GetContext() as Context;
 
             // The airplane-mode setting moved from System to Global at API 17, so the lookup must
             // follow the running version.
             if ((int)Build.VERSION.SdkInt < 17)
-                return Settings.System.GetInt(mContext.ContentResolver, Settings.System.AirplaneModeOn, 0) != 0;
+                return Settings.System.GetInt(context.ContentResolver, Settings.System.AirplaneModeOn, 0) != 0;
             else
-                return Settings.Global.GetInt(mContext.ContentResolver, Settings.Global.AirplaneModeOn, 0) != 0;
+                return Settings.Global.GetInt(context.ContentResolver, Settings.Global.AirplaneModeOn, 0) != 0;
         }
     }
 }
