@@ -7,7 +7,6 @@ using Android.Widget;
 using garderen.Domain;
 using garderen.Droid.Helpers;
 using garderen.Helpers;
-using Object = Java.Lang.Object;
 
 namespace garderen.Droid
 {
@@ -106,7 +105,7 @@ namespace garderen.Droid
             {
                 // Reads back the position set at bind time; a checkbox that was never bound has no
                 // tag and would fail this cast.
-                var position = ((v.Tag as Object) as Java.Lang.Integer).IntValue();
+                var position = (v.Tag as Java.Lang.Integer).IntValue();
                 // Only the model is updated here; no notify call is made, so the icon alpha
                 // refreshes on the next bind.
                 MeasurementCategories[position].Checked = (v as CheckBox).Checked;

@@ -127,7 +127,7 @@ namespace garderen.Droid.Fragments
 						// first. A request here is answered in OnRequestPermissionsResult.
 						if (!PackageHelper.IsAppInstalled(this.Context, "com.google.zxing.client.android"))
 						{
-							if (ContextCompat.CheckSelfPermission(this.Context, Manifest.Permission.WriteExternalStorage) == (int)Permission.Granted)
+							if (ContextCompat.CheckSelfPermission(this.Context, Manifest.Permission.WriteExternalStorage) == Permission.Granted)
 							{
 								BarcodeScannerHelper.ScanTaxCode(this);
 							}
