@@ -155,7 +155,7 @@ namespace garderen.Droid.Fragments
 
                     // Nested scrolling is turned off on API 21 and later so the list scrolls with
                     // its parent layout instead of on its own.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                    if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         mRecyclerView.NestedScrollingEnabled = false;
                     }

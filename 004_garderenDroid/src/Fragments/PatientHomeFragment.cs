@@ -234,7 +234,7 @@ namespace garderen.Droid.Fragments
             {
                 // Below API 23, storage permission is granted at install time, so no runtime
                 // request is needed.
-                if ((int)Build.VERSION.SdkInt < 23)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 {
                     ShowUserProfileImage(contentUri);
                 }

@@ -236,9 +236,9 @@ namespace garderen.Droid.Fragments
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
-			// A successful result for request code 1000 fills the tax code field with the scanned
-			// value.
-			if ((requestCode == 1000) 
+			// A successful result for the tax code scanner request fills the tax code field with
+			// the scanned value.
+			if ((requestCode == BarcodeScannerHelper.TAX_CODE_SCANNER_REQUEST_CODE) 
 			    && (resultCode == (int)Result.Ok))
 			{
 				var taxCode = BarcodeScannerHelper.GetTaxCodeFromIntent(data);
