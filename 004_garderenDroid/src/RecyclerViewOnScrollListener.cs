@@ -31,7 +31,7 @@ namespace garderen.Droid
         ///     Raised when the view is scrolled
         /// </summary>
         /// <param name="recyclerView"></param>
-        /// <param name="dx">Number of pizels scrolled horizontally</param>
+        /// <param name="dx">Number of pixels scrolled horizontally</param>
         /// <param name="dy">Number of pixels scrolled vertically</param>
         public override void OnScrolled(RecyclerView recyclerView, int dx, int dy)
         {

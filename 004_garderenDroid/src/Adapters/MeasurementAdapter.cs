@@ -56,7 +56,7 @@ namespace garderen.Droid.Adapters
 
         #endregion
 
-        #region Constructo
+        #region Constructor
 
         /// <summary>
         /// When animate is true, each card plays card_animation every time it is attached to the

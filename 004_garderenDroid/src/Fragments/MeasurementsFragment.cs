@@ -27,7 +27,7 @@ namespace garderen.Droid.Fragments
 	[Activity(Label = "MeasurementsActivity", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
 	public class MeasurementsFragment : BaseFragment
 	{
-		#region ""Fields""
+		#region Fields
 		/// <summary>
 		/// Default range until a factory or saved state replaces it. No factory sets the end date,
 		/// so only restored state changes mToDate.
@@ -70,7 +70,7 @@ namespace garderen.Droid.Fragments
 		private bool mIsMeasurementsLoading;
 		#endregion
 
-		#region ""Methods""
+		#region Methods
 		/// <summary>
 		/// Creates a new instance.
 		/// </summary>

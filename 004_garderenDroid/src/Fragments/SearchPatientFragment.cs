@@ -20,7 +20,7 @@ namespace garderen.Droid.Fragments
 {
 	public class SearchPatientFragment : BaseFragment
 	{
-		#region ""Fields""
+		#region Fields
 		/// <summary>
 		/// The last name needs at least this many characters before the first name can be edited
 		/// and before a name search is allowed.
@@ -41,7 +41,7 @@ namespace garderen.Droid.Fragments
 		protected Android.Support.Design.Widget.FloatingActionButton mRegisterButton;
 		#endregion
 
-		#region ""Methods""
+		#region Methods
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
